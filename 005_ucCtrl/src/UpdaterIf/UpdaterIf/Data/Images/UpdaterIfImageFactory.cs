@@ -1,0 +1,3 @@
+namespace ucCtrl.UpdaterIf.UpdaterIf.Data.Images
+{
+}

@@ -1,0 +1,10 @@
+namespace ucCtrl.control
+{
+    /// <summary>
+    /// Receives events pushed to a control.
+    /// </summary>
+    public interface IControlEventHandler
+    {
+        void OnControlEvent(IControlEvent ctrlEvent);
+    }
+}

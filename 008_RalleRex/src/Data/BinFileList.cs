@@ -1,0 +1,18 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using ZALLELOR.Computable.IntegerMath;
+using ZALLELOR.Exceptions;
+using ZALLELOR.ProgressProcess;
+
+namespace RalleRex.Data
+{
+    /// <summary>
+    /// Observable list, so bindings see files being added or removed.
+    /// </summary>
+    [Serializable]
+    [DebuggerDisplay("Dateien (Count = {Count})", Type = "{GetType().Name,nq}")]
+    public sealed class BinFileList : ObservableCollection<BinFile>
+    {
+    }
+}

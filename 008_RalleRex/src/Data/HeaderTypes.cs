@@ -1,0 +1,24 @@
+namespace RalleRex.Data
+{
+	using System;
+
+	/// <summary>
+	/// Typen der Datenköpfe
+	/// </summary>
+	[Serializable]
+	internal enum HeaderTypes : byte
+	{
+		/// <summary>
+		/// Header types occupy the high nibble in steps of 0x10.
+		/// </summary>
+		Global		= 0x00,
+
+		SignalFix	= 0x10,
+
+		SignalVar	= 0x20,
+
+		Option		= 0x30,
+
+		M100		= 0x40,
+	}
+}

@@ -1,0 +1,14 @@
+using Microsoft.Office.Interop.Excel;
+using RalleRex.IO;
+using Excel = Microsoft.Office.Interop.Excel;
+using GUIInterfaces = ZALLELOR.GUI.Interfaces;
+using Data = RalleRex.Data;
+using Strings = RalleRex.Strings;
+
+namespace RalleRex.IO
+{
+    public sealed partial class ExcelExporter
+    {
+
+    }
+}
