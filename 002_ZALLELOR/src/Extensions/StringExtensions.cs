@@ -236,7 +236,7 @@ namespace ZALLELOR.Extensions
             return szSource;
         }
 
-        public static string Remove(this string szSource, string[] aRemove)
+        public static string Remove(this string szSource, params string[] aRemove)
         {
             foreach (string c in aRemove)
             {
@@ -429,7 +429,7 @@ namespace ZALLELOR.Extensions
                 : aString;
         }
 
-        public static byte[] ToUtf8ByteArray(this string szString, bool bIncLength)
+        public static byte[] ToUtf8ByteArray(this string szString, bool bIncLength = false)
         {
             UTF8Encoding    oEncoding;
             byte[]          aString;
@@ -446,9 +446,9 @@ namespace ZALLELOR.Extensions
         #region Compare Stuff
         public static CompareResult strcmp(this string szThis, string szString)
         {
-            // Gives the value 1 cast to CompareResult when the strings compare equal and 0
-            // otherwise. The comparison is culture-sensitive through CompareTo.
-            return (CompareResult)((szThis.CompareTo(szString) == 0) ? 1 : 0);
+            // Equally when the strings compare equal, else Lower or Bigger as CompareTo orders
+            // them. The comparison is culture-sensitive through CompareTo.
+            return (CompareResult)Math.Sign(szThis.CompareTo(szString));
         }
 
         public static CompareResult strncmp(this string szThis, string szString)
