@@ -23,12 +23,28 @@ namespace Tests
             Assert.Equal(CompareResult.Equally, oFromRecord.Compare(oVersion));
             Assert.True(new Version("BOLO 1.10.0") > new Version("BOLO 1.9.7"));
 
-            Assert.True(oVersion.IsInRange("BOLO 1.0.0", "BOLO 1.5.0"));
-            Assert.False(new Version("BOLO 2.0.0").IsInRange("BOLO 1.0.0", "BOLO 1.5.0"));
+            var oSpan = new VersionSpan("BOLO 1.0.0", "BOLO 1.5.0");
+            Assert.True(oVersion.IsInRange(oSpan.MinVersion, oSpan.MaxVersion));
+            Assert.False(new Version("BOLO 2.0.0").IsInRange(oSpan.MinVersion, oSpan.MaxVersion));
 
             // A record shorter than 16 bytes is refused and leaves the version as it was.
             Assert.False(oFromRecord.FromArray(new byte[10]));
             Assert.Equal("BOLO 1.2.3 XY", oFromRecord.ToString());
+        }
+
+        [Fact]
+        public void CanValueRoundTripsThroughItsBinaryForm()
+        {
+            var oValue = new CanValue { CheckValid = true, CanMsgID = 0x123, Dlc = 8 };
+            oValue.Validation.Binary = new CanValid(5, 2, 3, 1).Binary;
+            byte[] aBinary = oValue.Binary;
+            Assert.Equal(CanValue.BinaryLength, aBinary.Length);
+
+            var oRead = new CanValue(aBinary);
+            Assert.True(oRead.CheckValid);
+            Assert.Equal(0x123u, oRead.CanMsgID);
+            Assert.Equal(8, oRead.Dlc);
+            Assert.Equal(new byte[] { 0x45, 0x13 }, oRead.Validation.Binary);
         }
 
         [Fact]

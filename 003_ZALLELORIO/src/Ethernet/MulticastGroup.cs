@@ -517,7 +517,7 @@ namespace ZALLELOR.IO.Ethernet
         /// <param name="wCommPort">Port, übe den wir geadressiert werden (over _UnicastRemote_)</param>
         /// <param name="aPayload">Benutzerinfos für alle</param>
         /// <param name="byPingCyclicTime">wird alle xx Sekunden ein Ping ausgesandt?, Wenn nicht, dann 0</param>
-        public void Join(Guid oTypeID, ushort wCommPort, byte[] aPayload, byte byPingCyclicTime)
+        public void Join(Guid oTypeID, ushort wCommPort = 0, byte[] aPayload = null, byte byPingCyclicTime = 0)
         {
             // If the mutex is not obtained within 1 s, Join returns without joining and without
             // error.

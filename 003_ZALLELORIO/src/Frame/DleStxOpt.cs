@@ -293,7 +293,7 @@ namespace ZALLELOR.IO.Frame
 			}
 
 			// Decrypts first, then decodes the RLE, reversing MakeFrame.
-			return RleHelper.Decoding(CryptHelper.Decrypt(aMsg.ToArray(), eCryptType), eRleType);
+			return Rle.Decoding(Crypt.Decrypt(aMsg.ToArray(), eCryptType), eRleType);
 		}
 	}
 }

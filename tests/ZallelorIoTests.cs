@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ZALLELOR.IO;
+using ZALLELOR.IO.Carrier;
+using ZALLELOR.IO.DataManipulation;
+using ZALLELOR.IO.Ethernet;
+using ZALLELOR.IO.File;
+using ZALLELOR.IO.Frame;
+using Xunit;
+
+namespace Tests
+{
+    public class ZallelorIoTests
+    {
+        static readonly byte[] Message = { 0x01, 0x10, 0x02, 0x55, 0x55, 0x55, 0x55, 0x55, 0x10, 0x03, 0xFF };
+
+        [Fact]
+        public void DleStxFramesAndRefusesBadOrShortFrames()
+        {
+            byte[] aFrame = DleStx.MakeFrame(Message, CrcTypes.CCITT);
+            Assert.Equal(Message, DleStx.ExtractMsg(aFrame, CrcTypes.CCITT));
+
+            // A frame among other bytes is found, and what was extracted is consumed.
+            byte[] aBuffer = new byte[] { 0x33 }.Concat(aFrame).Concat(new byte[] { 0x10 }).ToArray();
+            int nCount = aBuffer.Length;
+            Assert.Equal(Message, DleStx.ExtractMsg(aBuffer, ref nCount, CrcTypes.CCITT, true));
+            Assert.Equal(1, nCount);
+
+            byte[] aBroken = (byte[])aFrame.Clone();
+            aBroken[aBroken.Length - 1] ^= 0xFF;
+            Assert.Empty(DleStx.ExtractMsg(aBroken, CrcTypes.CCITT));
+            Assert.Empty(DleStx.ExtractMsg(aFrame.Take(aFrame.Length - 3).ToArray(), CrcTypes.CCITT));
+        }
+
+        [Fact]
+        public void DleStxOptFramesWithRleAndCrypt()
+        {
+            var oFrame = new DleStxOpt(RleTypes.PackBits, CryptTypes.NibbleXOR, CrcTypes.Crc16);
+            byte[] aFrame = oFrame.MakeFrame(Message);
+            Assert.True(DleStxOpt.IsRle(aFrame));
+            Assert.Equal(CryptTypes.NibbleXOR, DleStxOpt.GetCryptType(aFrame));
+            Assert.Equal(Message, oFrame.ExtractMsg(aFrame));
+
+            var oAuto = new DleStxOpt(RleTypes.None, CryptTypes.InvertRotate, CrcTypes.Crc) { IsAutoRle = true };
+            Assert.Equal(Message, oAuto.ExtractMsg(oAuto.MakeFrame(Message)));
+
+            Assert.Empty(oFrame.ExtractMsg(aFrame.Take(aFrame.Length - 3).ToArray()));
+        }
+
+        [Fact]
+        public void CrcsMatchTheStandardCheckValues()
+        {
+            byte[] aCheck = Encoding.ASCII.GetBytes("123456789");
+            Assert.Equal(0x29B1UL, Crc.CalcCrc(aCheck, CrcTypes.CCITT));
+            Assert.Equal(0xBB3DUL, Crc.CalcCrc(aCheck, CrcTypes.Crc16));
+            Assert.Equal(0xCBF43926UL, Crc.CalcCrc(aCheck, CrcTypes.Crc));
+            Assert.Equal(0xDDUL, Crc.CalcCrc(aCheck, CrcTypes.AddByte));
+            Assert.Equal(0x31UL, Crc.CalcCrc(aCheck, CrcTypes.ParallelSumOfDigits));
+            Assert.Equal(0, (byte)(0xDD + Crc.CalcCrc(aCheck, CrcTypes.Checksum8)));
+            Assert.Equal(Crc.CalcCrc(aCheck, CrcTypes.Crc), Crc.Convert(Crc.ByArrayCrc(aCheck, CrcTypes.Crc), CrcTypes.Crc));
+        }
+
+        [Fact]
+        public void CryptZipAndRleRoundTrip()
+        {
+            byte[] aData = Enumerable.Range(0, 3000).Select(i => (byte)(i % 7 == 0 ? 0xAA : i % 50)).Concat(Enumerable.Repeat((byte)9, 200)).ToArray();
+            foreach (CryptTypes eCrypt in new[] { CryptTypes.NibbleXOR, CryptTypes.InvertRotate })
+            {
+                byte[] aCrypt = Crypt.Encrypt(aData, eCrypt);
+                Assert.NotEqual(aData, aCrypt);
+                Assert.Equal(aData, Crypt.Decrypt(aCrypt, eCrypt));
+            }
+            foreach (ZipTypes eZip in new[] { ZipTypes.GZip, ZipTypes.Huffman })
+            {
+                byte[] aZip = Zip.Compress(aData, eZip);
+                Assert.True(aZip.Length < aData.Length);
+                Assert.Equal(aData, Zip.Decompress(aZip, eZip));
+            }
+            Assert.Throws<InvalidDataException>(() => Zip.Decompress(Zip.Compress(aData, ZipTypes.Huffman).Take(270).ToArray(), ZipTypes.Huffman));
+
+            byte[] aRle = aData;
+            Assert.Equal(RleTypes.PackBits, Rle.AutoEncoding(ref aRle));
+            Assert.Equal(aData, Rle.Decoding(aRle, RleTypes.PackBits));
+            byte[] aPlain = { 1, 2, 3 };
+            Assert.Equal(RleTypes.None, Rle.AutoEncoding(ref aPlain));
+        }
+
+        [Fact]
+        public void LzjbRoundTrips()
+        {
+            // Decoding yields at most twice the packed length, so the data repeats only in part.
+            byte[] aBlock = Enumerable.Range(0, 400).Select(i => (byte)(i * i % 251)).ToArray();
+            byte[] aData = aBlock.Concat(aBlock.Take(100)).ToArray();
+            byte[] aPacked = Lzjb.Encoding(aData);
+            Assert.True(aPacked.Length < aData.Length);
+            Assert.Equal(aData, Lzjb.Decoding(aPacked));
+        }
+
+        [Fact]
+        public void IntelFileIsPagedAndABadLineRefused()
+        {
+            string szFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".hex");
+            File.WriteAllLines(szFile, new[]
+            {
+                ":020000040001F9",                      // extended linear address 0x0001xxxx
+                ":040010001122334442",                  // 4 bytes at 0x00010010
+                ":02010000AABB98",                      // 2 bytes at 0x00010100
+                ":00000001FF",
+            });
+            var oFile = new IntelFile(szFile, 0x100);
+            Assert.True(oFile.Load(0xFF));
+            Assert.Equal(0x100u, oFile.FirstPage);
+            Assert.Equal(0x101u, oFile.LastPage);
+            byte[] aPage = oFile.GetPage(0x100);
+            Assert.Equal(new byte[] { 0x11, 0x22, 0x33, 0x44 }, aPage.Skip(0x10).Take(4));
+            Assert.Equal(0xFF, aPage[0]);
+            Assert.Equal(new byte[] { 0xAA, 0xBB, 0xFF }, oFile.GetPage(0x101).Take(3));
+            Assert.Null(oFile.GetPage(0x102));
+
+            // Data that ends on a page boundary takes no page after it.
+            File.WriteAllLines(szFile, new[] { ":0400FC001122334456", ":00000001FF" });
+            var oAligned = new IntelFile(szFile, 0x100);
+            Assert.True(oAligned.Load(0xFF));
+            Assert.Equal(0u, oAligned.LastPage);
+
+            File.WriteAllLines(szFile, new[] { ":0400100011223344FF", ":00000001FF" });
+            Assert.False(new IntelFile(szFile, 0x100).Load(0xFF));
+        }
+    
+        [Fact]
+        public void CourierGetsTheAnswerOfALanDeviceAndTimesOutWithoutOne()
+        {
+            var oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            var oFrame = new DleStx(CrcTypes.Crc16);
+            // The test plays the device: it answers request 0x01 with 0x81 0x2A and ignores the rest.
+            var oDevice = new Thread(() =>
+            {
+                using (var oClient = oListener.AcceptTcpClient())
+                {
+                    var oStream = oClient.GetStream();
+                    var aBuffer = new byte[256];
+                    int nCount = 0;
+                    while ((nCount += oStream.Read(aBuffer, nCount, aBuffer.Length - nCount)) > 0)
+                    {
+                        byte[] aRequest = oFrame.ExtractMsg(aBuffer, ref nCount, true);
+                        if (aRequest.Length == 1 && aRequest[0] == 0x01)
+                        {
+                            byte[] aAnswer = oFrame.MakeFrame(new byte[] { 0x81, 0x2A });
+                            oStream.Write(aAnswer, 0, aAnswer.Length);
+                        }
+                    }
+                }
+            }) { IsBackground = true };
+            oDevice.Start();
+
+            var oCarrier = new LanCarrier((IPEndPoint)oListener.LocalEndpoint);
+            Assert.True(oCarrier.Open());
+            var oCourier = new Courier(oCarrier, oFrame, (aRequest, aMessage) =>
+                aRequest != null && aMessage[0] == (aRequest[0] | 0x80) ? MessageTypes.Answer : MessageTypes.Undefined);
+            byte[] aReply;
+            Assert.Equal(ShakeResults.Success, oCourier.TryHandShake(new byte[] { 0x01 }, out aReply));
+            Assert.Equal(new byte[] { 0x81, 0x2A }, aReply);
+            Assert.Equal(ShakeResults.ReceiveTimeOut, oCourier.TryHandShake(new byte[] { 0x02 }, out aReply));
+            oCourier.Dispose();
+            oCarrier.Close();
+            oListener.Stop();
+        }
+    
+        [Fact]
+        public void MulticastMemberSeesAnotherJoinAndExit()
+        {
+            // The group address is set here; .ci/run routes it to this machine's loopback interface,
+            // so that nothing leaves the machine.
+            Assert.True(File.ReadAllLines("/proc/net/route").Any(szLine => szLine.StartsWith("lo\t002AFFEF")),
+                "239.255.42.0/24 must be routed to lo (see .ci/run)");
+            var oGroup = IPAddress.Parse("239.255.42.99");
+            var oSeen = new List<string>();
+            var oWatcher = new MulticastGroup(oGroup, 41011);
+            var oMember = new MulticastGroup(oGroup, 41011);
+            var oTypeID = Guid.NewGuid();
+            oWatcher.JoinEndPoint += (oEndPoint, oType, aPayload) => { if (oType == oTypeID) lock (oSeen) oSeen.Add("join"); };
+            oWatcher.ExitEndPoint += (oEndPoint, oType, aPayload) => { if (oType == oTypeID) lock (oSeen) oSeen.Add("exit"); };
+            oWatcher.Join(Guid.NewGuid());
+            oMember.Join(oTypeID, 1234, new byte[] { 1 }, 0);
+            for (int i = 0; i < 100 && !oSeen.Contains("join"); i++) Thread.Sleep(20);
+            oMember.Exit();
+            for (int i = 0; i < 100 && !oSeen.Contains("exit"); i++) Thread.Sleep(20);
+            oWatcher.Exit();
+            Assert.Equal(new[] { "join", "exit" }, oSeen);
+        }
+    }
+}
