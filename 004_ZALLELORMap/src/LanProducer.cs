@@ -179,8 +179,10 @@ namespace ZALLELOR.Map
 
                                 if (TcpClient != null && IOStream != null)
                                 {
-                                    // offenen Stream lesen
-                                    nCount += IOStream.Read(aBuffer, nCount, aBuffer.Length - nCount);
+                                    // offenen Stream lesen; 0 Byte: der Server hat die Verbindung geschlossen
+                                    int nRead = IOStream.Read(aBuffer, nCount, aBuffer.Length - nCount);
+                                    if (nRead == 0) Reconnect();
+                                    nCount += nRead;
                                 }
 
                             }
@@ -207,7 +209,7 @@ namespace ZALLELOR.Map
                         while (true)
                         {
                             // extrahiere
-                            byte[] aData = Frame.DleStxOpt.ExtractMsg(aBuffer, ref nCount);
+                            byte[] aData = new IO.Frame.DleStxOpt().ExtractMsg(aBuffer, ref nCount, true);
                             if (aData.Length == 0)
                             {
                                 // Buffer läuft voll - Puffer leeren
@@ -384,7 +386,7 @@ namespace ZALLELOR.Map
         private void WriteRetry(byte[] aMessage,int nRetryCount)
         {
             // Rahmen bauen
-            byte[] aFrame = Frame.DleStxOpt.MakeFrame(aMessage);
+            byte[] aFrame = new IO.Frame.DleStxOpt().MakeFrame(aMessage);
 
             // Schreibzugriffe
             do
