@@ -7,6 +7,10 @@ namespace RalleRex.Bolo
 	[System.Flags()]
 	public enum BoloStates
 	{
+		/// <summary>no state: the device runs its application (Init is the state it returns to)</summary>
+		None = 0x00,
+		Init = None,
+
 		DeviceHallowed = 0x01,
 
 		SwitchingToBolo = 0x02,

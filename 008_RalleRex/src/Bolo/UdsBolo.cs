@@ -138,9 +138,9 @@ namespace RalleRex.Bolo
 
     public static bool VerifyVersion(Version oVersion)
     {
-      // A true result from the comparison means the identifications differ.
-      if (Version.Product.stricmp(oVersion.Product)) { return false; } // product identification invalid
-      if (Version.Customer.stricmp(oVersion.Customer)) { return false; } // customer identification invalid
+      // The comparison is true when the identifications are equal.
+      if (!Version.Product.stricmp(oVersion.Product)) { return false; } // product identification invalid
+      if (!Version.Customer.stricmp(oVersion.Customer)) { return false; } // customer identification invalid
       switch (oVersion.Major) // version compare
       {
         // Major version 0 accepts any minor version; major 1 accepts only minor 0.

@@ -150,11 +150,11 @@ namespace RalleRex.Bolo
                 var oRecord = new IntelRecord(sRecord, nSegmentOffset, nLinearOffset);
                 if (!oRecord.IsValid)
                     throw new IOException(string.Format(Strings.HexFileError.InvalidDataLine, sRecord));
-                if (oRecord.Type == IntelRecord.Types.EndOfFile)
+                if (oRecord.Type == IntelRecord.Types.EndOfFileRecord)
                     break;
                 switch (oRecord.Type)
                 {
-                    case IntelRecord.Types.Data:
+                    case IntelRecord.Types.DataRecord:
                         // This is an exclusive end address. A record at 0x100 holding 16 bytes
                         // gives 0x110.
                         uint nOberAdr = oRecord.Address + oRecord.Count;
@@ -164,15 +164,15 @@ namespace RalleRex.Bolo
                             nMinAdr = oRecord.Address;
                         aRecords.Add(oRecord);
                         break;
-                    case IntelRecord.Types.SegmentOffset:
+                    case IntelRecord.Types.ExtendedSegmentAddress:
                         // A type 02 segment value is shifted by 16 here, not the usual 4, and it
                         // is passed into later records as given.
                         nSegmentOffset = (uint)((oRecord.Data[0] << 8) + oRecord.Data[1]) << 16;
                         break;
-                    case IntelRecord.Types.StratSegmentAddress:
+                    case IntelRecord.Types.StartSegmentAddress:
                         StartSegmentAddress = (uint)((oRecord.Data[0] << 24) + (oRecord.Data[1] << 16) + (oRecord.Data[2] << 8) + oRecord.Data[3]);
                         break;
-                    case IntelRecord.Types.LinearOffset:
+                    case IntelRecord.Types.ExtendedLinearAddress:
                         nLinearOffset = (uint)((oRecord.Data[0] << 8) + oRecord.Data[1]) << 16;
                         // Addresses become relative to the flash start. With FlashOffset 0x80000,
                         // an upper word of 0x0008 gives 0, so the data lands at page offsets from

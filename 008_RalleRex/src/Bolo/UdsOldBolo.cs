@@ -7,6 +7,7 @@ using ZALLELOR.IO;
 using ZALLELOR.IO.DataManipulation;
 using ZALLELOR.IO.Frame;
 using RalleRex.Protocol;
+using Courier = RalleRex.Protocol.Courier;
 
 namespace RalleRex.Bolo
 {

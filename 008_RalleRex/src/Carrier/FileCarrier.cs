@@ -18,6 +18,17 @@ using DataError = RalleRex.Strings.DataError;
 
 namespace RalleRex.Carrier
 {
+  /// <summary>
+  /// The first byte of an unsolicited answer (SYSError or SYSEvent with the AnswerMask bit), and
+  /// WaitCmd, the event id of a command still in process.
+  /// </summary>
+  internal enum Events : uint
+  {
+    WaitCmd = 0x02,
+    Event = 0x8E,
+    Error = 0x8F,
+  }
+
 
   internal class FileCarrier : ICarrier
   {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
-using ZALLELOR.Computable.IntegerMath;
 using ZALLELOR.Exceptions;
-using ZALLELOR.ProgressProcess;
 
 namespace RalleRex.Data
 {

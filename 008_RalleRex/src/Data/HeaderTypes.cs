@@ -13,6 +13,9 @@ namespace RalleRex.Data
 		/// </summary>
 		Global		= 0x00,
 
+		/// <summary>the global header of a record as the device writes it</summary>
+		Original	= Global,
+
 		SignalFix	= 0x10,
 
 		SignalVar	= 0x20,

@@ -11,22 +11,22 @@ namespace RalleRex.Data
     {
     /// <summary>
     /// Maps a signal's source and kind to an archive value type. Any pair not listed here yields
-    /// ValueTypes.Unknown, and ToValueList then drops that signal.
+    /// ValueTypes.Undefined, and ToValueList then drops that signal.
     /// </summary>
     public static ValueTypes ToValueTypes(SourceIDs eSourceID, SignalIDs eSignalID)
       {
-      ValueTypes eValueType = ValueTypes.Unknown;
+      ValueTypes eValueType = ValueTypes.Undefined;
       switch (eSourceID)
         {
         case SourceIDs.Ramp:
           switch (eSignalID)
             {
             // Only Ramp0 and Ramp1 are mapped for this source. Every other signal from it falls
-            // through to Unknown.
+            // through to Undefined.
             case SignalIDs.Ramp0:
-              return ValueTypes.Acceleration0;
+              return ValueTypes.Ramp16;
             case SignalIDs.Ramp1:
-              return ValueTypes.Acceleration1;
+              return ValueTypes.Ramp32;
             }
           break;
 
@@ -44,34 +44,33 @@ namespace RalleRex.Data
           switch (eSignalID)
             {
             case SignalIDs.Ignition:
-              return ValueTypes.Ignition;
+              return ValueTypes.DInIgnition;
             case SignalIDs.Brake:
-              return ValueTypes.Brake;
+              return ValueTypes.DInBrake;
             case SignalIDs.LeftBlinker:
-              return ValueTypes.LeftBlinker;
+              return ValueTypes.DInLeftBlinker;
             case SignalIDs.RightBlinker:
-              return ValueTypes.RightBlinker;
+              return ValueTypes.DInRightBlinker;
             case SignalIDs.DimmedHeadlights:
-              return ValueTypes.DimmedHeadlights;
+              return ValueTypes.DInLowBeam;
             case SignalIDs.Sidelights:
-              return ValueTypes.Sidelights;
+              return ValueTypes.DInSidelights;
             case SignalIDs.HighBeam:
-              return ValueTypes.HighBeam;
-            // The horn input is stored as the Alarm value type, not as a type of its own.
-            case SignalIDs.Horn:
-              return ValueTypes.Alarm;
+              return ValueTypes.DInHighBeam;
+                        case SignalIDs.Horn:
+              return ValueTypes.DInHorn;
             case SignalIDs.ReverseGear:
-              return ValueTypes.ReverseGear;
+              return ValueTypes.DInReverseGear;
             case SignalIDs.User1:
-              return ValueTypes.User1;
+              return ValueTypes.DInUser1;
             case SignalIDs.User2:
-              return ValueTypes.User2;
+              return ValueTypes.DInUser2;
             case SignalIDs.User3:
-              return ValueTypes.User3;
+              return ValueTypes.DInUser3;
             case SignalIDs.BlueLight:
-              return ValueTypes.BlueLight;
+              return ValueTypes.DInBlueLight;
             case SignalIDs.Sirene:
-              return ValueTypes.Sirene;
+              return ValueTypes.DInSirene;
             }
           break;
 
@@ -81,7 +80,7 @@ namespace RalleRex.Data
             // The same Speed signal ID maps to a different value type for each source, so the
             // source must be checked before the signal.
             case SignalIDs.Speed:
-              return ValueTypes.SpeedCAN;
+              return ValueTypes.CanSpeed;
             }
           break;
 
@@ -89,7 +88,7 @@ namespace RalleRex.Data
           switch (eSignalID)
             {
             case SignalIDs.Speed:
-              return ValueTypes.SpeedCIA;
+              return ValueTypes.CiaSpeed;
             }
           break;
 
@@ -100,25 +99,25 @@ namespace RalleRex.Data
           switch (eSignalID)
             {
             case SignalIDs.Speed:
-              return ValueTypes.SpeedGPS;
+              return ValueTypes.GpsSpeed;
             case SignalIDs.GpsPosition:
-              return ValueTypes.PositionGPS;
+              return ValueTypes.GpsPosition;
             case SignalIDs.Direction:
-              return ValueTypes.Heading;
+              return ValueTypes.GpsDirection;
             case SignalIDs.TimeStamp:
-              return ValueTypes.TimeStampGPS;
+              return ValueTypes.GpsTimeStamp;
             case SignalIDs.HeightAbove0:
-              return ValueTypes.Height;
+              return ValueTypes.GpsHeightAbove0;
             }
           break;
 
         case SourceIDs.Trigger:
           switch (eSignalID)
             {
-            // Both trigger kinds end up as PostData.
+            // Both trigger kinds end up as Trigger.
             case SignalIDs.ImpactTrigger:
             case SignalIDs.LimitTrigger:
-              return ValueTypes.PostData;
+              return ValueTypes.Trigger;
             }
           break;
 
@@ -126,7 +125,7 @@ namespace RalleRex.Data
           switch (eSignalID)
             {
             case SignalIDs.Speed:
-              return ValueTypes.SpeedDistance;
+              return ValueTypes.CalcSpeed;
             case SignalIDs.DistanceSince:
               return ValueTypes.DistanceSince;
             case SignalIDs.DistanceAbsolute:
@@ -140,7 +139,7 @@ namespace RalleRex.Data
 
     /// <summary>
     /// aValues is indexed by signal position, so it must hold at least oSignals.Count entries in
-    /// the same order as the signals. Signals with an Unknown value type are skipped, so the result
+    /// the same order as the signals. Signals with an Undefined value type are skipped, so the result
     /// can be shorter than the signal list.
     /// </summary>
     public static ValueList ToValueList(LtlSignalList oSignals, LtlDataSet oDataSet)
@@ -150,11 +149,11 @@ namespace RalleRex.Data
       for (int i = 0; i < oSignals.Count; i++)
         {
         ValueTypes eValueType = oSignals[i].ValueType;
-        if(eValueType != ValueTypes.Unknown)
+        if(eValueType != ValueTypes.Undefined)
           {
           Value oValue = new Value(eValueType);
           oValue.ValueObject = aValues[i];
-          oValues.Add(oValue);
+          oValues.Add(oValue.ToString());
           }
         }
       return oValues;

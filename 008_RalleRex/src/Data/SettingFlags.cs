@@ -39,6 +39,9 @@ namespace RalleRex.Data
 		/// </summary>
 		HasError	= 0x20,
 
+		/// <summary>kept for older files: no CRC can be built; never written</summary>
+		CompatCrcImpossible = 0x40,
+
 		/// <summary>
 		/// Daten wurden von einem Gerät empfangen, aber ein Gerät war nie mit dieser GlbSetting/PropertyID verbunden
 		/// </summary>

@@ -6,8 +6,6 @@ using System.Diagnostics;
 
 using ZALLELOR;
 
-using Key = ZALLELOR.PropertyTag;
-using Value = ZALLELOR.PropertyValue;
 
 namespace RalleRex.Data
 {

@@ -1,5 +1,6 @@
 using ZALLELOR.Extensions;
 using ZALLELOR.IO;
+using DataManipulation = ZALLELOR.IO.DataManipulation;
 
 namespace RalleRex.IO
 {

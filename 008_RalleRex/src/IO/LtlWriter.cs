@@ -5,7 +5,6 @@ using ZALLELOR.IO.DataManipulation;
 using ZALLELOR.Extensions;
 using ZALLELOR.IO;
 using RalleRex;
-using RalleRex.FileTypes;
 using System.IO;
 using ZALLELOR;
 

@@ -1054,7 +1054,7 @@ namespace RalleRex.IO
             oBuffer.Add((Byte)(oData.DataSize & 0xff));
             // Each absolute sample is an 8-byte millisecond timestamp followed by its raw value
             // bytes.
-            foreach (var oValue in oData)
+            foreach (SignalValue oValue in oData)
             {
                 var nValueTime = (UInt64)(oValue.TimeStamp - new DateTime(2000, 1, 1)).TotalMilliseconds;
                 oBuffer.AddRange(BitConverter.GetBytes(nValueTime));

@@ -14,6 +14,7 @@ namespace RalleRex.Protocol {
 
     using ZALLELOR;
     using ZALLELOR.IO;
+    using DataManipulation = ZALLELOR.IO.DataManipulation;
     using ZALLELOR.Protocol;
     using RalleRex.Properties;
     using RalleRex.Test;
@@ -29,7 +30,7 @@ namespace RalleRex.Protocol {
     /// Connection to one device over one carrier. Every command exchange is serialized through the
     /// process-wide PortMutex, so all instances share it.
     /// </summary>
-    internal class Courier : IMelsavelBolo, IMelsavelTest, IDisposable {
+    internal class Courier : IUdsBolo, IUdsTest, IDisposable {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static readonly Mutex PortMutex = new Mutex();
 
@@ -99,11 +100,11 @@ namespace RalleRex.Protocol {
             }
         }
 
-        void IMelsavelBolo.SetToBoloMode() {
+        void IUdsBolo.SetToBoloMode() {
             SetToBoloMode();
         }
 
-        void IMelsavelBolo.SetToApplication() {
+        void IUdsBolo.SetToApplication() {
             StopBoloMode();
         }
 
@@ -116,22 +117,22 @@ namespace RalleRex.Protocol {
             }
         }
 
-        bool IMelsavelBolo.IsOpen {
+        bool IUdsBolo.IsOpen {
             get {
                 return Port.IsOpen;
             }
         }
         
-        void IMelsavelBolo.Close() {
+        void IUdsBolo.Close() {
             Close();
         }
 
-        void IMelsavelBolo.WriteCommand(byte[] abyCommand) {
+        void IUdsBolo.WriteCommand(byte[] abyCommand) {
             Port.WriteCommand(abyCommand);
             TraceTransmitData(abyCommand);
         }
 
-        byte[] IMelsavelBolo.ReadCommand() {
+        byte[] IUdsBolo.ReadCommand() {
             byte[] aCommand = Port.ReadCommand();
             if(aCommand.Length > 0) {
                 TraceReceivedData(aCommand);
@@ -139,11 +140,11 @@ namespace RalleRex.Protocol {
             return aCommand;
         }
 
-        void IMelsavelTest.SetToTestMode() {
+        void IUdsTest.SetToTestMode() {
             SetToTestMode();
         }
     
-        void IMelsavelTest.SetToApplication() {
+        void IUdsTest.SetToApplication() {
             StopTestMode();
         }
 
@@ -165,22 +166,22 @@ namespace RalleRex.Protocol {
             }
         }
 
-        bool IMelsavelTest.IsOpen {
+        bool IUdsTest.IsOpen {
             get {
                 return Port.IsOpen;
             }
         }
 
-        void IMelsavelTest.Close() {
+        void IUdsTest.Close() {
             Close();
         }
 
-        void IMelsavelTest.WriteCommand(byte[] abyCommand) {
+        void IUdsTest.WriteCommand(byte[] abyCommand) {
             Port.WriteCommand(abyCommand);
             TraceTransmitData(abyCommand);
         }
 
-        byte[] IMelsavelTest.ReadCommand() {
+        byte[] IUdsTest.ReadCommand() {
             byte[] aCommand = Port.ReadCommand();
             if (aCommand.Length > 0) {
                 TraceReceivedData(aCommand);
@@ -233,7 +234,7 @@ namespace RalleRex.Protocol {
                 if(Trace == null) {
                     return;
                 }
-                TraceLine oLine = new TraceLine(TraceTypes.Receive, aReceivedData);
+                TraceLine oLine = new TraceLine(TraceTypes.ReceivedData, aReceivedData);
 
                 oLine.OnInterpretUncrypt += new InterpretTraceUncryptDelegate(TraceInterpretUncrypt);
                 oLine.OnInterpretUnframed += new InterpretTraceUnframedDelegate(TraceInterpretUnframed);
@@ -251,7 +252,7 @@ namespace RalleRex.Protocol {
                 if(Trace == null) {
                     return;
                 }
-                TraceLine oLine = new TraceLine(TraceTypes.Transmit, aTransmitData);
+                TraceLine oLine = new TraceLine(TraceTypes.TransmitData, aTransmitData);
 
                 oLine.OnInterpretUncrypt += new InterpretTraceUncryptDelegate(TraceInterpretUncrypt);
                 oLine.OnInterpretUnframed += new InterpretTraceUnframedDelegate(TraceInterpretUnframed);
@@ -792,14 +793,14 @@ namespace RalleRex.Protocol {
 
             // Waits for the device to shut down before searching for it, so the old instance is
             // not found again.
-            Thread.Sleep(MelsavelBolo.ShutDownTimeOut);
+            Thread.Sleep(UdsBolo.ShutDownTimeOut);
 
             ICarrier oIUsbCarrier = null;
             // Polls the USB device list every 10 ms for up to 10 s.
             DateTime oTimeOutBolo = DateTime.Now + TimeSpan.FromMilliseconds(10000);
             do {
                 Thread.Sleep(10);
-                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(MelsavelDevice.VID, MelsavelDevice.PID);
+                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(UdsDevice.VID, UdsDevice.PID).ToArray();
                 foreach (ICarrier iCarrier in aICarrier) {
                     UsbCarrier oUsbCarrier = iCarrier as UsbCarrier;
                     if (oUsbCarrier != null) {
@@ -816,7 +817,7 @@ namespace RalleRex.Protocol {
             // OpenCount is back to its earlier value after the Close above, so the new carrier is
             // opened here only if other users still hold the port.
             Port = oIUsbCarrier;
-            Thread.Sleep(MelsavelBolo.DevRebootTimeOut);
+            Thread.Sleep(UdsBolo.DevRebootTimeOut);
             return true;
         }
 
@@ -862,7 +863,7 @@ namespace RalleRex.Protocol {
             DateTime oTimeOutApplikation = DateTime.Now + TimeSpan.FromMilliseconds(10000);
             do {
                 Thread.Sleep(10);
-                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(MelsavelDevice.VID, MelsavelDevice.PID);
+                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(UdsDevice.VID, UdsDevice.PID).ToArray();
                 foreach (ICarrier iCarrier in aICarrier) {
                     UsbCarrier oUsbCarrier = iCarrier as UsbCarrier;
                     if (oUsbCarrier != null) {
@@ -877,7 +878,7 @@ namespace RalleRex.Protocol {
                 throw new BoloException(BoloError.SwitchToApplikation);
             }
             Port = oIUsbCarrier;
-            Thread.Sleep(MelsavelBolo.DevRebootTimeOut);
+            Thread.Sleep(UdsBolo.DevRebootTimeOut);
             return true;
         }
 
@@ -923,7 +924,7 @@ namespace RalleRex.Protocol {
 
             try {
                 if(Open(null)) {
-                    if(!SYSSetMode(MelsavelDevice.Modes.ProgTest)) {
+                    if(!SYSSetMode(UdsDevice.Modes.ProgTest)) {
                         throw new TestException(TestError.SwitchToTest);
                     }
                 }
@@ -933,10 +934,10 @@ namespace RalleRex.Protocol {
 
             ICarrier oIUsbCarrier = null;
             DateTime oTimeOutBolo = DateTime.Now + TimeSpan.FromMilliseconds(5000);
-            Thread.Sleep(MelsavelTest.ShutDownTimeOut);
+            Thread.Sleep(UdsTest.ShutDownTimeOut);
             do {
                 Thread.Sleep(10);
-                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(MelsavelDevice.VID, MelsavelDevice.PID);
+                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(UdsDevice.VID, UdsDevice.PID).ToArray();
                 foreach (ICarrier iCarrier in aICarrier) {
                     UsbCarrier oUsbCarrier = iCarrier as UsbCarrier;
                     if (oUsbCarrier != null) {
@@ -951,7 +952,7 @@ namespace RalleRex.Protocol {
                 throw new TestException(TestError.SwitchToTest);
             }
             Port = oIUsbCarrier;
-            Thread.Sleep(MelsavelTest.DevRebootTimeOut);
+            Thread.Sleep(UdsTest.DevRebootTimeOut);
             return true;
         }
 
@@ -993,7 +994,7 @@ namespace RalleRex.Protocol {
             DateTime oTimeOutApplikation = DateTime.Now + TimeSpan.FromMilliseconds(5000);
             do {
                 Thread.Sleep(10);
-                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(MelsavelDevice.VID, MelsavelDevice.PID);
+                ICarrier[] aICarrier = CarrierFinder.GetUsbCarrierCollection(UdsDevice.VID, UdsDevice.PID).ToArray();
                 foreach (ICarrier iCarrier in aICarrier) {
                     UsbCarrier oUsbCarrier = iCarrier as UsbCarrier;
                     if (oUsbCarrier != null) {
@@ -1040,13 +1041,13 @@ namespace RalleRex.Protocol {
                                 // go to their own handlers. Any other frame was not expected
                                 // outside a handshake, and it is only traced.
                                 if(mProtocol.IsEventError(aReadBuffer) || mProtocol.IsError(aReadBuffer)) {
-                                    MelsavelError oError = mProtocol.GetDeviceError(aReadBuffer);
+                                    UdsError oError = mProtocol.GetDeviceError(aReadBuffer);
                                     ProcessError(oError);
                                 } else if(mProtocol.IsEvent(aReadBuffer)) {
-                                    MelsavelEvent oEvent = mProtocol.GetDeviceEvent(aReadBuffer);
+                                    UdsEvent oEvent = mProtocol.GetDeviceEvent(aReadBuffer);
                                     ProcessEvent(oEvent);
                                 } else if(mProtocol.IsDebug(aReadBuffer)) {
-                                    MelsavelDebug oDebug = mProtocol.GetDeviceDebug(aReadBuffer);
+                                    UdsDebug oDebug = mProtocol.GetDeviceDebug(aReadBuffer);
                                     ProcessDebug(oDebug);
                                 } else {
                                     TraceErrorHandled("Das Überwachungsmodul hat eine eingehende Nachricht erkannt obwohl keine erwartet wurde. Dies deutet auf einen Fehler hin.");
@@ -1186,18 +1187,18 @@ namespace RalleRex.Protocol {
                         }
                         if(aRxBuffer != null && aRxBuffer.Length > 0) {
                             if(mProtocol.IsEventError(aRxBuffer) || mProtocol.IsError(aRxBuffer)) {
-                                MelsavelError oError = mProtocol.GetDeviceError(aRxBuffer);
+                                UdsError oError = mProtocol.GetDeviceError(aRxBuffer);
                                 // These two device errors are expected outcomes, not failures.
                                 // List readers use EndOfElements to stop, and CFGGetValue uses
                                 // ImpossibleToRead to mark a property.
-                                if (oError.ErrorID == MelsavelError.ErrorIds.EndOfElements) {
+                                if (oError.ErrorID == UdsError.ErrorIds.EndOfElements) {
                                     return HandShakeResults.EndOfElements;
-                                } else if (oError.ErrorID == MelsavelError.ErrorIds.ImpossibleToRead) {
+                                } else if (oError.ErrorID == UdsError.ErrorIds.ImpossibleToRead) {
                                     return HandShakeResults.ImpossibleToRead;
                                 }
                                 throw new DeviceException(oError);
                             } else if(mProtocol.IsEvent(aRxBuffer)) {
-                                MelsavelEvent oEvent = mProtocol.GetDeviceEvent(aRxBuffer);
+                                UdsEvent oEvent = mProtocol.GetDeviceEvent(aRxBuffer);
                                 ProcessEvent(oEvent);
                                 // While the device keeps reporting progress on this command, the
                                 // timeout restarts, so a long operation is not cut off after
@@ -1206,7 +1207,7 @@ namespace RalleRex.Protocol {
                                     oMaxTimeHandShake = DateTime.Now + HandShakeTimeOut;
                                 }
                             } else if(mProtocol.IsDebug(aRxBuffer)) {
-                                MelsavelDebug oDebug = mProtocol.GetDeviceDebug(aRxBuffer);
+                                UdsDebug oDebug = mProtocol.GetDeviceDebug(aRxBuffer);
                                 ProcessDebug(oDebug);
                             } else {
                                 // Only a frame that IsAnswer accepts for this exact command ends
@@ -1273,7 +1274,7 @@ namespace RalleRex.Protocol {
                 do {
                     try {
                         using(MemoryStream oStream = new MemoryStream()) {
-                            Port.ReadToStreamRun(oStream);
+                            Port.ReadToStreamRun(oStream, false, false);
                             byte[] aData = null;
                             // A single try is made per attempt, because this method's own loop
                             // does the retrying.
@@ -1358,7 +1359,7 @@ namespace RalleRex.Protocol {
                         // The stream wraps aTxData directly and is handed to the carrier before
                         // the command goes out, so the device finds the data ready.
                         using(MemoryStream oStream = new MemoryStream(aTxData)) {
-                            Port.WriteFromStreamRun(oStream);
+                            Port.WriteFromStreamRun(oStream, false, false);
                             byte[] aData = null;
                             HandShakeResults eHandShakeResult = HandShake(aTxCmd, ref aData, 1);
                             if(eHandShakeResult == HandShakeResults.Success) {
@@ -1397,7 +1398,7 @@ namespace RalleRex.Protocol {
         /// Handler exceptions are swallowed, so a faulty subscriber cannot break the watcher loop
         /// or a handshake.
         /// </summary>
-        private void ProcessEvent(MelsavelEvent oEvent) {
+        private void ProcessEvent(UdsEvent oEvent) {
             try {
                 if(OnIncommingEvent != null) {
                     OnIncommingEvent(oEvent);
@@ -1406,7 +1407,7 @@ namespace RalleRex.Protocol {
             }
         }
 
-        private void ProcessDebug(MelsavelDebug oDebug) {
+        private void ProcessDebug(UdsDebug oDebug) {
             try {
                 if(OnIncommingDebug != null) {
                     OnIncommingDebug(oDebug);
@@ -1418,7 +1419,7 @@ namespace RalleRex.Protocol {
         /// <summary>
         /// Marks the error as raised by this class before passing it on as an exception.
         /// </summary>
-        private void ProcessError(MelsavelError oError) {
+        private void ProcessError(UdsError oError) {
             oError.IsFromCourier = true;
             ProcessException(new DeviceException(oError));
         }
@@ -1502,7 +1503,7 @@ namespace RalleRex.Protocol {
             return aInfos;
         }
 
-        public bool SYSSetMode(MelsavelDevice.Modes eMode) {
+        public bool SYSSetMode(UdsDevice.Modes eMode) {
             try {
                 byte[] aRxCmd = null;
                 byte[] aTxCmd = mProtocol.RequestSYSSetMode(eMode);
@@ -1929,7 +1930,7 @@ namespace RalleRex.Protocol {
                 // ImpossibleToRead is recorded on the property as a failed validation before false
                 // is returned.
                 if(eResult == HandShakeResults.ImpossibleToRead) {
-                    oProperty.ValidationResult = new ValidationResult(false, EnumHelpers.Description(MelsavelError.ErrorIds.ImpossibleToRead));
+                    oProperty.ValidationResult = new ValidationResult(false, EnumHelpers.Description(UdsError.ErrorIds.ImpossibleToRead));
                 }
                 if(eResult != HandShakeResults.Success) {
                     return false;
@@ -1943,7 +1944,7 @@ namespace RalleRex.Protocol {
             return false;
         }
 
-        public void CFGSetValue(Property oProperty, MelsavelDevice.SetValueFlags eFlags = MelsavelDevice.SetValueFlags.Empty) {
+        public void CFGSetValue(Property oProperty, UdsDevice.SetValueFlags eFlags = UdsDevice.SetValueFlags.Empty) {
             try {
                 if(oProperty.IsReadOnly) {
                     return;

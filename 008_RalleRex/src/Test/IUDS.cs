@@ -8,6 +8,7 @@ namespace RalleRex.Test
     [Flags]
     public enum TestStates
     {
+        None = 0x00,
         DeviceHallowed = 0x01,
         SwitchingToTest = 0x02,
         SwitchingToApp = 0x04,

@@ -15,6 +15,9 @@ namespace RalleRex.Protocol.Versions
     {
         #region Konstanten, Strukturen, Enumerationen und Klassen
 
+        /// <summary>the bit an answer sets in the command byte it answers</summary>
+        public const byte CommandAck = (byte)Commands.AnswerMask;
+
         [Flags]
         public enum Commands : byte
         {
@@ -1979,27 +1982,27 @@ namespace RalleRex.Protocol.Versions
 
                 case Commands.SYSEvent:
                     {
-                        Protocol.UdsEvent oData = GetDeviceEvent(aData);
+                        UdsEvent oData = GetDeviceEvent(aData);
                         switch (oData.EventID)
                         {
                             // These texts replace szText entirely, so the command-name prefix is
                             // dropped.
-                            case Protocol.UdsEvent.EventIds.ChangeServiceMode: szText = String.Format("Der Gerätestatus hat sich verändert. Der UDS-AT befindet sich jetzt im Mode 0x{0:X2}. Ausgelöst wurde die Änderung durch die Quelle mit der Nummer 0x{1:X2}.", oData.EventData[0], oData.EventData[1]); break;
-                            case Protocol.UdsEvent.EventIds.InProcess: szText = String.Format("{0} ist in Bearbeitung. Bitte warten ...", (Commands)oData.EventData[0]); break;
-                            case Protocol.UdsEvent.EventIds.GlobalError:
+                            case UdsEvent.EventIds.ChangeServiceMode: szText = String.Format("Der Gerätestatus hat sich verändert. Der UDS-AT befindet sich jetzt im Mode 0x{0:X2}. Ausgelöst wurde die Änderung durch die Quelle mit der Nummer 0x{1:X2}.", oData.EventData[0], oData.EventData[1]); break;
+                            case UdsEvent.EventIds.InProcess: szText = String.Format("{0} ist in Bearbeitung. Bitte warten ...", (Commands)oData.EventData[0]); break;
+                            case UdsEvent.EventIds.GlobalError:
                                 {
-                                    Protocol.UdsError oError = GetDeviceError(aData);
+                                    UdsError oError = GetDeviceError(aData);
                                     szText += String.Format("hat mitgeteilt, dass ein Fehler aufgetreten ist der sich keiner Funktion zuordnen lässt. Die Fehler-ID lautet 0x{0:X8} und der Fehlertext \"{1}\".", (uint)oError.ErrorID, oError.Message);
                                 }
                                 break;
-                            case Protocol.UdsEvent.EventIds.ConfigStatusChange:
+                            case UdsEvent.EventIds.ConfigStatusChange:
                                 {
                                     // The status is read from event byte 1, not byte 0.
                                     szText += String.Format("hat mitgeteilt, dass sich der Status der Konfiguration geändert hat. Der neue Status lautet 0x{0:X2}.", oData.EventData[1]);
                                 }
                                 break;
-                            case Protocol.UdsEvent.EventIds.ValueChange: szText += String.Format("hat mitgeteilt, dass sich der Wert von mindestens einer Eigenschaft geändert hat: 0x{0:X8}, ...", BitConverter.ToUInt32(oData.EventData, 0)); break;
-                            case Protocol.UdsEvent.EventIds.PropertyChange:
+                            case UdsEvent.EventIds.ValueChange: szText += String.Format("hat mitgeteilt, dass sich der Wert von mindestens einer Eigenschaft geändert hat: 0x{0:X8}, ...", BitConverter.ToUInt32(oData.EventData, 0)); break;
+                            case UdsEvent.EventIds.PropertyChange:
                                 {
                                     szText += "hat mitgeteilt, dass sich die Beschreibung von den folgenden Eigenschaften geändert hat: ";
                                     // The event data is read as a list of 32-bit handles, and the
@@ -2011,7 +2014,7 @@ namespace RalleRex.Protocol.Versions
                                     szText = szText.TrimEnd(',');
                                 }
                                 break;
-                            case Protocol.UdsEvent.EventIds.DirectoryChange:
+                            case UdsEvent.EventIds.DirectoryChange:
                                 {
                                     szText += "hat mitgeteilt, dass sich die Beschreibung von den folgenden Konfigurationsordnern geändert hat: ";
                                     foreach (uint nID in oData.EventData.ToArray<uint>())
@@ -2021,7 +2024,7 @@ namespace RalleRex.Protocol.Versions
                                     szText = szText.TrimEnd(',');
                                 }
                                 break;
-                            case Protocol.UdsEvent.EventIds.ContentChange:
+                            case UdsEvent.EventIds.ContentChange:
                                 {
                                     szText += "hat mitgeteilt, dass sich der Inhalt von den folgenden Konfigurationsordnern geändert hat: ";
                                     foreach (uint nID in oData.EventData.ToArray<uint>())
@@ -2040,7 +2043,7 @@ namespace RalleRex.Protocol.Versions
 
                 case Commands.SYSError:
                     {
-                        Protocol.UdsError oError = GetDeviceError(aData);
+                        UdsError oError = GetDeviceError(aData);
                         szText += String.Format("hat den Fehler \"{0}\" mitgeteilt. Der Fehlertext lautet: \"{1}\".", oError.ErrorID.ToString(), oError.TXMessage);
                     }
                     break;
