@@ -4,12 +4,19 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// With the HASP stand-in no key answers: every licence check must refuse.
-    /// (010's Sentinel reports errors in a WPF message box, which doesn't load under Mono.)
-    /// </summary>
+    /// <summary>With the HASP stand-in no key answers: every licence check must refuse.</summary>
     public class LicenceTests
     {
+        [Fact]
+        public void SentinelWithoutKeyGrantsNothing()
+        {
+            var examiner = new MelneZa.RightsExaminer(new MelneZa.Sentinel());
+            MelneZa.Permission permission = examiner.GetPermission(8003);
+            Assert.False(permission.IsAuthorization);
+            Assert.Null(permission.SerialNo);
+            Assert.All(examiner.GetPermissions(new uint[] { 8030, 8031 }), p => Assert.False(p.IsAuthorization));
+        }
+
         [Fact]
         public void UdsSecurityWithoutKeyRefuses()
         {

@@ -1,14 +1,17 @@
 using System;
+using System.IO;
 using System.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 
-// Test helper. Mono's WindowsBase lacks Dispatcher.Invoke(Action) (added in .NET 4.5), so under
-// Mono every method that calls it fails to compile, whatever dispatcher it is given. This writes a
-// copy of Mono's WindowsBase, with that overload added, beside the tests: it runs the callback on
-// the dispatcher's thread through Invoke(DispatcherPriority.Send, Delegate), as the overload does
-// on .NET.
-// Usage: MonoWindowsBase <Mono's WindowsBase.dll> <output WindowsBase.dll>
+// Test helper. Under Mono the tests run against Mono's WindowsBase, which lacks
+// Dispatcher.Invoke(Action) (added in .NET 4.5): every method that calls it fails to compile,
+// whatever dispatcher it is given. This writes, beside the tests,
+// - a copy of Mono's WindowsBase with that overload added: it runs the callback through
+//   Invoke(DispatcherPriority.Send, Delegate), as the overload does on .NET;
+// - the PresentationFramework stand-in (tests/PresentationFramework) with WindowsBase's public
+//   key, so that it answers the libraries' references to PresentationFramework.
+// Usage: MonoWpf <Mono's WindowsBase.dll> <stand-in PresentationFramework.dll> <output folder>
 static class Program
 {
     static void Main(string[] aArgs)
@@ -27,6 +30,10 @@ static class Program
         oIL.Emit(OpCodes.Pop);
         oIL.Emit(OpCodes.Ret);
         oDispatcher.Methods.Add(oInvoke);
-        oModule.Write(aArgs[1]);
+        oModule.Write(Path.Combine(aArgs[2], "WindowsBase.dll"));
+
+        var oStandIn = AssemblyDefinition.ReadAssembly(aArgs[1]);
+        oStandIn.Name.PublicKey = oModule.Assembly.Name.PublicKey;
+        oStandIn.Write(Path.Combine(aArgs[2], "PresentationFramework.dll"));
     }
 }
