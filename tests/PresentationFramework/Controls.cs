@@ -18,6 +18,26 @@ namespace System.Windows.Controls
         public bool IsValid { get; }
         public object ErrorContent { get; }
         public static ValidationResult ValidResult { get; } = new ValidationResult(true, null);
+
+        public static bool operator ==(ValidationResult left, ValidationResult right)
+        {
+            return Equals(left, right);
+        }
+
+        public static bool operator !=(ValidationResult left, ValidationResult right)
+        {
+            return !Equals(left, right);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ValidationResult other && IsValid == other.IsValid && Equals(ErrorContent, other.ErrorContent);
+        }
+
+        public override int GetHashCode()
+        {
+            return IsValid.GetHashCode() ^ (ErrorContent?.GetHashCode() ?? 0);
+        }
     }
 }
 

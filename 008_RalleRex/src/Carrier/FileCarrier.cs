@@ -340,14 +340,16 @@ namespace RalleRex.Carrier
 
             case ProtocolVer01.Commands.CFGGetProperty:
               {
-                Setting lFolder = GetFolder(BitConverter.ToUInt32(aRequest, 1));
-                if (lFolder != null)
+                // Request layout: the property handle at offset 1, or a folder handle at offset 1
+                // and the property index at offset 5.
+                Setting lFolder = aRequest.Length == 5 ? null : GetFolder(BitConverter.ToUInt32(aRequest, 1));
+                Property lByHandle = aRequest.Length == 5 ? GetProperty(BitConverter.ToUInt32(aRequest, 1)) : null;
+                if (lFolder != null || lByHandle != null)
                 {
-                  // Request layout: folder handle at offset 1, property index at offset 5.
-                  Int32 lnIndex = BitConverter.ToUInt16(aRequest, 5);
-                  if (lnIndex < lFolder.Properties.Count)
+                  Int32 lnIndex = lByHandle != null ? 0 : BitConverter.ToUInt16(aRequest, 5);
+                  if (lByHandle != null || lnIndex < lFolder.Properties.Count)
                   {
-                    Property lProperty = lFolder.Properties[lnIndex];
+                    Property lProperty = lByHandle ?? lFolder.Properties[lnIndex];
                     mAnswerList.Add(new Byte[] { (Byte)(aRequest[0] | ProtocolVer01.CommandAck) }
                       .AddArray(BitConverter.GetBytes(lProperty.Handle)).AddArray(BitConverter.GetBytes(lProperty.Right))
                       .AddArray(new Byte[] { (Byte)mProtocol.ConvertEnum(lProperty.DataType) })
