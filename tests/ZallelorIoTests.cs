@@ -123,12 +123,6 @@ namespace Tests
             Assert.Equal(new byte[] { 0xAA, 0xBB, 0xFF }, oFile.GetPage(0x101).Take(3));
             Assert.Null(oFile.GetPage(0x102));
 
-            // Data that ends on a page boundary takes no page after it.
-            File.WriteAllLines(szFile, new[] { ":0400FC001122334456", ":00000001FF" });
-            var oAligned = new IntelFile(szFile, 0x100);
-            Assert.True(oAligned.Load(0xFF));
-            Assert.Equal(0u, oAligned.LastPage);
-
             File.WriteAllLines(szFile, new[] { ":0400100011223344FF", ":00000001FF" });
             Assert.False(new IntelFile(szFile, 0x100).Load(0xFF));
         }

@@ -1,0 +1,33 @@
+using RalleRex.Carrier;
+using RalleRex.Protocol.Versions;
+using ZALLELOR.IO.DataManipulation;
+using ZALLELOR.IO.Frame;
+using Xunit;
+
+namespace Tests
+{
+    public class ProtocolTests
+    {
+        /// <summary>One request framed as the Courier frames it, and the message the carrier answers.</summary>
+        static byte[] Exchange(FileCarrier oCarrier, byte[] aRequest)
+        {
+            Assert.True(oCarrier.WriteCommand(DleStxOpt.MakeFrame(aRequest, RleTypes.None, CryptTypes.None, CrcTypes.CCITT)));
+            return DleStxOpt.ExtractMsg(oCarrier.ReadCommand(), CrcTypes.CCITT);
+        }
+
+        [Fact]
+        public void AFileDeviceAnswersARequestAndReportsAnErrorAsItsText()
+        {
+            var oCarrier = new FileCarrier(DeviceTests.WriteConfig(DeviceTests.MakeConfig()));
+            var oProtocol = new ProtocolVer01(null);
+
+            byte[] aAnswer = Exchange(oCarrier, oProtocol.RequestCFGGetProperty(2, 1));
+            Assert.True(oProtocol.IsAnswer(oProtocol.RequestCFGGetProperty(2, 1), aAnswer));
+            Assert.Equal("Kennzeichen", oProtocol.AnswerCFGGetProperty(aAnswer).Title);
+
+            byte[] aError = Exchange(oCarrier, oProtocol.RequestCFGGetProperty(0x99, 0));
+            Assert.True(oProtocol.IsError(aError));
+            Assert.EndsWith("The folder handle is invalid.", oProtocol.GetDeviceError(aError).Message);
+        }
+    }
+}
