@@ -53,7 +53,7 @@ namespace AldaDor
                     Binding.Path = new PropertyPath(nameof(Property.Title));
                     Binding.Source = Data;
                     Binding.Mode = BindingMode.OneWay;
-                    Binding.Converter = Property.GetConverter(Data);
+                    Binding.Converter = PropertyControl.GetConverter(Data);
                     ValueControl.SetBinding(ContentControl.ContentProperty, Binding);
                 }
             }

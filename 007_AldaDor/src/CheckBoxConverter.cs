@@ -59,25 +59,25 @@ namespace AldaDor
                     Byte val = (Byte)((System.Convert.ToBoolean(value)) ? 1 : 0);
                     switch (mProperty.DataType)
                     {
-                        case Property.DataTypes.NONE:
+                        case Property.DataTypes.None:
                             return null;
-                        case Property.DataTypes.INT8:
+                        case Property.DataTypes.Int8:
                             return (SByte)val;
-                        case Property.DataTypes.INT16:
+                        case Property.DataTypes.Int16:
                             return (Int16)val;
-                        case Property.DataTypes.INT32:
+                        case Property.DataTypes.Int32:
                             return (Int32)val;
-                        case Property.DataTypes.INT64:
+                        case Property.DataTypes.Int64:
                             return (Int64)val;
-                        case Property.DataTypes.UINT8:
+                        case Property.DataTypes.UInt8:
                             return (Byte)val;
-                        case Property.DataTypes.UINT16:
+                        case Property.DataTypes.UInt16:
                             return (UInt16)val;
-                        case Property.DataTypes.UINT32:
+                        case Property.DataTypes.UInt32:
                             return (UInt32)val;
-                        case Property.DataTypes.UINT64:
+                        case Property.DataTypes.UInt64:
                             return (UInt64)val;
-                        case Property.DataTypes.BITMAP:
+                        case Property.DataTypes.BitField:
                             return (UInt64)val;
                     }
                 }

@@ -60,28 +60,28 @@ namespace AldaDor
                     string sval = value as string;
                     switch (mProperty.DataType)
                     {
-                        case Property.DataTypes.NONE:
+                        case Property.DataTypes.None:
                             return null;
-                        case Property.DataTypes.INT8:
+                        case Property.DataTypes.Int8:
                             // IndexOf returns -1 for text not in the list. The unchecked cast
                             // turns -1 into all-ones for unsigned types, for example 255 for
                             // UINT8.
                             return (SByte)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.INT16:
+                        case Property.DataTypes.Int16:
                             return (Int16)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.INT32:
+                        case Property.DataTypes.Int32:
                             return (Int32)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.INT64:
+                        case Property.DataTypes.Int64:
                             return (Int64)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.UINT8:
+                        case Property.DataTypes.UInt8:
                             return (Byte)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.UINT16:
+                        case Property.DataTypes.UInt16:
                             return (UInt16)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.UINT32:
+                        case Property.DataTypes.UInt32:
                             return (UInt32)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.UINT64:
+                        case Property.DataTypes.UInt64:
                             return (UInt64)mProperty.Values.IndexOf(sval);
-                        case Property.DataTypes.BITMAP:
+                        case Property.DataTypes.BitField:
                             return (UInt64)mProperty.Values.IndexOf(sval);
                     }
                 }

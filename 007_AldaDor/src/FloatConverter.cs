@@ -14,7 +14,7 @@ namespace AldaDor
         public FloatConverter(Property oProperty)
         {
             mProperty = oProperty;
-            if (mProperty.ViewType != Property.ViewTypes.FLOATING)
+            if (mProperty.ViewType != Property.ViewTypes.Float)
             {
                 throw new ArgumentException();
             }
@@ -43,12 +43,10 @@ namespace AldaDor
                 else
                 {
                     var d = System.Convert.ToDecimal(value);
-                    // A spinner binds to the decimal itself. Other editors get fixed-point text
-                    // with Format decimal places, for example Format 2 shows 3.14159 as "3.14".
+                    // The editors get fixed-point text with Format decimal places, for example
+                    // Format 2 shows 3.14159 as "3.14".
                     switch (mProperty.EditType)
                     {
-                        case Property.EditTypes.SPINNER:
-                            return d;
                         default:
                             return d.ToString(string.Format("F{0}", mProperty.Format), culture);
                     }

@@ -35,22 +35,22 @@ namespace AldaDor
                 { //  Int32 holds a GeoSquare 
                     GeoSquare oSquare = new GeoSquare((Int32)value);
 
-                    // The ViewType chooses both the format (hex, decimal, six-place decimal) and
+                    // The ViewType chooses both the format (degrees-minutes-seconds, decimal minutes, decimal degrees) and
                     // which axis, longitude or latitude, is shown.
                     switch (mProperty.ViewType)
                     {
-                        case Property.ViewTypes.GeoPointLongHex:
-                            return oSquare.ToString(GeoSquare.Formats.Hex, GeoSquare.Directions.Longitude);
-                        case Property.ViewTypes.GeoPointLongDecimal:
-                            return oSquare.ToString(GeoSquare.Formats.Decimal, GeoSquare.Directions.Longitude);
-                        case Property.ViewTypes.GeoPointLongDecimal6:
-                            return oSquare.ToString(GeoSquare.Formats.Decimal6, GeoSquare.Directions.Longitude);
-                        case Property.ViewTypes.GeoPointLatHex:
-                            return oSquare.ToString(GeoSquare.Formats.Hex, GeoSquare.Directions.Latitude);
-                        case Property.ViewTypes.GeoPointLatDecimal:
-                            return oSquare.ToString(GeoSquare.Formats.Decimal, GeoSquare.Directions.Latitude);
-                        case Property.ViewTypes.GeoPointLatDecimal6:
-                            return oSquare.ToString(GeoSquare.Formats.Decimal6, GeoSquare.Directions.Latitude);
+                        case Property.ViewTypes.GpsDmsX:
+                            return oSquare.ToString(GeoSquare.Formats.DegreeMinutesSeconds, GeoSquare.Directions.Longitude);
+                        case Property.ViewTypes.GpsDmmX:
+                            return oSquare.ToString(GeoSquare.Formats.DMM, GeoSquare.Directions.Longitude);
+                        case Property.ViewTypes.GpsDddX:
+                            return oSquare.ToString(GeoSquare.Formats.Degrees, GeoSquare.Directions.Longitude);
+                        case Property.ViewTypes.GpsDmsY:
+                            return oSquare.ToString(GeoSquare.Formats.DegreeMinutesSeconds, GeoSquare.Directions.Latitude);
+                        case Property.ViewTypes.GpsDmmY:
+                            return oSquare.ToString(GeoSquare.Formats.DMM, GeoSquare.Directions.Latitude);
+                        case Property.ViewTypes.GpsDddY:
+                            return oSquare.ToString(GeoSquare.Formats.Degrees, GeoSquare.Directions.Latitude);
                     }
                 }
 
@@ -61,20 +61,20 @@ namespace AldaDor
                 { //  Points 
                     switch (mProperty.ViewType)
                     {
-                        case Property.ViewTypes.GeoPointLongHex:
+                        case Property.ViewTypes.GpsDmsX:
                             // Each axis of the point is formatted with the same GeoSquare format
                             // and direction enums as the Int32 case above.
-                            return oPoint.Longitude.ToString(GeoSquare.Formats.Hex, GeoSquare.Directions.Longitude);
-                        case Property.ViewTypes.GeoPointLongDecimal:
-                            return oPoint.Longitude.ToString(GeoSquare.Formats.Decimal, GeoSquare.Directions.Longitude);
-                        case Property.ViewTypes.GeoPointLongDecimal6:
-                            return oPoint.Longitude.ToString(GeoSquare.Formats.Decimal6, GeoSquare.Directions.Longitude);
-                        case Property.ViewTypes.GeoPointLatHex:
-                            return oPoint.Latitude.ToString(GeoSquare.Formats.Hex, GeoSquare.Directions.Latitude);
-                        case Property.ViewTypes.GeoPointLatDecimal:
-                            return oPoint.Latitude.ToString(GeoSquare.Formats.Decimal, GeoSquare.Directions.Latitude);
-                        case Property.ViewTypes.GeoPointLatDecimal6:
-                            return oPoint.Latitude.ToString(GeoSquare.Formats.Decimal6, GeoSquare.Directions.Latitude);
+                            return oPoint.Longitude.ToString(GeoSquare.Formats.DegreeMinutesSeconds, GeoSquare.Directions.Longitude);
+                        case Property.ViewTypes.GpsDmmX:
+                            return oPoint.Longitude.ToString(GeoSquare.Formats.DMM, GeoSquare.Directions.Longitude);
+                        case Property.ViewTypes.GpsDddX:
+                            return oPoint.Longitude.ToString(GeoSquare.Formats.Degrees, GeoSquare.Directions.Longitude);
+                        case Property.ViewTypes.GpsDmsY:
+                            return oPoint.Latitude.ToString(GeoSquare.Formats.DegreeMinutesSeconds, GeoSquare.Directions.Latitude);
+                        case Property.ViewTypes.GpsDmmY:
+                            return oPoint.Latitude.ToString(GeoSquare.Formats.DMM, GeoSquare.Directions.Latitude);
+                        case Property.ViewTypes.GpsDddY:
+                            return oPoint.Latitude.ToString(GeoSquare.Formats.Degrees, GeoSquare.Directions.Latitude);
                     }
                 }
 

@@ -205,7 +205,7 @@ namespace AldaDor
         {
             // The status is captured before the write, so StatusChanged fires only when this write
             // changed it.
-            var iStatus = PropertyFits.Unknown;
+            var iStatus = default(PropertyFits);
             if (Data != null)
             {
                 iStatus = Data.Status;

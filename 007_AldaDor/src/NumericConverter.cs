@@ -32,18 +32,18 @@ namespace AldaDor
             // other view type throws, so Convert never runs with an unset base.
             switch (mProperty.ViewType)
             {
-                case Property.ViewTypes.BIN:
+                case Property.ViewTypes.Binary:
                     mViewBase = 2;
                     mPedCount = 8;
                     break;
-                case Property.ViewTypes.OCT:
+                case Property.ViewTypes.Octal:
                     mViewBase = 8;
                     mPedCount = 3;
                     break;
-                case Property.ViewTypes.DEC:
+                case Property.ViewTypes.Decimal:
                     mViewBase = 10;
                     break;
-                case Property.ViewTypes.HEX:
+                case Property.ViewTypes.Hexadecimal:
                     mViewBase = 16;
                     mPedCount = 2;
                     break;
@@ -55,39 +55,39 @@ namespace AldaDor
             // gives 2 * 4 = 8 digits, so 0x1F shows as "0000001F".
             switch (mProperty.DataType)
             {
-                case Property.DataTypes.NONE:
+                case Property.DataTypes.None:
                     mPedCount = 0;
                     break;
-                case Property.DataTypes.INT8:
-                case Property.DataTypes.UINT8:
-                case Property.DataTypes.BITFIELD:
+                case Property.DataTypes.Int8:
+                case Property.DataTypes.UInt8:
+                case Property.DataTypes.Array:
                     break;
-                case Property.DataTypes.INT16:
-                case Property.DataTypes.UINT16:
+                case Property.DataTypes.Int16:
+                case Property.DataTypes.UInt16:
                     mPedCount *= 2;
                     break;
-                case Property.DataTypes.INT32:
-                case Property.DataTypes.UINT32:
+                case Property.DataTypes.Int32:
+                case Property.DataTypes.UInt32:
                     mPedCount *= 4;
                     break;
-                case Property.DataTypes.INT64:
-                case Property.DataTypes.UINT64:
+                case Property.DataTypes.Int64:
+                case Property.DataTypes.UInt64:
                     mPedCount *= 8;
                     break;
                 // For a bitmap the width comes from its bit count, not a byte count. DEC matches
                 // no case here and keeps the 0 width.
-                case Property.DataTypes.BITMAP:
+                case Property.DataTypes.BitField:
                     switch (mProperty.ViewType)
                     {
-                        case Property.ViewTypes.BIN:
+                        case Property.ViewTypes.Binary:
                             mPedCount = oProperty.MemoryExtension.BitValue.BitCount;
                             break;
-                        case Property.ViewTypes.OCT:
+                        case Property.ViewTypes.Octal:
                             // This is ceiling division. For example, 10 bits in octal gives 10 / 3
                             // + 1 = 4 digits.
                             mPedCount = oProperty.MemoryExtension.BitValue.BitCount / 3 + ((oProperty.MemoryExtension.BitValue.BitCount % 3 == 0) ? 0 : 1);
                             break;
-                        case Property.ViewTypes.HEX:
+                        case Property.ViewTypes.Hexadecimal:
                             // This divides by 8 even though a hex digit holds 4 bits. For example,
                             // 12 bits gives 12 / 8 + 1 = 2.
                             mPedCount = oProperty.MemoryExtension.BitValue.BitCount / 8 + ((oProperty.MemoryExtension.BitValue.BitCount % 8 == 0) ? 0 : 1);
@@ -154,7 +154,7 @@ namespace AldaDor
                 {
                     // Convert.ToString has no ulong overload, so 64-bit values are split into two
                     // 32-bit halves.
-                    if (mProperty.DataType == Property.DataTypes.BITMAP)
+                    if (mProperty.DataType == Property.DataTypes.BitField)
                     {
                         ulong d = (ulong)value;
                         UInt32 dh = (UInt32)((d >> 32) & 0xFFFFFFFF);
@@ -192,9 +192,9 @@ namespace AldaDor
                     // element types fall through to NotSupportedException.
                     switch (mProperty.MemoryExtension.ArrayInfo.Type)
                     {
-                        case Property.DataTypes.UINT8:
+                        case Property.DataTypes.UInt8:
                             return ((byte[])value).ToString(mViewBase);
-                        case Property.DataTypes.NONE:
+                        case Property.DataTypes.None:
                             return "";
                     }
                 }
@@ -235,42 +235,42 @@ namespace AldaDor
                     // Overflow or bad digits throw and are swallowed below.
                     switch (mProperty.DataType)
                     {
-                        case Property.DataTypes.NONE:
+                        case Property.DataTypes.None:
                             return new byte[0];
-                        case Property.DataTypes.INT8:
+                        case Property.DataTypes.Int8:
                             return System.Convert.ToSByte(sval, mViewBase);
-                        case Property.DataTypes.INT16:
+                        case Property.DataTypes.Int16:
                             return System.Convert.ToInt16(sval, mViewBase);
-                        case Property.DataTypes.INT32:
+                        case Property.DataTypes.Int32:
                             return System.Convert.ToInt32(sval, mViewBase);
-                        case Property.DataTypes.INT64:
+                        case Property.DataTypes.Int64:
                             return System.Convert.ToInt64(sval, mViewBase);
-                        case Property.DataTypes.UINT8:
+                        case Property.DataTypes.UInt8:
                             return System.Convert.ToByte(sval, mViewBase);
-                        case Property.DataTypes.UINT16:
+                        case Property.DataTypes.UInt16:
                             return System.Convert.ToUInt16(sval, mViewBase);
-                        case Property.DataTypes.UINT32:
+                        case Property.DataTypes.UInt32:
                             return System.Convert.ToUInt32(sval, mViewBase);
-                        case Property.DataTypes.UINT64:
+                        case Property.DataTypes.UInt64:
                             return System.Convert.ToUInt64(sval, mViewBase);
-                        case Property.DataTypes.STR:
+                        case Property.DataTypes.Utf8:
                             // STR parses the digits into bytes and decodes them as UTF-8, which
                             // mirrors Convert.
                             return sval.ParseByteArray(mViewBase).ToUtf8String();
-                        case Property.DataTypes.BITFIELD:
+                        case Property.DataTypes.Array:
                             // A BITFIELD is stored as a byte array, and its element type decides
                             // the result.
                             switch (mProperty.MemoryExtension.ArrayInfo.Type)
                             {
-                                case Property.DataTypes.NONE:
+                                case Property.DataTypes.None:
                                     return new byte[0];
-                                case Property.DataTypes.UINT8:
+                                case Property.DataTypes.UInt8:
                                     return sval.ParseByteArray(mViewBase);
                             }
                             // Other BITFIELD element types leave the switch and hit the
                             // NotSupportedException below.
                             break;
-                        case Property.DataTypes.BITMAP:
+                        case Property.DataTypes.BitField:
                             return System.Convert.ToUInt64(sval, mViewBase);
                     }
                 }
@@ -311,38 +311,38 @@ namespace AldaDor
 
                 switch (mProperty.DataType)
                 {
-                    case Property.DataTypes.NONE:
+                    case Property.DataTypes.None:
                         return null;
-                    case Property.DataTypes.INT8:
+                    case Property.DataTypes.Int8:
                         // System.Convert rounds the decimal to the nearest integer and throws
                         // OverflowException when it is out of range.
                         return System.Convert.ToSByte(d);
-                    case Property.DataTypes.INT16:
+                    case Property.DataTypes.Int16:
                         return System.Convert.ToInt16(d);
-                    case Property.DataTypes.INT32:
+                    case Property.DataTypes.Int32:
                         return System.Convert.ToInt32(d);
-                    case Property.DataTypes.INT64:
+                    case Property.DataTypes.Int64:
                         return System.Convert.ToInt64(d);
-                    case Property.DataTypes.UINT8:
+                    case Property.DataTypes.UInt8:
                         return System.Convert.ToByte(d);
-                    case Property.DataTypes.UINT16:
+                    case Property.DataTypes.UInt16:
                         return System.Convert.ToUInt16(d);
-                    case Property.DataTypes.UINT32:
+                    case Property.DataTypes.UInt32:
                         return System.Convert.ToUInt32(d);
-                    case Property.DataTypes.UINT64:
+                    case Property.DataTypes.UInt64:
                         return System.Convert.ToUInt64(d);
-                    case Property.DataTypes.STR:
+                    case Property.DataTypes.Utf8:
                         return System.Convert.ToString(d);
-                    case Property.DataTypes.BITFIELD:
+                    case Property.DataTypes.Array:
                         switch (mProperty.MemoryExtension.ArrayInfo.Type)
                         {
-                            case Property.DataTypes.NONE:
+                            case Property.DataTypes.None:
                                 return "";
-                            case Property.DataTypes.UINT8:
+                            case Property.DataTypes.UInt8:
                                 return System.Convert.ToString(d).ParseByteArray(mViewBase);
                         }
                         break;
-                    case Property.DataTypes.BITMAP:
+                    case Property.DataTypes.BitField:
                         return System.Convert.ToUInt64(d);
                 }
             }

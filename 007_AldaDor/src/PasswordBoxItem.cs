@@ -21,7 +21,7 @@ namespace AldaDor
             var iViewType = Data.ViewType;
             switch (iViewType)
             {
-                case RalleRex.Data.Property.ViewTypes.UString:
+                case RalleRex.Data.Property.ViewTypes.Utf8:
                     // Checks only the bytes of the new keystroke against the size. For example,
                     // with Size 4, a 4-byte character is rejected and a 3-byte one accepted.
                     if (e.Text.ToUtf8ByteArray().Length >= Data.MemoryExtension.ValueInfo.Size)

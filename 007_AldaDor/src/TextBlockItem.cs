@@ -38,7 +38,7 @@ namespace AldaDor
 					Binding.Path = new PropertyPath(nameof(Value));
 					Binding.Source = this;
 					Binding.Mode = BindingMode.OneWay;
-					Binding.Converter = Property.GetConverter(Data);
+					Binding.Converter = PropertyControl.GetConverter(Data);
 					Binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 					ValueControl.SetBinding(TextBlock.TextProperty, Binding);
 				}

@@ -69,9 +69,7 @@ namespace AldaDor
             var iViewType = Data.ViewType;
             switch (iViewType)
             {
-                case RalleRex.Data.Property.ViewTypes.UNumber:
-                case RalleRex.Data.Property.ViewTypes.Number:
-                case RalleRex.Data.Property.ViewTypes.Boolean:
+                case RalleRex.Data.Property.ViewTypes.Decimal:
                     // These views accept only digits of the number base Data reports.
                     if (!e.Text.IsNumberStyle(Data.GetViewTypeBaseNumber()))
                     {
@@ -110,7 +108,7 @@ namespace AldaDor
                     }
                     break;
 
-                case RalleRex.Data.Property.ViewTypes.FValue:
+                case RalleRex.Data.Property.ViewTypes.Float:
                     try
                     {
                         var o = sender as TextBox;
@@ -164,7 +162,7 @@ namespace AldaDor
                     }
                     break;
 
-                case RalleRex.Data.Property.ViewTypes.UString:
+                case RalleRex.Data.Property.ViewTypes.Utf8:
                     // Checks only the bytes of the new keystroke against the size, as in
                     // PasswordBoxItem.
                     if (e.Text.ToUtf8ByteArray().Length >= Data.MemoryExtension.ValueInfo.Size)
@@ -199,14 +197,14 @@ namespace AldaDor
                     Binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
                     // FValue binds through Input so the typed text is kept; other views convert
                     // Value with the property's converter.
-                    if (Data.ViewType == Property.ViewTypes.FValue)
+                    if (Data.ViewType == Property.ViewTypes.Float)
                     {
                         Binding.Path = new PropertyPath(nameof(Input));
                     }
                     else
                     {
                         Binding.Path = new PropertyPath(nameof(Value));
-                        Binding.Converter = Property.GetConverter(Data);
+                        Binding.Converter = PropertyControl.GetConverter(Data);
                     }
 
                     ValueControl.SetBinding(TextBox.TextProperty, Binding);

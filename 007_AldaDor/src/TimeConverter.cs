@@ -48,12 +48,12 @@ namespace AldaDor
 
                 // A DateTime edit type gets a DateTime back so the editor can bind to it; the view
                 // type is then ignored.
-                if(mProperty.EditType == Property.EditTypes.DateTime)
+                if(mProperty.EditType == Property.EditTypes.Time)
                     return local;   // Edit as local date/time 
 
                 switch(mProperty.ViewType)
                 {
-                    case Property.ViewTypes.DateTime:
+                    case Property.ViewTypes.Clock:
                         return local.ToString();
                     case Property.ViewTypes.Date:
                         return local.ToShortDateString();

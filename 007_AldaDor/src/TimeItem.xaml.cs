@@ -39,7 +39,7 @@ namespace AldaDor
                     Bind.Path = new PropertyPath("Value");
                     Bind.Source = this;
                     Bind.Mode = System.Windows.Data.BindingMode.TwoWay;
-                    Bind.Converter = Property.GetConverter(Data);
+                    Bind.Converter = PropertyControl.GetConverter(Data);
                     // Writes Value on every edit rather than when focus is lost.
                     Bind.UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged;
                     ValueControl.SetBinding(ZALLELOR.GUI.Control.TimeBox.TimeProperty, Bind);

@@ -56,9 +56,9 @@ namespace AldaDor
                     // through to NotSupportedException.
                     switch (mProperty.MemoryExtension.ArrayInfo.Type)
                     {
-                        case Property.DataTypes.UINT8:
+                        case Property.DataTypes.UInt8:
                             return ((byte[])value).ToUtf8String();
-                        case Property.DataTypes.NONE:
+                        case Property.DataTypes.None:
                             return "";
                     }
                 }
@@ -90,7 +90,7 @@ namespace AldaDor
                     {
                         // UINT8 keeps only the first UTF-8 byte. A multi-byte character is cut to
                         // its lead byte.
-                        case Property.DataTypes.UINT8:
+                        case Property.DataTypes.UInt8:
                             byte[] bs = sval.ToUtf8ByteArray();
                             if (bs.Length != 0)
                             {
@@ -100,14 +100,14 @@ namespace AldaDor
                             // differs from the non-empty case.
                             return 0;
 
-                        case Property.DataTypes.STR:
+                        case Property.DataTypes.Utf8:
                             return sval;
-                        case Property.DataTypes.BITFIELD:
+                        case Property.DataTypes.Array:
                             switch (mProperty.MemoryExtension.ArrayInfo.Type)
                             {
-                                case Property.DataTypes.NONE:
+                                case Property.DataTypes.None:
                                     return new byte[0];
-                                case Property.DataTypes.UINT8:
+                                case Property.DataTypes.UInt8:
                                     return sval.ToUtf8ByteArray();
                             }
                             break;

@@ -64,9 +64,9 @@ namespace AldaDor
                     // ZALLELOR.Version, or its Binary bytes.
                     switch( mProperty.DataType )
                     {
-                        case Property.DataTypes.String:
+                        case Property.DataTypes.Utf8:
                             return (string)value;
-                        case Property.DataTypes.ByteArray:
+                        case Property.DataTypes.Array:
                             return (new ZALLELOR.Version((string)value)).Binary;
                         case Property.DataTypes.Version:
                             return new ZALLELOR.Version((string)value);

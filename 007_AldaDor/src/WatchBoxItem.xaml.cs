@@ -31,7 +31,7 @@ namespace AldaDor
                     Bind.Source = this;
                     // Display only: the TextBlock never writes back to Value.
                     Bind.Mode = BindingMode.OneWay;
-                    Bind.Converter = Property.GetConverter(Data);
+                    Bind.Converter = PropertyControl.GetConverter(Data);
                     Bind.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
                     ValueControl.SetBinding(TextBlock.TextProperty, Bind);
                 }

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
 using RalleRex.Data;
-using RalleRex.Utilities;
 using AldaDor.RES;
 
 namespace AldaDor.Print
@@ -273,7 +272,7 @@ namespace AldaDor.Print
                 // Farbe
                 oBackground = Brushes.AliceBlue;
                 // Action?
-                if (oProperty.EditType == Property.EditTypes.ACTION) {
+                if (oProperty.EditType == Property.EditTypes.Button) {
                     // Action properties get a different background so they stand out from the
                     // value properties.
                     oBackground = Brushes.SeaShell;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using AldaDor.RES;
 using RalleRex;
 using RalleRex.Data;
-using RalleRex.Utility.Util;
 
 namespace AldaDor.Print
 {
@@ -427,7 +426,7 @@ namespace AldaDor.Print
                     continue;
                 }
                 // Chart properties are left out of the printed list entirely.
-                if (oProperty.EditType == Property.EditTypes.ChartPropertyControl)
+                if (oProperty.EditType == Property.EditTypes.GpsMap)
                 {
                     continue;
                 }
@@ -443,9 +442,8 @@ namespace AldaDor.Print
                 switch (oProperty.EditType)
                 {
                     case Property.EditTypes.CheckBox:
-                    case Property.EditTypes.ToggleButton:
                         {
-                            // Check boxes and toggle buttons are coloured by state: LightCoral
+                            // Check boxes are coloured by state: LightCoral
                             // when off or null, GreenYellow when on.
                             colorTo = Colors.LightCoral;
                             if (oProperty.Value != null)
@@ -496,13 +494,13 @@ namespace AldaDor.Print
                     // show the converted value alone.
                     switch (oProperty.ViewType)
                     {
-                        case Property.ViewTypes.Oct:
+                        case Property.ViewTypes.Octal:
                             {
                                 TextBlock labelPropOct = new TextBlock() { Margin = new Thickness(0, 1, 0, 1), FontSize = 10, Text = "oct" };
                                 oValueItem.Children.Add(labelPropOct);
                             }
                             break;
-                        case Property.ViewTypes.Hex:
+                        case Property.ViewTypes.Hexadecimal:
                             {
                                 TextBlock labelPropHex = new TextBlock() { Margin = new Thickness(0, 1, 0, 1), FontSize = 10, Text = "0x" };
                                 oValueItem.Children.Add(labelPropHex);
@@ -563,7 +561,7 @@ namespace AldaDor.Print
 
             // The converter formats with the current UI culture, so number and date formats follow
             // the user's language setting.
-            return Property.GetConverter(oProperty).Convert(oProperty.Value, typeof(string), null, System.Threading.Thread.CurrentThread.CurrentUICulture).ToString();
+            return PropertyControl.GetConverter(oProperty).Convert(oProperty.Value, typeof(string), null, System.Threading.Thread.CurrentThread.CurrentUICulture).ToString();
         }
 
 

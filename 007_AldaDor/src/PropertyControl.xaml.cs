@@ -20,7 +20,7 @@ namespace AldaDor
     /// Interaction logic for Property.xaml
     /// </summary>
     [SD.DebuggerDisplay("{Title,nq}: {PropertyData.Value,nq}", Type = "{GetType().Name,nq}")]
-    public partial class Property : System.Windows.Controls.UserControl, IDisposable
+    public partial class PropertyControl : System.Windows.Controls.UserControl, IDisposable
     {
         //------------------------------------------------------------------------------------------------
         // Static
@@ -30,78 +30,78 @@ namespace AldaDor
         //------------------------------------------------------------------------------------------------
         // Fields
         //------------------------------------------------------------------------------------------------
-        public static readonly DependencyProperty DeviceProperty= DependencyProperty.Register("Device", typeof(UdsDevice), typeof(Property),
+        public static readonly DependencyProperty DeviceProperty= DependencyProperty.Register("Device", typeof(UdsDevice), typeof(PropertyControl),
             new UIPropertyMetadata(null, OnDeviceChanged));
 
-        public static readonly DependencyProperty PropertyDataProperty= DependencyProperty.Register("PropertyData", typeof(RalleRex.Data.Property), typeof(Property),
+        public static readonly DependencyProperty PropertyDataProperty= DependencyProperty.Register("PropertyData", typeof(RalleRex.Data.Property), typeof(PropertyControl),
             new FrameworkPropertyMetadata(null, OnPropertyDataChanged));
 
-        public static readonly DependencyProperty TitleProperty= DependencyProperty.Register("Title", typeof(string), typeof(Property),
+        public static readonly DependencyProperty TitleProperty= DependencyProperty.Register("Title", typeof(string), typeof(PropertyControl),
             new FrameworkPropertyMetadata(""));
 
-        public static readonly DependencyProperty UnitProperty = DependencyProperty.Register("Unit", typeof(string), typeof(Property),
+        public static readonly DependencyProperty UnitProperty = DependencyProperty.Register("Unit", typeof(string), typeof(PropertyControl),
             new FrameworkPropertyMetadata(""));
 
-        public static readonly DependencyProperty ToolTipErrorTextProperty = DependencyProperty.Register("ToolTipErrorText", typeof(string), typeof(Property),
+        public static readonly DependencyProperty ToolTipErrorTextProperty = DependencyProperty.Register("ToolTipErrorText", typeof(string), typeof(PropertyControl),
             new FrameworkPropertyMetadata(""));
 
-        public static readonly DependencyProperty ToolTipInfoTextProperty = DependencyProperty.Register("ToolTipInfoText", typeof(string), typeof(Property),
+        public static readonly DependencyProperty ToolTipInfoTextProperty = DependencyProperty.Register("ToolTipInfoText", typeof(string), typeof(PropertyControl),
             new FrameworkPropertyMetadata(""));
 
-        public static readonly DependencyProperty IsShowHandelProperty = DependencyProperty.Register("IsShowHandel", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsShowHandelProperty = DependencyProperty.Register("IsShowHandel", typeof(bool), typeof(PropertyControl),
             new FrameworkPropertyMetadata(false));
 
-        public static readonly DependencyProperty IsShowTitleProperty = DependencyProperty.Register("IsShowTitle", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsShowTitleProperty = DependencyProperty.Register("IsShowTitle", typeof(bool), typeof(PropertyControl),
             new UIPropertyMetadata(true));
 
-        public static readonly DependencyProperty IsShowUnitProperty= DependencyProperty.Register("IsShowUnit", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsShowUnitProperty= DependencyProperty.Register("IsShowUnit", typeof(bool), typeof(PropertyControl),
             new UIPropertyMetadata(true));
 
-        public static readonly DependencyProperty IsWriteOnlyProperty= DependencyProperty.Register("IsWriteOnly", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsWriteOnlyProperty= DependencyProperty.Register("IsWriteOnly", typeof(bool), typeof(PropertyControl),
             new FrameworkPropertyMetadata(false));
 
-        public static readonly DependencyProperty IsNotReadProperty = DependencyProperty.Register("IsNotRead", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsNotReadProperty = DependencyProperty.Register("IsNotRead", typeof(bool), typeof(PropertyControl),
             new FrameworkPropertyMetadata(true));
 
-        public static readonly DependencyProperty IsInvalidProperty = DependencyProperty.Register("IsInvalid", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsInvalidProperty = DependencyProperty.Register("IsInvalid", typeof(bool), typeof(PropertyControl),
             new FrameworkPropertyMetadata(false));
 
-        public static readonly DependencyProperty IsChangedProperty = DependencyProperty.Register("IsChanged", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsChangedProperty = DependencyProperty.Register("IsChanged", typeof(bool), typeof(PropertyControl),
             new FrameworkPropertyMetadata(false));
 
-        public static readonly DependencyProperty IsProcessProperty = DependencyProperty.Register("IsProcess", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsProcessProperty = DependencyProperty.Register("IsProcess", typeof(bool), typeof(PropertyControl),
             new FrameworkPropertyMetadata(false));
 
-        public static readonly DependencyProperty IsAutoSaveEnableProperty = DependencyProperty.Register("IsAutoSaveEnable", typeof(bool), typeof(Property),
+        public static readonly DependencyProperty IsAutoSaveEnableProperty = DependencyProperty.Register("IsAutoSaveEnable", typeof(bool), typeof(PropertyControl),
             new FrameworkPropertyMetadata(false));
 
-        public static readonly DependencyProperty AutoSaveTimeSpanProperty = DependencyProperty.Register("AutoSaveTimeSpan", typeof(TimeSpan), typeof(Property),
+        public static readonly DependencyProperty AutoSaveTimeSpanProperty = DependencyProperty.Register("AutoSaveTimeSpan", typeof(TimeSpan), typeof(PropertyControl),
             new FrameworkPropertyMetadata(TimeSpan.FromSeconds(1), null, OnCoerceAutoSaveTimeSpan));
 
-        public static readonly DependencyProperty IsWatchEnableProperty= DependencyProperty.Register("IsWatchEnable", typeof(bool?), typeof(Property),
+        public static readonly DependencyProperty IsWatchEnableProperty= DependencyProperty.Register("IsWatchEnable", typeof(bool?), typeof(PropertyControl),
             new UIPropertyMetadata(null, OnIsWatchEnableChanged));
 
-        static readonly DependencyPropertyKey IsWatchDefaultPropertyKey = DependencyProperty.RegisterReadOnly("IsWatchDefault", typeof(bool), typeof(Property),
+        static readonly DependencyPropertyKey IsWatchDefaultPropertyKey = DependencyProperty.RegisterReadOnly("IsWatchDefault", typeof(bool), typeof(PropertyControl),
             new UIPropertyMetadata(false, OnIsWatchDefaultChanged));
         public static readonly DependencyProperty IsWatchDefaultProperty = IsWatchDefaultPropertyKey.DependencyProperty;
 
-        public static readonly DependencyProperty WatchTimeSpanProperty= DependencyProperty.Register("WatchTimeSpan", typeof(TimeSpan), typeof(Property),
+        public static readonly DependencyProperty WatchTimeSpanProperty= DependencyProperty.Register("WatchTimeSpan", typeof(TimeSpan), typeof(PropertyControl),
             new UIPropertyMetadata(TimeSpan.FromMilliseconds(Int32.MaxValue), OnWatchTimeSpanChanged, OnCoerceWatchTimeSpan));
 
-        static readonly DependencyPropertyKey WatchDeviceTimeSpanPropertyKey = DependencyProperty.RegisterReadOnly("WatchDeviceTimeSpan", typeof(TimeSpan), typeof(Property),
+        static readonly DependencyPropertyKey WatchDeviceTimeSpanPropertyKey = DependencyProperty.RegisterReadOnly("WatchDeviceTimeSpan", typeof(TimeSpan), typeof(PropertyControl),
             new UIPropertyMetadata(TimeSpan.FromMilliseconds(Int32.MaxValue), OnWatchDeviceTimeSpanChanged, OnCoerceWatchTimeSpan));
         public static readonly DependencyProperty WatchDeviceTimeSpanProperty = WatchDeviceTimeSpanPropertyKey.DependencyProperty;
 
-        internal static readonly DependencyProperty ValueControlProperty= DependencyProperty.Register("ValueControl", typeof(ItemBase), typeof(Property),
+        internal static readonly DependencyProperty ValueControlProperty= DependencyProperty.Register("ValueControl", typeof(ItemBase), typeof(PropertyControl),
             new FrameworkPropertyMetadata(null));
 
-        public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Property));
+        public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PropertyControl));
 
-        public static readonly RoutedEvent StatusChangedEvent = EventManager.RegisterRoutedEvent("StatusChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Property));
+        public static readonly RoutedEvent StatusChangedEvent = EventManager.RegisterRoutedEvent("StatusChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PropertyControl));
 
-        public static readonly RoutedEvent AutoSaveValueEvent = EventManager.RegisterRoutedEvent("AutoSaveValue", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Property));
+        public static readonly RoutedEvent AutoSaveValueEvent = EventManager.RegisterRoutedEvent("AutoSaveValue", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PropertyControl));
 
-        public static readonly RoutedEvent ClickButtonEvent = EventManager.RegisterRoutedEvent("ClickButton", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Property));
+        public static readonly RoutedEvent ClickButtonEvent = EventManager.RegisterRoutedEvent("ClickButton", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PropertyControl));
 
         /// <summary>
         /// Polling is parked rather than disposed: due time and period are set to Int32.MaxValue ms
@@ -176,7 +176,7 @@ namespace AldaDor
         //------------------------------------------------------------------------------------------------
         // Constructor
         //------------------------------------------------------------------------------------------------
-        public Property()
+        public PropertyControl()
         {
             InitializeComponent();
 
@@ -614,7 +614,7 @@ namespace AldaDor
         {
             // Handlers are moved from the old device to the new one. Otherwise the old device
             // would keep this control alive and keep refreshing it.
-            Property oControl = oObject as Property;
+            PropertyControl oControl = oObject as PropertyControl;
 
             if (oControl != null)
             {
@@ -687,7 +687,7 @@ namespace AldaDor
          */
         private static void OnPropertyDataChanged(DependencyObject oObject, DependencyPropertyChangedEventArgs oArgs)
         {
-            Property oControl = oObject as Property;
+            PropertyControl oControl = oObject as PropertyControl;
 
             if (oControl != null)
             {
@@ -744,14 +744,14 @@ namespace AldaDor
                 switch (PropertyData.EditType)
                 {
                     // Big Title
-                    case RalleRex.Data.Property.EditTypes.BigTitle:
+                    case RalleRex.Data.Property.EditTypes.Title:
                         this.TitleCell.FontWeight = FontWeights.Bold;
                         this.PropertyBorder.Background = Brushes.Transparent;
                         Grid.SetColumnSpan(this.TitleCell, 3);
                         break;
 
                     // Multi-line
-                    case RalleRex.Data.Property.EditTypes.Multiline:
+                    case RalleRex.Data.Property.EditTypes.InfoText:
                         this.TitleCell.TextWrapping = TextWrapping.Wrap;
                         Grid.SetColumnSpan(this.TitleCell, 3);
                         break;
@@ -761,7 +761,7 @@ namespace AldaDor
                 switch (PropertyData.EditType)
                 {
                     // Read-only value
-                    case RalleRex.Data.Property.EditTypes.ReadOnly:
+                    case RalleRex.Data.Property.EditTypes.TextBlock:
                         {
                             TextBlockItem oItem = new TextBlockItem();
                             oItem.SetBinding(TextBoxItem.DataProperty, oBinding);
@@ -782,7 +782,7 @@ namespace AldaDor
                         break;
 
                     // Read-only value
-                    case RalleRex.Data.Property.EditTypes.ReadWatch:
+                    case RalleRex.Data.Property.EditTypes.WatchBox:
                         // Value
                         {
                             WatchBoxItem oItem = new WatchBoxItem();
@@ -870,10 +870,6 @@ namespace AldaDor
                             ValueControl = oItem;
                             ValueControl.Focusable = true;
                         }
-                        break;
-
-                    // Visibility only
-                    case RalleRex.Data.Property.EditTypes.None:
                         break;
                 }
 
@@ -996,12 +992,10 @@ namespace AldaDor
                         // Match view type
                         switch (oProperty.ViewType)
                         {
-                            // Unsigned
-                            case RalleRex.Data.Property.ViewTypes.Unsigned:
-                            // Signed
-                            case RalleRex.Data.Property.ViewTypes.Signed:
+                            // Decimal
+                            case RalleRex.Data.Property.ViewTypes.Decimal:
                             // Hex
-                            case RalleRex.Data.Property.ViewTypes.Hex:
+                            case RalleRex.Data.Property.ViewTypes.Hexadecimal:
                             // Binary
                             case RalleRex.Data.Property.ViewTypes.Binary:
                                 return new NumericConverter(oProperty);
@@ -1011,11 +1005,11 @@ namespace AldaDor
                                 return new FloatConverter(oProperty);
 
                             // UTF
-                            case RalleRex.Data.Property.ViewTypes.UTF:
+                            case RalleRex.Data.Property.ViewTypes.Utf8:
                                 return new Utf8Converter(oProperty);
 
                             // Time
-                            case RalleRex.Data.Property.ViewTypes.DateTime:
+                            case RalleRex.Data.Property.ViewTypes.Clock:
                             case RalleRex.Data.Property.ViewTypes.Time:
                             case RalleRex.Data.Property.ViewTypes.Date:
                                 return new TimeConverter(oProperty);
@@ -1025,12 +1019,12 @@ namespace AldaDor
                                 return new VersionConverter(oProperty);
 
                             // Geo point
-                            case RalleRex.Data.Property.ViewTypes.Point:
-                            case RalleRex.Data.Property.ViewTypes.Point2D:
-                            case RalleRex.Data.Property.ViewTypes.DMS:
-                            case RalleRex.Data.Property.ViewTypes.DMS2D:
-                            case RalleRex.Data.Property.ViewTypes.GPS:
-                            case RalleRex.Data.Property.ViewTypes.GPS2D:
+                            case RalleRex.Data.Property.ViewTypes.GpsDmsX:
+                            case RalleRex.Data.Property.ViewTypes.GpsDmsY:
+                            case RalleRex.Data.Property.ViewTypes.GpsDmmX:
+                            case RalleRex.Data.Property.ViewTypes.GpsDmmY:
+                            case RalleRex.Data.Property.ViewTypes.GpsDddX:
+                            case RalleRex.Data.Property.ViewTypes.GpsDddY:
                                 return new GeoPointConverter(oProperty);
                         }
                         break;
@@ -1050,7 +1044,7 @@ namespace AldaDor
          */
         static void OnIsWatchEnableChanged(DependencyObject oObject, DependencyPropertyChangedEventArgs oArgs)
         {
-            Property oControl = oObject as Property;
+            PropertyControl oControl = oObject as PropertyControl;
 
             if (oControl != null)
             {
@@ -1072,7 +1066,7 @@ namespace AldaDor
          */
         static void OnIsWatchDefaultChanged(DependencyObject oObject, DependencyPropertyChangedEventArgs oArgs)
         {
-            Property oControl = oObject as Property;
+            PropertyControl oControl = oObject as PropertyControl;
 
             if (oControl != null)
             {
@@ -1090,7 +1084,7 @@ namespace AldaDor
          */
         static void OnWatchTimeSpanChanged(DependencyObject oObject, DependencyPropertyChangedEventArgs oArgs)
         {
-            Property oControl = oObject as Property;
+            PropertyControl oControl = oObject as PropertyControl;
 
             if (oControl != null)
             {
@@ -1118,7 +1112,7 @@ namespace AldaDor
          */
         static void OnWatchDeviceTimeSpanChanged(DependencyObject oObject, DependencyPropertyChangedEventArgs oArgs)
         {
-            Property oControl = oObject as Property;
+            PropertyControl oControl = oObject as PropertyControl;
 
             if (oControl != null)
             {
