@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Linq.Expressions;
 using RalleRex;
 using RalleRex.Data;
-using RalleRex.Data.Handles;
+using static RalleRex.Data.Handles;
 using RalleRex.Carrier;
 using MelneZa;
 using TORREROReader.Properties;
@@ -235,7 +235,7 @@ namespace TORREROReader.DAT
 				UdsDevice.StatusFlages enuStatusFlages = Device.GetStatusFlags();
 				// Both mask flags must be set. In that state licence 8030 is required, otherwise
 				// licence 8003. The status is read from the device on every get.
-				if (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.ReadyMask) && enuStatusFlages.HasFlag(UdsDevice.StatusFlages.AnswerPendingMask))
+				if (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.IsSwitzerland) && enuStatusFlages.HasFlag(UdsDevice.StatusFlages.HighWordValide))
 					return Permission8030.IsAuthorization;
 				else
 					return Permission8003.IsAuthorization;
@@ -252,7 +252,7 @@ namespace TORREROReader.DAT
 				UdsDevice.StatusFlages enuStatusFlages = Device.GetStatusFlags();
 				// Same state test as CanEraseMemory, but outside that state records may be erased
 				// with no licence check.
-				return ((enuStatusFlages.HasFlag(UdsDevice.StatusFlages.ReadyMask)) && (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.AnswerPendingMask))) ? Permission8030.IsAuthorization : true;
+				return ((enuStatusFlages.HasFlag(UdsDevice.StatusFlages.IsSwitzerland)) && (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.HighWordValide))) ? Permission8030.IsAuthorization : true;
 			}
 		}
 
@@ -265,7 +265,7 @@ namespace TORREROReader.DAT
 
 				UdsDevice.StatusFlages enuStatusFlages = Device.GetStatusFlags();
 				// Same rule as CanEraseMemory.
-				if (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.ReadyMask) && enuStatusFlages.HasFlag(UdsDevice.StatusFlages.AnswerPendingMask))
+				if (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.IsSwitzerland) && enuStatusFlages.HasFlag(UdsDevice.StatusFlages.HighWordValide))
 					return Permission8030.IsAuthorization;
 				else
 					return Permission8003.IsAuthorization;
@@ -293,7 +293,7 @@ namespace TORREROReader.DAT
 				UdsDevice.StatusFlages enuStatusFlages = Device.GetStatusFlags();
 				// Downgrading is allowed only in the ready-and-pending state and only with licence
 				// 8031.
-				return ((enuStatusFlages.HasFlag(UdsDevice.StatusFlages.ReadyMask)) && (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.AnswerPendingMask))) ? Permission8031.IsAuthorization : false;
+				return ((enuStatusFlages.HasFlag(UdsDevice.StatusFlages.IsSwitzerland)) && (enuStatusFlages.HasFlag(UdsDevice.StatusFlages.HighWordValide))) ? Permission8031.IsAuthorization : false;
 			}
 		}
 
@@ -341,7 +341,7 @@ namespace TORREROReader.DAT
 				{
 
 					var oSettingInfo = Device.GetSettingInfo(false);
-					HandleDongleID = oSettingInfo.Handles[IDs.DongleID];
+					HandleDongleID = oSettingInfo.Handles[IDs.CurrentDongleID];
 					// No dongle ID setting: write once without read-back and stop polling.
 					if (null == HandleDongleID)
 					{

@@ -6,7 +6,7 @@ using System.Diagnostics;
 
 using RalleRex;
 using RalleRex.Data;
-using RalleRex.Data.Handles;
+using static RalleRex.Data.Handles;
 using RalleRex.IO;
 using MelneZa;
 using ZALLELOR.Extensions;
@@ -122,7 +122,7 @@ namespace TORREROReader.GUI
             Device.GetSettingInfo(true);
 
             //获取时间信息
-            uint? uiHandle = Device.SettingInfo.Handles[IDs.PriTime];
+            uint? uiHandle = Device.SettingInfo.Handles[IDs.CurrentTime];
             if (uiHandle.HasValue)
             {
                 Property oPropertyTime = Device.GetProperty(uiHandle.Value, false, true);

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using RalleRex;
 using RalleRex.Data;
-using RalleRex.Data.Handles;
+using static RalleRex.Data.Handles;
 using ZALLELOR.GUI;
 
 namespace TORREROReader.GUI

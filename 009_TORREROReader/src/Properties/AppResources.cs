@@ -77,5 +77,13 @@ namespace TORREROReader.Properties
 				return ResourceManager.GetString("szRegKeyRecordGroups", resourceCulture);
 			}
 		}
+
+		internal static string szRegKeyInfoGroups
+		{
+			get
+			{
+				return ResourceManager.GetString("szRegKeyInfoGroups", resourceCulture);
+			}
+		}
 	}
 }
