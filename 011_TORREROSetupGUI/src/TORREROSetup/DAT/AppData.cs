@@ -198,13 +198,13 @@ namespace TORREROSetup.DAT
 		{
 			get
 			{
-				return (Device != null) && Device.GetStatusFlags().HasFlag(UdsDevice.StatusFlages.IsConfigWritten);
+				return (Device != null) && Device.GetStatusFlags().HasFlag(UdsDevice.StatusFlages.ConfigWritten);
 			}
 			set
 			{
 				if (Device != null)
 				{
-					Device.SetStatusFlags(UdsDevice.StatusFlages.IsConfigWritten, UdsDevice.StatusFlages.None);
+					Device.SetStatusFlags(UdsDevice.StatusFlages.ConfigWritten, UdsDevice.StatusFlages.Empty);
 					NotifyPropertyChanged(() => IsConfigWritten);
 				}
 			}
@@ -213,7 +213,7 @@ namespace TORREROSetup.DAT
 		{
 			get
 			{
-				return (Device != null) && Device.GetStatusFlags().HasFlag(UdsDevice.StatusFlages.IsSetupComplete);
+				return (Device != null) && Device.GetStatusFlags().HasFlag(UdsDevice.StatusFlages.SetupComplete);
 			}
 			set
 			{
@@ -221,7 +221,7 @@ namespace TORREROSetup.DAT
 				// once per device state.
 				if ((Device != null) && (IsSetupComplete == false))
 				{
-					Device.SetStatusFlags(UdsDevice.StatusFlages.IsSetupComplete, UdsDevice.StatusFlages.None);
+					Device.SetStatusFlags(UdsDevice.StatusFlages.SetupComplete, UdsDevice.StatusFlages.Empty);
 					NotifyPropertyChanged(() => IsSetupComplete);
 				}
 			}
