@@ -1,7 +1,6 @@
 using Microsoft.Office.Interop.Excel;
 using RalleRex.IO;
 using Excel = Microsoft.Office.Interop.Excel;
-using GUIInterfaces = ZALLELOR.GUI.Interfaces;
 using Data = RalleRex.Data;
 using Strings = RalleRex.Strings;
 
