@@ -31,18 +31,15 @@ namespace ZALLELOR.IO.DataManipulation
 
         public static byte[] Decrypt(byte[] aData, CryptTypes eCryptType)
         {
+            if (eCryptType == CryptTypes.NibbleXOR)
+                return SEE.Cryptography.Crypt.DecryptNibbleXOR(aData);
             byte[] aResult = new byte[aData.Length];
-            byte byPrevious = 0;
             for (int i = 0; i < aData.Length; i++)
             {
                 switch (eCryptType)
                 {
                     case CryptTypes.None:
                         aResult[i] = aData[i];
-                        break;
-                    case CryptTypes.NibbleXOR:
-                        aResult[i] = (byte)(aData[i] ^ SwapNibbles(byPrevious));
-                        byPrevious = aData[i];
                         break;
                     case CryptTypes.InvertRotate:
                         aResult[i] = (byte)~aData[i].RotateRight(1);

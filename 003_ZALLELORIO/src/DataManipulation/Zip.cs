@@ -47,12 +47,7 @@ namespace ZALLELOR.IO.DataManipulation
                 case ZipTypes.None:
                     return aData;
                 case ZipTypes.GZip:
-                    using (var oZip = new GZipStream(new MemoryStream(aData), CompressionMode.Decompress))
-                    using (var oStream = new MemoryStream())
-                    {
-                        oZip.CopyTo(oStream);
-                        return oStream.ToArray();
-                    }
+                    return SEE.Compression.CompressionHandler.DecompressGZip(aData);
                 case ZipTypes.Huffman:
                     return HuffmanDecode(aData);
                 default:

@@ -1,7 +1,7 @@
 using ucCtrl.CmdIf.Protocol;
 using ucCtrl.ucCtrl;
 using ucCtrl.ucCtrl.Protocol;
-using ucCtrl.ucCtrl.ucCtrlDevice;
+using static ucCtrl.ucCtrl.ucCtrlDevice;
 using SEE;
 using System;
 using System.Threading.Tasks;

@@ -46,7 +46,7 @@ namespace ucCtrl.ucCtrl
     {
 
         public ucCtrlDeviceSetupException() : base(eType.Error) { }
-        public ucCtrlDeviceSetupException(string Message) : base(eType.Error) { }
+        public ucCtrlDeviceSetupException(string Message) : base(eType.Error, Message) { }
         public ucCtrlDeviceSetupException(string Message, Exception InnerExcepetion) : base(eType.Error, Message, InnerExcepetion) { }
     }
 
@@ -54,7 +54,7 @@ namespace ucCtrl.ucCtrl
     {
 
         public ucCtrlDeviceConnectException() : base(eType.Failed) { }
-        public ucCtrlDeviceConnectException(string Message) : base(eType.Failed) { }
+        public ucCtrlDeviceConnectException(string Message) : base(eType.Failed, Message) { }
         public ucCtrlDeviceConnectException(string Message, Exception InnerExcepetion) : base(eType.Failed, Message, InnerExcepetion) { }
     }
 

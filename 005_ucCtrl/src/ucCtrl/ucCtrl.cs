@@ -10,7 +10,7 @@ using ucCtrl.UpdaterIf.Data;
 
 namespace ucCtrl.ucCtrl
 {
-    class DefaultApplicationProtocol : IApplicationProtocol
+    class DefaultApplicationProtocol : IApplicationProtocolHandle
     {
         public VersionExt Version { get; }
 

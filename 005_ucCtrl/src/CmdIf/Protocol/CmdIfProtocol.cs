@@ -15,7 +15,7 @@ namespace ucCtrl.CmdIf.Protocol {
 /// CreateRequest, so the generation decides the wire format while the shared ucCtrlProtocol does
 /// the transport.
 /// </summary>
-internal abstract class CmdIfProtocol : ProtocolBase, ICmdIfProtocol {
+internal abstract class CmdIfProtocol : ProtocolBase, ICmdIfProtocol, IModuleProtocolHandle {
     protected ucCtrlProtocol mucCtrlProtocol;
     public abstract uint ModuleID { get; }
     public abstract Task<Boolean> ValidateAsync(ucCtrlProtocol protocol);

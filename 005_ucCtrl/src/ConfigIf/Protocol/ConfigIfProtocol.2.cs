@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using IntelHexFormatReader.Model;
 using SEE;
 using SEE.Extensions;
-using SEE.Tools;
 using ucCtrl.ConfigIf.Data;
 using ucCtrl.ucCtrl.Protocol;
 

@@ -334,9 +334,9 @@ namespace ucCtrl.ConfigIf.Protocol
 				if (!HandleIsProp(handle)) throw new ElementException("Handle [" + handle.Title + "] is not a Property");
 			}
 			UInt16 Attributes = reader.ReadUInt16();                      // Attributes
-			eDataType DataType = ((DataType)reader.ReadByte()).ConvertEnum(eDataType.undefined); // Data type
-			eEditType EditType = ((EditType)reader.ReadByte()).ConvertEnum(eEditType.undefined); // Edit type
-			eViewType ViewType = ((ViewType)reader.ReadByte()).ConvertEnum(eViewType.undefined);  // View type
+			eDataType DataType = ((DataType)reader.ReadByte()).ConvertEnum(eDataType.None); // Data type
+			eEditType EditType = ((EditType)reader.ReadByte()).ConvertEnum(eEditType.TextBlock); // Edit type
+			eViewType ViewType = ((ViewType)reader.ReadByte()).ConvertEnum(eViewType.Unknown);  // View type
 			eElementFlags Access = ((Flags)reader.ReadByte()).ConvertEnumFlags<eElementFlags>(); // Access flags
 			UInt16 MinValue = reader.ReadUInt16();                      // Min Value
 			UInt16 MaxValue = reader.ReadUInt16();                      // Max Value

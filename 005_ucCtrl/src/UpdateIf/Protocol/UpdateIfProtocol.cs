@@ -15,7 +15,7 @@ namespace ucCtrl.UpdateIf.Protocol
     /// Base for updater-interface protocols; subclasses supply the per-step write, verify and
     /// validate operations, and this class chains them into a full update.
     /// </summary>
-    public abstract class UpdateIfProtocol : ProtocolBase, IUpdateIfProtocol
+    public abstract class UpdateIfProtocol : ProtocolBase, IUpdateIfProtocol, IModuleProtocolHandle
     {
         protected ucCtrlProtocol _ucCtrlProto;
 

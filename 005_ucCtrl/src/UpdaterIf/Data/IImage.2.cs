@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using SEE;
-using ucCtrl.ucCtrl.Carriers.USB.TransferHandles;
 using ucCtrl.control;
 
 namespace ucCtrl.UpdaterIf.Data

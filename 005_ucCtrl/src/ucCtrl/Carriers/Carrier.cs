@@ -188,14 +188,4 @@ namespace ucCtrl.ucCtrl.Carriers
 
         abstract public string Title { get; }
     }
-
-
-    public class CarrierSetupException: ucCtrlException
-    {
-        public CarrierSetupException( string message ) : base( eType.CarrierSetup, message )
-        {}
-
-        public CarrierSetupException( string message, Exception inner ) : base( eType.CarrierSetup, message, inner )
-        {}
-    }
 }

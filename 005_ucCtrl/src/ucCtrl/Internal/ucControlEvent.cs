@@ -9,6 +9,8 @@ namespace ucCtrl.ucCtrl.Internal;
 public class ucControlEvent : IucControlEvent, IControlEvent
 {
     public ucCtrlDeviceEventType Type { get; }
+    public IControl Sender { get; private set; }
+    public void SetSender(IControl c) => Sender = c;
     public ucControlEvent(ucCtrlDeviceEventType type)
     {
         Type = type;

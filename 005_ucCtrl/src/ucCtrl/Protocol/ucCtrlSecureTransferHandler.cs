@@ -104,7 +104,7 @@ namespace ucCtrl.ucCtrl.Protocol
             if (secureObject is byte[])
             {
                 byte[] iv = secureObject as byte[];
-                if (mode == SecureTransferMode.Decrypt)
+                if (mode == SecureTransferMode.Receive)
                 {
                     // create CryptoStream Transform
                     return DecryptStream(baseStream, CryptoStreamMode.Write, _session_key, iv);

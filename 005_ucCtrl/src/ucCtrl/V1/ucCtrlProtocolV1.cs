@@ -264,7 +264,7 @@ namespace ucCtrl.ucCtrl.V1
             #region devicerError
             public override Task<DeviceErrorInfo> GetDeviceErrorInfoAsync()
             {
-                return Task.FromResult(new DeviceErrorInfo(0, DeviceErrorSeverity.None));
+                return Task.FromResult(new DeviceErrorInfo(0, DeviceErrorSeverity.Unknown));
             }
 
             public override Task<IEnumerable<DeviceError>> GetDeviceErrorsAsync()

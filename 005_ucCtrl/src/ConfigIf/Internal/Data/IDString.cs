@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using ucCtrl.ConfigIf.Data;
-using ucCtrl.ConfigIf.Helper;
 using ucCtrl.control.Data;
 using SEE;
 using SEE.Extensions;

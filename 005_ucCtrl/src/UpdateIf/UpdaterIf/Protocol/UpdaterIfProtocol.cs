@@ -12,11 +12,9 @@ using ucCtrl.UpdateIf.Protocol;
 using ucCtrl.UpdaterIf.Data;
 using ucCtrl.UpdaterIf.UpdaterIf.Data;
 using ucCtrl.UpdaterIf.UpdaterIf.Data.Images;
-using static ucCtrl.ImageHelper;
 using static SEE.Extensions.StructureHelper;
 using ucCtrl.ucCtrl.Protocol.Extensions;
 using ucCtrl.ucCtrl.V2.Protocol.Extensions;
-using ucCtrl.UpdaterIf.Protocol.Extensions;
 
 namespace ucCtrl.UpdateIf.UpdaterIf.Protocol
 {

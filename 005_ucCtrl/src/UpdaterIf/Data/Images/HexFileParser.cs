@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using IntelHexFormatReader;
-using IntelHexFormatReader.Model;
+using ucCtrl.UpdateIf.Bolo.Data;
+using RecordType = ucCtrl.UpdateIf.Bolo.Data.HexImage.IntelRecord.Types;
 
 namespace ucCtrl.UpdaterIf.Data.Images
 {
@@ -23,7 +23,7 @@ namespace ucCtrl.UpdaterIf.Data.Images
                 var line = reader.ReadLine();
                 if (!string.IsNullOrEmpty(line) && line[0] == ':')
                 {
-                    if (HexFileLineParser.ParseLine(line).RecordType == RecordType.ExtendedLinearAddress)
+                    if (new HexImage.IntelRecord(line, 0, 0).Type == RecordType.ExtendedLinearAddress)
                     {
                         success = true;
                     }
@@ -71,10 +71,10 @@ namespace ucCtrl.UpdaterIf.Data.Images
                         var line = reader.ReadLine();
                         if (line == null)
                             break;
-                        var parsedLine = HexFileLineParser.ParseLine(line);
-                        switch (parsedLine.RecordType)
+                        var parsedLine = new HexImage.IntelRecord(line, 0, 0);
+                        switch (parsedLine.Type)
                         {
-                            case RecordType.Data:
+                            case RecordType.DataRecord:
                                 var currentAddress = highBits + lowBits + (UInt32)parsedLine.Address;
                                 if (!baseAddress.HasValue)
                                 {
@@ -87,7 +87,7 @@ namespace ucCtrl.UpdaterIf.Data.Images
                                 }
 
                                 var startPos = currentAddress - baseAddress.Value;
-                                if ((ulong)startPos + (ulong)parsedLine.Bytes.Length > (ulong)Int32.MaxValue)
+                                if ((ulong)startPos + (ulong)parsedLine.Data.Length > (ulong)Int32.MaxValue)
                                 {
                                     throw new IOException("IHex32 image exceeds maximum size");
                                 }
@@ -105,17 +105,17 @@ namespace ucCtrl.UpdaterIf.Data.Images
                                         data.Position = (long)startPos;
                                     }
                                 }
-                                data.Write(parsedLine.Bytes, 0, parsedLine.Bytes.Length);
+                                data.Write(parsedLine.Data, 0, parsedLine.Data.Length);
                                 break;
                             case RecordType.ExtendedSegmentAddress:
-                                lowBits = (UInt32)System.BitConverter.ToUInt16(parsedLine.Bytes.Reverse().ToArray(), 0) * 16;
+                                lowBits = (UInt32)System.BitConverter.ToUInt16(parsedLine.Data.Reverse().ToArray(), 0) * 16;
                                 break;
                             case RecordType.ExtendedLinearAddress:
-                                highBits = (UInt32)System.BitConverter.ToUInt16(parsedLine.Bytes.Reverse().ToArray(), 0) << 16;
+                                highBits = (UInt32)System.BitConverter.ToUInt16(parsedLine.Data.Reverse().ToArray(), 0) << 16;
                                 break;
                             case RecordType.StartLinearAddress:
                                 break;
-                            case RecordType.EndOfFile:
+                            case RecordType.EndOfFileRecord:
                                 endOfFile = true;
                                 break;
                             default:

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using ucCtrl.ucCtrl.Carriers;
 using ucCtrl.ucCtrl.Data;
 using ucCtrl.ucCtrl.Protocol;
-using SEE.Streams;
 
 namespace ucCtrl.ucCtrl.V2.Protocol
 {
@@ -27,7 +26,7 @@ namespace ucCtrl.ucCtrl.V2.Protocol
 
         public byte Cmd => data[0];
 
-        public byte Sub => data[0];
+        public byte Sub => data[1];
 
         public byte[] Params => data.Skip(2).ToArray();
 

@@ -1,4 +1,3 @@
-using IntelHexFormatReader.Model;
 
 using System;
 using System.IO;
@@ -7,7 +6,6 @@ using System.Runtime.InteropServices;
 using SEE;
 
 using ucCtrl.control;
-using ucCtrl.ucCtrl.Carriers.USB.TransferHandles;
 using ucCtrl.UpdaterIf.Data;
 
 namespace ucCtrl.UpdaterIf.UpdaterIf.Data.Images

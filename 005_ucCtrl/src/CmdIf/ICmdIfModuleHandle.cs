@@ -1,0 +1,9 @@
+using ucCtrl.ucCtrl;
+
+namespace ucCtrl.CmdIf
+{
+    /// <summary>The CmdIf module as the device runs it.</summary>
+    public interface ICmdIfModuleHandle : ICmdIfModule, IModuleHandle
+    {
+    }
+}

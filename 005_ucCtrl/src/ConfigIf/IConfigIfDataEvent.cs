@@ -1,0 +1,7 @@
+namespace ucCtrl.ConfigIf
+{
+    /// <summary>An event about the data of the ConfigIf module.</summary>
+    public interface IConfigIfDataEvent
+    {
+    }
+}

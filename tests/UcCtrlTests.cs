@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using SEE;
+using SEE.USBFakeDongle;
+using ucCtrl.ucCtrl;
+using ucCtrl.ucCtrl.Carriers;
+using ucCtrl.ucCtrl.Data;
+using ucCtrl.ucCtrl.V1.Protocol;
+using ucCtrl.UpdaterIf.Data;
+using ucCtrl.UpdaterIf.UpdaterIf.Data.Images;
+using Xunit;
+using ZALLELOR.IO.DataManipulation;
+
+namespace Tests
+{
+    public class UcCtrlTests
+    {
+        /// <summary>A bulk channel whose far end is the test's device: each request gets the device's answer.</summary>
+        class DeviceChannel : ICarrierBulkChannel
+        {
+            readonly VersionExt _version;
+            readonly Func<byte[], byte[]> _device;
+            readonly ConcurrentQueue<byte[]> _answers = new ConcurrentQueue<byte[]>();
+            readonly SemaphoreSlim _count = new SemaphoreSlim(0);
+
+            public DeviceChannel(VersionExt version, Func<byte[], byte[]> device)
+            {
+                _version = version;
+                _device = device;
+            }
+
+            public uint Timeout { get; set; }
+            public uint MaxPacketLen => 64;
+            public uint PacketLen => 64;
+            public bool IsOpen => true;
+
+            public Task SendAsync(MemoryStream msg, CancellationToken Token) => SendAsync(msg);
+
+            public Task SendAsync(MemoryStream msg)
+            {
+                // An empty packet asks for the protocol version.
+                byte[] answer = msg == null ? _version.GetBytes() : _device(msg.ToArray());
+                if (answer != null)
+                {
+                    _answers.Enqueue(answer);
+                    _count.Release();
+                }
+                return Task.CompletedTask;
+            }
+
+            public Task<MemoryStream> ReceiveAsync() => ReceiveAsync(CancellationToken.None);
+
+            public async Task<MemoryStream> ReceiveAsync(CancellationToken Token)
+            {
+                await _count.WaitAsync(Token);
+                _answers.TryDequeue(out byte[] answer);
+                return new MemoryStream(answer);
+            }
+        }
+
+        class DeviceCarrier : Carrier
+        {
+            public DeviceCarrier(VersionExt version, Func<byte[], byte[]> device)
+            {
+                Cmd = new DeviceChannel(version, device);
+                Data = Cmd;
+            }
+
+            public override string Serial => "0001";
+            public override IEnumerable<Tuple<string, string>> Description => Enumerable.Empty<Tuple<string, string>>();
+            public override Task UpdateDescriptionsAsync() => Task.CompletedTask;
+            public override string Product => "Test device";
+            public override string Title => Product;
+            public override bool IsSameCarrier(Carrier carrier, string updatedSerial = null) => ReferenceEquals(carrier, this);
+            public override bool IsSameCarrier(ICarrierHandle handle) => false;
+            protected override Task _InitAsync() => Task.CompletedTask;
+            protected override Task _DeInitAsync(bool disconnected) => Task.CompletedTask;
+            protected override Task _OpenAsync() => Task.CompletedTask;
+            protected override Task _CloseAsync() => Task.CompletedTask;
+        }
+
+        static byte[] Concat(params byte[][] parts) => parts.SelectMany(part => part).ToArray();
+
+        static async Task<ucCtrlDevice> OpenAsync(VersionExt protocol, Func<byte[], byte[]> device)
+        {
+            var oDevice = new ucCtrlDevice(new DeviceCarrier(protocol, device));
+            await oDevice.InitAsync();
+            await oDevice.ThreadSafeOpenAsync();
+            return oDevice;
+        }
+
+        [Fact]
+        public async Task AV2DeviceAnswersItsTimeAndModuleVersion()
+        {
+            var oModule = new VersionExt("CmdIf", 1, 2, 3, "");
+            var oTime = new DateTime(2026, 12, 13, 10, 0, 0);
+            var oDevice = await OpenAsync(new VersionExt("ucCtrl", 2, 0, 0, ""), request =>
+            {
+                byte[] cmd = request.Take(4).ToArray();
+                switch (BitConverter.ToUInt16(request, 0))
+                {
+                    case 0x0000: return cmd; // connect without a secured session
+                    case 0x0100: return Concat(cmd, oModule.GetBytes()); // module version
+                    case 0x010D: return Concat(cmd, new byte[] { 1 }); // debug flag
+                    case 0x0004: return Concat(cmd, BitConverter.GetBytes((uint)(oTime - new DateTime(2000, 1, 1)).TotalSeconds));
+                    default: return new byte[] { 0xF0, 0x02, 0, 0, 3, 0, (byte)'b', (byte)'a', (byte)'d' }; // index out of range
+                }
+            });
+            try
+            {
+                Assert.True(oDevice.IsOpen);
+                Assert.True(oDevice.IsDebug);
+                var oProtocol = oDevice.GetProtocol<ucCtrl.ucCtrl.Protocol.ucCtrlProtocol>();
+                Assert.Equal(oTime, await oProtocol.GetTimeAsync());
+                Assert.Equal(oModule, await oProtocol.GetModuleVersionAsync());
+                var oError = await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(() => oDevice.Protocol.TraceStartAsync());
+                Assert.Contains("bad", oError.Message);
+            }
+            finally
+            {
+                await oDevice.ThreadSafeCloseAsync();
+            }
+            Assert.False(oDevice.IsOpen);
+        }
+
+        [Fact]
+        public async Task AV1DeviceErrorAnswerRaisesItsException()
+        {
+            var oDevice = await OpenAsync(new VersionExt(ucCtrlProtocolV1.DeviceInternalSerial, 1, 0, 0, ""), request =>
+            {
+                if (request[0] == (byte)ucCtrlFunc.service_call)
+                    return Concat(new byte[] { 0x03, 4, 0 }, Encoding.ASCII.GetBytes("TRUE"));
+                // error 1 (index out of range), its code again and the message
+                return Concat(new byte[] { 0x8F }, BitConverter.GetBytes(1u), BitConverter.GetBytes(1u), new byte[] { 4, 0 }, Encoding.ASCII.GetBytes("none"));
+            });
+            try
+            {
+                Assert.True(oDevice.IsDebug);
+                var oError = await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(
+                    () => oDevice.GetProtocol<ucCtrlProtocolV1>().RebootAsync((uint)ucCtrlReboot.Mode_JumpBoloWithAck));
+                Assert.Contains("none", oError.Message);
+                await Assert.ThrowsAsync<ucCtrl.ucCtrl.Protocol.RequestNotSupportedException>(() => oDevice.Protocol.MemGetInfoAsync());
+            }
+            finally
+            {
+                await oDevice.ThreadSafeCloseAsync();
+            }
+        }
+
+        [Fact]
+        public void TheDeviceCollectorRefusesToStartWithoutTheDongle()
+        {
+            Assert.False(FakeDongle.CheckRights());
+            Assert.Throws<InvalidFakeRightsException>(() => DeviceCollector.Instance);
+        }
+
+        #region firmware images
+        static readonly VersionExt ImageVersion = new VersionExt("App", 3, 1, 7, "");
+        static readonly byte[] Payload = Enumerable.Range(0, 40).Select(i => (byte)(i * 7)).ToArray();
+
+        /// <summary>An updater image: header, payload, then its "FINF" record.</summary>
+        static byte[] UpdaterImage()
+        {
+            var oInfo = new MemoryStream();
+            var oInfoWriter = new BinaryWriter(oInfo);
+            oInfoWriter.Write(Encoding.ASCII.GetBytes("FINF"));
+            oInfoWriter.Write(new byte[] { 2, 0, 0, 0 });
+            oInfoWriter.Write((uint)FirmwareType.Application);
+            oInfoWriter.Write(ImageVersion.GetBytes());
+            oInfoWriter.Write(0u);
+            foreach (string sText in new[] { "Board", "App", "", "", "", "" })
+                oInfoWriter.Write(Encoding.UTF8.GetBytes(sText + "\0"));
+            var oImage = new MemoryStream();
+            var oWriter = new BinaryWriter(oImage);
+            oWriter.Write(ImageVersion.GetBytes());
+            oWriter.Write(new byte[16 + 32]);
+            oWriter.Write((uint)Payload.Length);
+            oWriter.Write((uint)Payload.Length);
+            oWriter.Write((uint)oInfo.Length);
+            oWriter.Write(0u);
+            oWriter.Write(Payload);
+            oWriter.Write(oInfo.ToArray());
+            return oImage.ToArray();
+        }
+
+        static string HexLine(ushort nAddress, byte byType, byte[] aData)
+        {
+            byte[] aRecord = Concat(new[] { (byte)aData.Length, (byte)(nAddress >> 8), (byte)nAddress, byType }, aData);
+            byte bySum = (byte)(-aRecord.Sum(b => b));
+            return ":" + BitConverter.ToString(Concat(aRecord, new[] { bySum })).Replace("-", "");
+        }
+
+        /// <summary>The image as Intel HEX at 0x08004000.</summary>
+        static byte[] IntelHex(byte[] aImage)
+        {
+            var oLines = new List<string> { HexLine(0, 4, new byte[] { 0x08, 0x00 }) };
+            for (int i = 0; i < aImage.Length; i += 16)
+                oLines.Add(HexLine((ushort)(0x4000 + i), 0, aImage.Skip(i).Take(16).ToArray()));
+            oLines.Add(HexLine(0, 1, new byte[0]));
+            return Encoding.ASCII.GetBytes(string.Join("\r\n", oLines) + "\r\n");
+        }
+
+        /// <summary>A .seex file: version section, then the hex section GZip-packed, NibbleXOR-coded, with its MD5.</summary>
+        static byte[] SeeHex(byte[] aHex, bool bBadHash)
+        {
+            var oPacked = new MemoryStream();
+            using (var oZip = new GZipStream(oPacked, CompressionMode.Compress))
+                oZip.Write(aHex, 0, aHex.Length);
+            byte[] aCoded = Crypt.Encrypt(oPacked.ToArray(), CryptTypes.NibbleXOR);
+            byte[] aHash = MD5.Create().ComputeHash(aCoded);
+            if (bBadHash)
+                aHash[0] ^= 0xFF;
+            var oFile = new MemoryStream();
+            var oWriter = new BinaryWriter(oFile);
+            oWriter.Write(0u);
+            oWriter.Write(4u);
+            oWriter.Write(new byte[] { 1, 0, 0, 0 });
+            oWriter.Write(2u | 0x80000000u | 0x40000000u | 0x20000000u);
+            oWriter.Write((uint)(aHash.Length + aCoded.Length));
+            oWriter.Write(aHash);
+            oWriter.Write(aCoded);
+            return oFile.ToArray();
+        }
+
+        static IImage[] Parse(string sExtension, byte[] aFile)
+        {
+            UpdaterIfImageFactory.Setup();
+            string sPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + sExtension);
+            File.WriteAllBytes(sPath, aFile);
+            try
+            {
+                return ImageFactoryProvider.ParseImage(sPath);
+            }
+            finally
+            {
+                File.Delete(sPath);
+            }
+        }
+
+        [Fact]
+        public void BinHexAndSeeHexFilesGiveTheImage()
+        {
+            byte[] aImage = UpdaterImage();
+            foreach (var oFile in new[] { Parse(".bin", aImage), Parse(".hex", IntelHex(aImage)), Parse(".seex", SeeHex(IntelHex(aImage), false)) })
+            {
+                var oImage = Assert.IsType<UpdaterIfImage>(Assert.Single(oFile));
+                Assert.Equal(ImageVersion, oImage.Version);
+                Assert.Equal(FirmwareType.Application, oImage.Type);
+                Assert.Equal("Board", oImage.Device);
+                Assert.Equal(80u, oImage.Info.ImageDataOffset);
+                Assert.Equal(Payload, oImage.Data.Skip(80).Take(Payload.Length));
+            }
+            // The hex file's data starts at its first address, 0x08004000.
+            Assert.Equal(aImage, ucCtrl.UpdaterIf.Data.Images.HexFileParser.HexToBin(IntelHex(aImage)).Data);
+            Assert.Equal(0x08004000u, ucCtrl.UpdaterIf.Data.Images.HexFileParser.HexToBin(IntelHex(aImage)).BaseAddress);
+        }
+
+        [Fact]
+        public void ASeeHexFileWithAWrongHashIsRefused()
+        {
+            var oError = Assert.Throws<IOException>(() => Parse(".seex", SeeHex(IntelHex(UpdaterImage()), true)));
+            Assert.Equal("Invalid hash", oError.Message);
+        }
+        #endregion
+    }
+}
