@@ -42,17 +42,21 @@ namespace Tests
             public uint PacketLen => 64;
             public bool IsOpen => true;
 
+            /// <summary>What the device sends unasked.</summary>
+            public void Answer(byte[] answer)
+            {
+                _answers.Enqueue(answer);
+                _count.Release();
+            }
+
             public Task SendAsync(MemoryStream msg, CancellationToken Token) => SendAsync(msg);
 
             public Task SendAsync(MemoryStream msg)
             {
                 // An empty packet asks for the protocol version.
-                byte[] answer = msg == null ? _version.GetBytes() : _device(msg.ToArray());
+                byte[] answer = msg == null ? _version?.GetBytes() : _device?.Invoke(msg.ToArray());
                 if (answer != null)
-                {
-                    _answers.Enqueue(answer);
-                    _count.Release();
-                }
+                    Answer(answer);
                 return Task.CompletedTask;
             }
 
@@ -71,9 +75,11 @@ namespace Tests
             public DeviceCarrier(VersionExt version, Func<byte[], byte[]> device)
             {
                 Cmd = new DeviceChannel(version, device);
-                Data = Cmd;
+                Data = new DeviceChannel(null, null);
             }
 
+            public DeviceChannel CmdChannel => (DeviceChannel)Cmd;
+            public DeviceChannel DataChannel => (DeviceChannel)Data;
             public override string Serial => "0001";
             public override IEnumerable<Tuple<string, string>> Description => Enumerable.Empty<Tuple<string, string>>();
             public override Task UpdateDescriptionsAsync() => Task.CompletedTask;
@@ -89,12 +95,98 @@ namespace Tests
 
         static byte[] Concat(params byte[][] parts) => parts.SelectMany(part => part).ToArray();
 
-        static async Task<ucCtrlDevice> OpenAsync(VersionExt protocol, Func<byte[], byte[]> device)
+        static Task<ucCtrlDevice> OpenAsync(VersionExt protocol, Func<byte[], byte[]> device) => OpenAsync(new DeviceCarrier(protocol, device));
+
+        static async Task<ucCtrlDevice> OpenAsync(DeviceCarrier carrier)
         {
-            var oDevice = new ucCtrlDevice(new DeviceCarrier(protocol, device));
+            var oDevice = new ucCtrlDevice(carrier);
             await oDevice.InitAsync();
             await oDevice.ThreadSafeOpenAsync();
             return oDevice;
+        }
+
+        static readonly VersionExt V2 = new VersionExt("ucCtrl", 2, 0, 0, "");
+
+        /// <summary>AES-128 in CFB mode with 128-bit feedback, as the V2 protocol uses it.</summary>
+        static byte[] Aes(byte[] aKey, byte[] aIV, byte[] aData, bool bEncrypt, PaddingMode ePadding)
+        {
+            using (var oAes = new RijndaelManaged { BlockSize = 128, KeySize = 128, Key = aKey, IV = aIV, Mode = CipherMode.CFB, FeedbackSize = 128, Padding = ePadding })
+            using (var oResult = new MemoryStream())
+            {
+                using (var oStream = new CryptoStream(oResult, bEncrypt ? oAes.CreateEncryptor() : oAes.CreateDecryptor(), CryptoStreamMode.Write))
+                    oStream.Write(aData, 0, aData.Length);
+                return oResult.ToArray();
+            }
+        }
+
+        class TestKey : SEE.Cryptography.IKey
+        {
+            public string Name => "TestKey";
+            public uint Version => 1;
+            public byte[] Key { get; } = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+        }
+
+        /// <summary>
+        /// A V2 device with a secured session: it sends its session key under the named key, checks
+        /// the challenge that comes back, and sends its memory list encrypted under the session key.
+        /// </summary>
+        static DeviceCarrier SecureDevice(byte[] aKey, string sKeyName)
+        {
+            byte[] aSessionKey = Enumerable.Range(100, 16).Select(i => (byte)i).ToArray();
+            byte[] aChallenge = null;
+            DeviceCarrier oCarrier = null;
+            oCarrier = new DeviceCarrier(V2, request =>
+            {
+                byte[] cmd = request.Take(4).ToArray();
+                switch (BitConverter.ToUInt32(request, 0))
+                {
+                    case 0x00000000:
+                        aChallenge = request.Skip(4).ToArray();
+                        byte[] aIV = Enumerable.Repeat((byte)7, 16).ToArray();
+                        return Concat(cmd, aIV, Aes(aKey, aIV, aSessionKey, true, PaddingMode.None), Encoding.ASCII.GetBytes(sKeyName + "\0"), BitConverter.GetBytes(1u));
+                    case 0x00010000:
+                        byte[] aBack = Aes(aSessionKey, request.Skip(4).Take(16).ToArray(), request.Skip(20).ToArray(), false, PaddingMode.None);
+                        return aBack.SequenceEqual(aChallenge) ? cmd : new byte[] { 0xF0, 0x01, 0, 0 };
+                    case 0x00000100: return Concat(cmd, new VersionExt("None", 0, 0, 0, "").GetBytes());
+                    case 0x0000010D: return Concat(cmd, new byte[] { 0 });
+                    case 0x00000102:
+                        byte[] aDataIV = Enumerable.Repeat((byte)9, 16).ToArray();
+                        byte[] aList = Concat(BitConverter.GetBytes(1u), BitConverter.GetBytes(4096u), BitConverter.GetBytes(3u), new byte[] { 5, 0 }, Encoding.ASCII.GetBytes("FLASH"));
+                        oCarrier.CmdChannel.Answer(Concat(new byte[] { 0xE0, 0x04, 0, 0 }, cmd, BitConverter.GetBytes(1u), aDataIV));
+                        oCarrier.DataChannel.Answer(Aes(aSessionKey, aDataIV, aList, true, PaddingMode.PKCS7));
+                        return Concat(cmd, BitConverter.GetBytes((uint)aList.Length));
+                    default: return new byte[] { 0xF0, 0x02, 0, 0 };
+                }
+            });
+            return oCarrier;
+        }
+
+        [Fact]
+        public async Task AV2DeviceConnectsWithARegisteredKeyAndSendsItsDataEncrypted()
+        {
+            var oKey = new TestKey();
+            SEE.Cryptography.KeyManager.Register(oKey);
+            try
+            {
+                var oDevice = await OpenAsync(SecureDevice(oKey.Key, oKey.Name));
+                try
+                {
+                    var oMemory = Assert.Single(await oDevice.Protocol.MemGetInfoAsync());
+                    Assert.Equal("FLASH", oMemory.Name);
+                    Assert.Equal(4096u, oMemory.Size);
+                    Assert.Equal(3u, oMemory.ID);
+                }
+                finally
+                {
+                    await oDevice.ThreadSafeCloseAsync();
+                }
+                // A device that names a key this system doesn't hold isn't connected.
+                await Assert.ThrowsAsync<ucCtrlDeviceConnectKeyMissingException>(() => OpenAsync(SecureDevice(oKey.Key, "OtherKey")));
+            }
+            finally
+            {
+                SEE.Cryptography.KeyManager.Unregister(oKey);
+            }
         }
 
         [Fact]
