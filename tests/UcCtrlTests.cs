@@ -248,6 +248,43 @@ namespace Tests
         }
 
         [Fact]
+        public async Task ACmdIfCallGoesOverTheDevicesProtocol()
+        {
+            ucCtrl.CmdIf.CmdIfFactory.Setup();
+            try
+            {
+                var oDevice = await OpenAsync(V2, request =>
+                {
+                    byte[] cmd = request.Take(4).ToArray();
+                    switch (BitConverter.ToUInt16(request, 0))
+                    {
+                        case 0x0000: return cmd;
+                        case 0x0100: return Concat(cmd, new VersionExt("CmdIf", 2, 0, 0, "").GetBytes());
+                        case 0x010D: return Concat(cmd, new byte[] { 0 });
+                        case 0x051C: return Concat(cmd, request.Skip(4).Reverse().ToArray()); // module 5: its data back, reversed
+                        default: return new byte[] { 0xF0, 0x02, 0, 0 };
+                    }
+                });
+                try
+                {
+                    var oCmdIf = oDevice.GetModule<ucCtrl.CmdIf.ICmdIfModule>();
+                    Assert.Equal(ucCtrlDevice.eStdModule.CmdIf, oCmdIf.ModuleType);
+                    byte[] aAnswer = await oCmdIf.CmdIfProtocol.CallAsync(new ucCtrl.CmdIf.Protocol.CmdIfCommand(5, 7, new byte[] { 1, 2, 3 }), reader => reader.ReadBytes(3));
+                    Assert.Equal(new byte[] { 3, 2, 1 }, aAnswer);
+                    await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(() => oCmdIf.CmdIfProtocol.CallAsync(6, 1));
+                }
+                finally
+                {
+                    await oDevice.ThreadSafeCloseAsync();
+                }
+            }
+            finally
+            {
+                ModuleFactory.Clear();
+            }
+        }
+
+        [Fact]
         public void TheDeviceCollectorRefusesToStartWithoutTheDongle()
         {
             Assert.False(FakeDongle.CheckRights());
