@@ -51,12 +51,17 @@ namespace Tests
 
             public Task SendAsync(MemoryStream msg, CancellationToken Token) => SendAsync(msg);
 
+            /// <summary>What a data channel got.</summary>
+            public MemoryStream Received { get; } = new MemoryStream();
+
             public Task SendAsync(MemoryStream msg)
             {
                 // An empty packet asks for the protocol version.
                 byte[] answer = msg == null ? _version?.GetBytes() : _device?.Invoke(msg.ToArray());
                 if (answer != null)
                     Answer(answer);
+                else if (msg != null && _device == null)
+                    msg.CopyTo(Received);
                 return Task.CompletedTask;
             }
 
@@ -272,6 +277,71 @@ namespace Tests
                     byte[] aAnswer = await oCmdIf.CmdIfProtocol.CallAsync(new ucCtrl.CmdIf.Protocol.CmdIfCommand(5, 7, new byte[] { 1, 2, 3 }), reader => reader.ReadBytes(3));
                     Assert.Equal(new byte[] { 3, 2, 1 }, aAnswer);
                     await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(() => oCmdIf.CmdIfProtocol.CallAsync(6, 1));
+                }
+                finally
+                {
+                    await oDevice.ThreadSafeCloseAsync();
+                }
+            }
+            finally
+            {
+                ModuleFactory.Clear();
+            }
+        }
+
+        [Fact]
+        public async Task TheUpdaterWritesAnImageAndItsVerifyFindsAChange()
+        {
+            var oImage = (UpdaterIfImage)Assert.Single(Parse(".bin", UpdaterImage()));
+            byte[] aFlash = null;
+            DeviceCarrier oCarrier = null;
+            oCarrier = new DeviceCarrier(V2, request =>
+            {
+                byte[] cmd = request.Take(4).ToArray();
+                switch (BitConverter.ToUInt32(request, 0))
+                {
+                    case 0x00000000: return cmd;
+                    case 0x00000100: return Concat(cmd, new VersionExt("UpdateIf", 1, 0, 0, "").GetBytes());
+                    case 0x0000010D: return Concat(cmd, new byte[] { 0 });
+                    case 0x00000011: // firmware info: a version 2 record with length-prefixed strings
+                        var oInfo = new BinaryWriter(new MemoryStream());
+                        oInfo.Write(Encoding.ASCII.GetBytes("FINF"));
+                        oInfo.Write(new byte[] { 2, 0, 0, 0 });
+                        oInfo.Write((uint)FirmwareType.Application);
+                        oInfo.Write(ImageVersion.GetBytes());
+                        oInfo.Write(0u);
+                        foreach (string sText in new[] { "Board", "App", "", "", "", "" })
+                            oInfo.Write(Concat(BitConverter.GetBytes((ushort)sText.Length), Encoding.ASCII.GetBytes(sText)));
+                        return Concat(cmd, ((MemoryStream)oInfo.BaseStream).ToArray());
+                    case 0x000000A0: // write: the data follows on the data channel
+                        oCarrier.DataChannel.Received.SetLength(0);
+                        return Concat(new byte[] { 0xE0, 0x04, 0, 0 }, cmd, BitConverter.GetBytes(0u));
+                    case 0x000005E0: // end of the sent data
+                        aFlash = oCarrier.DataChannel.Received.ToArray();
+                        return Concat(request.Skip(4).Take(4).ToArray(), BitConverter.GetBytes((uint)aFlash.Length));
+                    case 0x000000A1: // read back
+                        oCarrier.CmdChannel.Answer(Concat(new byte[] { 0xE0, 0x04, 0, 0 }, cmd, BitConverter.GetBytes(0u)));
+                        for (int i = 0; i <= aFlash.Length; i += 64)
+                            oCarrier.DataChannel.Answer(aFlash.Skip(i).Take(64).ToArray());
+                        return Concat(cmd, BitConverter.GetBytes((uint)aFlash.Length));
+                    default: return new byte[] { 0xF0, 0x02, 0, 0 };
+                }
+            });
+            ucCtrl.UpdaterIf.UpdateIfFactory.Setup();
+            try
+            {
+                var oDevice = await OpenAsync(oCarrier);
+                try
+                {
+                    var oUpdater = oDevice.GetModuleProtocol<ucCtrl.UpdateIf.UpdaterIf.Protocol.UpdaterIfProtocol>();
+                    var oInfo = await oUpdater.FirmwareInfoGetAsync((byte)ucCtrl.UpdateIf.UpdaterIf.Protocol.UpdaterIfProtocol.ImageID.Application);
+                    Assert.Equal(ImageVersion, oInfo.FwVersion);
+                    Assert.Equal("App", oInfo.Name);
+                    Assert.True(await oUpdater.WriteImageAsync(oImage));
+                    Assert.Equal(oImage.Data, aFlash);
+                    Assert.True(await oUpdater.VerifyImageAsync(oImage));
+                    aFlash[100] ^= 0xFF;
+                    Assert.False(await oUpdater.VerifyImageAsync(oImage));
                 }
                 finally
                 {
