@@ -354,6 +354,82 @@ namespace Tests
             }
         }
 
+        static byte[] IdString(uint nHandle, string sText) => Concat(BitConverter.GetBytes(nHandle), BitConverter.GetBytes((ushort)sText.Length), Encoding.UTF8.GetBytes(sText));
+
+        /// <summary>
+        /// A V2 device with a ConfigIf module: folder "General" (0x02010000) holds the UInt16
+        /// property "Volume" (0x02010001), folder "Radio" (0x02020000) hangs below it.
+        /// </summary>
+        static Func<byte[], byte[]> ConfigIfDevice(Func<ushort> volume, Action<ushort> setVolume)
+        {
+            byte[] aFolder(uint nHandle, byte byLevel, string sName) => Concat(BitConverter.GetBytes(nHandle), new[] { byLevel }, new byte[2], new byte[1], new byte[8], IdString(0x00000101, sName));
+            byte[] aVolume = Concat(BitConverter.GetBytes(0x02010001u), new byte[2], new byte[] { 0x06, 0x01, 0x02, 0x00 }, new byte[4], new byte[2], new byte[16], IdString(0x00000102, "Volume"), IdString(0, "%"));
+            byte[] aOutOfRange = { 0xF0, 0x02, 0, 0 };
+            return request =>
+            {
+                byte[] cmd = request.Take(4).ToArray();
+                switch (BitConverter.ToUInt32(request, 0))
+                {
+                    case 0x00000000: return cmd;
+                    case 0x00000100: return Concat(cmd, new VersionExt("ConfigIf", 1, 0, 0, "").GetBytes());
+                    case 0x0000010D: return Concat(cmd, new byte[] { 0 });
+                    case 0x00000030: // folder by index
+                        switch (BitConverter.ToUInt16(request, 4))
+                        {
+                            case 0: return Concat(cmd, aFolder(0x02010000, 0, "General"));
+                            case 1: return Concat(cmd, aFolder(0x02020000, 1, "Radio"));
+                            default: return aOutOfRange;
+                        }
+                    case 0x00000031: // property by folder and index, or by its handle
+                        uint nHandle = BitConverter.ToUInt32(request, 4);
+                        bool bIsVolume = request.Length == 10 ? nHandle == 0x02010000 && BitConverter.ToUInt16(request, 8) == 0 : nHandle == 0x02010001;
+                        return bIsVolume ? Concat(cmd, aVolume) : aOutOfRange;
+                    case 0x00000033: return Concat(cmd, BitConverter.GetBytes(volume()));
+                    case 0x00000034: // flags, handle, value
+                        setVolume(BitConverter.ToUInt16(request, 9));
+                        return Concat(cmd, BitConverter.GetBytes(volume()));
+                    default: return aOutOfRange;
+                }
+            };
+        }
+
+        [Fact]
+        public async Task TheConfigIfModuleReadsTheTreeAndWritesAValue()
+        {
+            ushort nVolume = 40;
+            ucCtrl.ConfigIf.ConfigIfFactory.Setup();
+            try
+            {
+                var oDevice = await OpenAsync(V2, ConfigIfDevice(() => nVolume, value => nVolume = value));
+                try
+                {
+                    var oConfigIf = oDevice.GetModule<ucCtrl.ConfigIf.IConfigIfModule>().ConfigIfProtocol;
+                    var oRoot = await oConfigIf.TreeGetAsync();
+                    var oGeneral = Assert.Single(oRoot.Children);
+                    Assert.Equal("General", oGeneral.Folder.Name.Value);
+                    Assert.Equal("Radio", Assert.Single(oGeneral.Children).Folder.Name.Value);
+                    var oProperty = Assert.Single(oGeneral.Folder.Properties);
+                    Assert.Equal("Volume", oProperty.Name.Value);
+                    Assert.Equal(ucCtrl.ConfigIf.Data.eDataType.UInt16, oProperty.DataType);
+                    Assert.Equal((ushort)40, await oConfigIf.PropertyValueObjectGetAsync(oProperty));
+
+                    byte[] aAnswer = await oConfigIf.PropertyValueSet(oProperty, BitConverter.GetBytes((ushort)55), 0, 2);
+                    Assert.Equal(55, nVolume);
+                    Assert.Equal(BitConverter.GetBytes((ushort)55), aAnswer);
+
+                    await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(() => oConfigIf.PropertyGetAsync(new ucCtrl.ConfigIf.Data.UInt32Handle(0x02010009)));
+                }
+                finally
+                {
+                    await oDevice.ThreadSafeCloseAsync();
+                }
+            }
+            finally
+            {
+                ModuleFactory.Clear();
+            }
+        }
+
         [Fact]
         public void TheDeviceCollectorRefusesToStartWithoutTheDongle()
         {
