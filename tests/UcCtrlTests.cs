@@ -229,12 +229,14 @@ namespace Tests
         }
 
         [Fact]
-        public async Task AV1DeviceErrorAnswerRaisesItsException()
+        public async Task AV1DeviceChangesItsModuleAndItsErrorAnswerRaisesItsException()
         {
             var oDevice = await OpenAsync(new VersionExt(ucCtrlProtocolV1.DeviceInternalSerial, 1, 0, 0, ""), request =>
             {
                 if (request[0] == (byte)ucCtrlFunc.service_call)
                     return Concat(new byte[] { 0x03, 4, 0 }, Encoding.ASCII.GetBytes("TRUE"));
+                if (request[0] == (byte)ucCtrlFunc.change_module)
+                    return new byte[] { 0x02, request[1] };
                 // error 1 (index out of range), its code again and the message
                 return Concat(new byte[] { 0x8F }, BitConverter.GetBytes(1u), BitConverter.GetBytes(1u), new byte[] { 4, 0 }, Encoding.ASCII.GetBytes("none"));
             });
@@ -245,11 +247,19 @@ namespace Tests
                     () => oDevice.GetProtocol<ucCtrlProtocolV1>().RebootAsync((uint)ucCtrlReboot.Mode_JumpBoloWithAck));
                 Assert.Contains("none", oError.Message);
                 await Assert.ThrowsAsync<ucCtrl.ucCtrl.Protocol.RequestNotSupportedException>(() => oDevice.Protocol.MemGetInfoAsync());
+
+                // A module change that the device echoes is told as an event.
+                var oEvents = new List<ucCtrlDeviceEventType>();
+                oDevice.Event += (control, ev) => oEvents.Add(((IucControlEvent)ev).Type);
+                Assert.True(await oDevice.SetModuleAsync((uint)ucCtrlModule.CmdDecoderIf));
+                Assert.Equal(ucCtrlDeviceEventType.ModuleChanged, Assert.Single(oEvents));
             }
             finally
             {
                 await oDevice.ThreadSafeCloseAsync();
             }
+            // A carrier of a protocol version no protocol knows isn't opened.
+            await Assert.ThrowsAsync<ucCtrl.ucCtrl.Protocol.UnknownProtocolException>(() => OpenAsync(new VersionExt("Other", 1, 0, 0, ""), request => null));
         }
 
         [Fact]

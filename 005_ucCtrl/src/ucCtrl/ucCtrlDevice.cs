@@ -142,10 +142,10 @@ namespace ucCtrl.ucCtrl
             if (IsOpen)
                 return;
             await _carrier.OpenAsync();
-            _protocol = Factory.Create(this, _carrier);
-            await _protocol.StartAsync(_carrier);
             try
             {
+                _protocol = Factory.Create(this, _carrier);
+                await _protocol.StartAsync(_carrier);
                 await _protocol.ConnectAsync();
                 try
                 {
@@ -168,11 +168,12 @@ namespace ucCtrl.ucCtrl
 
         private async Task CloseAsync(bool disconnected)
         {
-            if (_protocol == null)
-                return;
-            await StopModuleAsync();
-            await _protocol.StopAsync();
-            _protocol = null;
+            if (_protocol != null)
+            {
+                await StopModuleAsync();
+                await _protocol.StopAsync();
+                _protocol = null;
+            }
             if (!disconnected)
                 await _carrier.CloseAsync();
         }
