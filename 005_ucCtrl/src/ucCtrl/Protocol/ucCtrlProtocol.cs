@@ -242,8 +242,8 @@ namespace ucCtrl.ucCtrl.Protocol
         }
 
         public Task<T> DataIOAsync<T>(IucCtrlCmd cmd, Action<BinaryWriter> wrAction, Func<SysAnswer, BinaryReader, T> func, IAction action = default) => DataIOAsync(new ucCtrlRequest(cmd), wrAction, func, action);
-        public Task<T> DataIOAsync<T>(IucCtrlCmd cmd, Action<Stream> wrAction, Func<SysAnswer, Stream, T> func, IAction action = default) => DataIOAsync<T>(new ucCtrlRequest(cmd), Written(wrAction), (answer, received) => func(answer, received), action);
-        public Task<T> DataIOAsync<T>(IucCtrlCmd cmd, Action<BinaryWriter> wrAction, Func<SysAnswer, Stream, T> func, IAction action = default) => DataIOAsync<T>(new ucCtrlRequest(cmd), Written(wrAction), (answer, received) => func(answer, received), action);
+        public Task<T> DataIOAsync<T>(IucCtrlCmd cmd, Action<Stream> wrAction, Func<SysAnswer, Stream, T> func, IAction action = default) => DataIOAsync<T>(new ucCtrlRequest(cmd), Written(wrAction), func, action);
+        public Task<T> DataIOAsync<T>(IucCtrlCmd cmd, Action<BinaryWriter> wrAction, Func<SysAnswer, Stream, T> func, IAction action = default) => DataIOAsync<T>(new ucCtrlRequest(cmd), Written(wrAction), func, action);
         public Task DataIOAsync(IucCtrlCmd cmd, Action<BinaryWriter> wrAction, Action<SysAnswer, Stream> rdAction, IAction action = default) => DataIOAsync<bool>(new ucCtrlRequest(cmd), Written(wrAction), (answer, received) => { rdAction(answer, received); return true; }, action);
         public Task DataIOAsync(IucCtrlCmd cmd, Action<BinaryWriter> wrAction, Action<SysAnswer, BinaryReader> rdAction, IAction action = default) => DataIOAsync<bool>(new ucCtrlRequest(cmd), Written(wrAction), (answer, received) => { rdAction(answer, new BinaryReader(received)); return true; }, action);
         public Task<T> DataIOAsync<T>(ucCtrlRequest request, Action<BinaryWriter> wrAction, Func<SysAnswer, BinaryReader, T> func, IAction action = default) => DataIOAsync<T>(request, Written(wrAction), (answer, received) => func(answer, new BinaryReader(received)), action);
