@@ -112,6 +112,22 @@ namespace Tests
 
         static readonly VersionExt V2 = new VersionExt("ucCtrl", 2, 0, 0, "");
 
+        /// <summary>
+        /// A V2 device that connects without a secured session and tells its module version and
+        /// debug flag; its other requests (and their command) go to its module.
+        /// </summary>
+        static Func<byte[], byte[]> V2Device(VersionExt oModule, Func<byte[], byte[], byte[]> module, bool bDebug = false) => request =>
+        {
+            byte[] cmd = request.Take(4).ToArray();
+            switch (BitConverter.ToUInt32(request, 0))
+            {
+                case 0x00000000: return cmd;
+                case 0x00000100: return Concat(cmd, oModule.GetBytes());
+                case 0x0000010D: return Concat(cmd, new[] { (byte)(bDebug ? 1 : 0) });
+                default: return module(request, cmd);
+            }
+        };
+
         /// <summary>AES-128 in CFB mode with 128-bit feedback, as the V2 protocol uses it.</summary>
         static byte[] Aes(byte[] aKey, byte[] aIV, byte[] aData, bool bEncrypt, PaddingMode ePadding)
         {
@@ -199,18 +215,12 @@ namespace Tests
         {
             var oModule = new VersionExt("CmdIf", 1, 2, 3, "");
             var oTime = new DateTime(2026, 12, 13, 10, 0, 0);
-            var oDevice = await OpenAsync(new VersionExt("ucCtrl", 2, 0, 0, ""), request =>
+            var oDevice = await OpenAsync(V2, V2Device(oModule, (request, cmd) =>
             {
-                byte[] cmd = request.Take(4).ToArray();
-                switch (BitConverter.ToUInt16(request, 0))
-                {
-                    case 0x0000: return cmd; // connect without a secured session
-                    case 0x0100: return Concat(cmd, oModule.GetBytes()); // module version
-                    case 0x010D: return Concat(cmd, new byte[] { 1 }); // debug flag
-                    case 0x0004: return Concat(cmd, BitConverter.GetBytes((uint)(oTime - new DateTime(2000, 1, 1)).TotalSeconds));
-                    default: return new byte[] { 0xF0, 0x02, 0, 0, 3, 0, (byte)'b', (byte)'a', (byte)'d' }; // index out of range
-                }
-            });
+                if (BitConverter.ToUInt32(request, 0) == 0x00000004) // time
+                    return Concat(cmd, BitConverter.GetBytes((uint)(oTime - new DateTime(2000, 1, 1)).TotalSeconds));
+                return new byte[] { 0xF0, 0x02, 0, 0, 3, 0, (byte)'b', (byte)'a', (byte)'d' }; // index out of range
+            }, true));
             try
             {
                 Assert.True(oDevice.IsOpen);
@@ -268,18 +278,12 @@ namespace Tests
             ucCtrl.CmdIf.CmdIfFactory.Setup();
             try
             {
-                var oDevice = await OpenAsync(V2, request =>
+                var oDevice = await OpenAsync(V2, V2Device(new VersionExt("CmdIf", 2, 0, 0, ""), (request, cmd) =>
                 {
-                    byte[] cmd = request.Take(4).ToArray();
-                    switch (BitConverter.ToUInt16(request, 0))
-                    {
-                        case 0x0000: return cmd;
-                        case 0x0100: return Concat(cmd, new VersionExt("CmdIf", 2, 0, 0, "").GetBytes());
-                        case 0x010D: return Concat(cmd, new byte[] { 0 });
-                        case 0x051C: return Concat(cmd, request.Skip(4).Reverse().ToArray()); // module 5: its data back, reversed
-                        default: return new byte[] { 0xF0, 0x02, 0, 0 };
-                    }
-                });
+                    if (BitConverter.ToUInt16(request, 0) == 0x051C) // module 5: its data back, reversed
+                        return Concat(cmd, request.Skip(4).Reverse().ToArray());
+                    return new byte[] { 0xF0, 0x02, 0, 0 };
+                }));
                 try
                 {
                     var oCmdIf = oDevice.GetModule<ucCtrl.CmdIf.ICmdIfModule>();
@@ -305,14 +309,10 @@ namespace Tests
             var oImage = (UpdaterIfImage)Assert.Single(Parse(".bin", UpdaterImage()));
             byte[] aFlash = null;
             DeviceCarrier oCarrier = null;
-            oCarrier = new DeviceCarrier(V2, request =>
+            oCarrier = new DeviceCarrier(V2, V2Device(new VersionExt("UpdateIf", 1, 0, 0, ""), (request, cmd) =>
             {
-                byte[] cmd = request.Take(4).ToArray();
                 switch (BitConverter.ToUInt32(request, 0))
                 {
-                    case 0x00000000: return cmd;
-                    case 0x00000100: return Concat(cmd, new VersionExt("UpdateIf", 1, 0, 0, "").GetBytes());
-                    case 0x0000010D: return Concat(cmd, new byte[] { 0 });
                     case 0x00000011: // firmware info: a version 2 record with length-prefixed strings
                         var oInfo = new BinaryWriter(new MemoryStream());
                         oInfo.Write(Encoding.ASCII.GetBytes("FINF"));
@@ -336,7 +336,7 @@ namespace Tests
                         return Concat(cmd, BitConverter.GetBytes((uint)aFlash.Length));
                     default: return new byte[] { 0xF0, 0x02, 0, 0 };
                 }
-            });
+            }));
             ucCtrl.UpdaterIf.UpdateIfFactory.Setup();
             try
             {
@@ -375,14 +375,10 @@ namespace Tests
             byte[] aFolder(uint nHandle, byte byLevel, string sName) => Concat(BitConverter.GetBytes(nHandle), new[] { byLevel }, new byte[2], new byte[1], new byte[8], IdString(0x00000101, sName));
             byte[] aVolume = Concat(BitConverter.GetBytes(0x02010001u), new byte[2], new byte[] { 0x06, 0x01, 0x02, 0x00 }, new byte[4], new byte[2], new byte[16], IdString(0x00000102, "Volume"), IdString(0, "%"));
             byte[] aOutOfRange = { 0xF0, 0x02, 0, 0 };
-            return request =>
+            return V2Device(new VersionExt("ConfigIf", 1, 0, 0, ""), (request, cmd) =>
             {
-                byte[] cmd = request.Take(4).ToArray();
                 switch (BitConverter.ToUInt32(request, 0))
                 {
-                    case 0x00000000: return cmd;
-                    case 0x00000100: return Concat(cmd, new VersionExt("ConfigIf", 1, 0, 0, "").GetBytes());
-                    case 0x0000010D: return Concat(cmd, new byte[] { 0 });
                     case 0x00000030: // folder by index
                         switch (BitConverter.ToUInt16(request, 4))
                         {
@@ -400,7 +396,7 @@ namespace Tests
                         return Concat(cmd, BitConverter.GetBytes(volume()));
                     default: return aOutOfRange;
                 }
-            };
+            });
         }
 
         [Fact]
