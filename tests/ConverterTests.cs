@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>007's value converters (PropertyControl.GetConverter picks them by view type; the control itself is WPF).</summary>
+    /// <summary>007's value converters (PropertyControl.GetConverter picks them by view type; the control itself is WPF) and its string resources.</summary>
     public class ConverterTests
     {
         static Property MakeProperty(Property.DataTypes eData, Property.ViewTypes eView, Property.EditTypes eEdit = Property.EditTypes.TextBox)
@@ -45,6 +45,13 @@ namespace Tests
             Assert.Equal("UDS 2.1.7", oConverter.Convert(oVersion.ToArray(), typeof(string), null, CultureInfo.InvariantCulture));
             var oBack = (ZALLELOR.Version)oConverter.ConvertBack("UDS 2.1.8", typeof(object), null, CultureInfo.InvariantCulture);
             Assert.Equal(8u, oBack.Release);
+        }
+
+        [Fact]
+        public void AldaDorsStringsAreFoundForItsReportsAndTimeEditors()
+        {
+            // ReportBase and TimeItem take their texts from them when they are created.
+            Assert.Equal("n/a", AldaDor.RES.Strings.PrintReportNotAvailable);
         }
     }
 }
