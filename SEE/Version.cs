@@ -53,7 +53,10 @@ namespace SEE
 
         public VersionExt(string name, Version version, string customer)
         {
-            Name = name ?? "";
+            // The name is kept as the 16-byte layout holds it (at most 8 characters), so a version
+            // built from a name and one read from the wire compare and hash alike.
+            name = name ?? "";
+            Name = name.Substring(0, Math.Min(8, name.Length)).TrimEnd('\0');
             Version = version;
             Customer = customer ?? "";
         }

@@ -296,6 +296,23 @@ namespace Tests
                 {
                     await oDevice.ThreadSafeCloseAsync();
                 }
+
+                // A V1 device is asked for its CmdIf version (command 12, no data) and gets the module.
+                var oV1Device = await OpenAsync(new VersionExt(ucCtrlProtocolV1.DeviceInternalSerial, 1, 0, 0, "Ctrl"), request =>
+                {
+                    if (request[0] == 12)
+                        return Concat(new byte[] { 12 }, new VersionExt("uC-CTRL ", 0, 0, 0, "").GetBytes());
+                    return request[0] == (byte)ucCtrlFunc.service_call ? Concat(new byte[] { 0x03, 5, 0 }, Encoding.ASCII.GetBytes("FALSE")) : null;
+                });
+                try
+                {
+                    Assert.True(oV1Device.IsOpen);
+                    Assert.Equal(ucCtrlDevice.eStdModule.CmdIf, oV1Device.GetModule<ucCtrl.CmdIf.ICmdIfModule>().ModuleType);
+                }
+                finally
+                {
+                    await oV1Device.ThreadSafeCloseAsync();
+                }
             }
             finally
             {
@@ -356,6 +373,17 @@ namespace Tests
                 finally
                 {
                     await oDevice.ThreadSafeCloseAsync();
+                }
+
+                // A V1 device in its boot loader, whose version is read from the wire, gets the boot loader's module.
+                var oBolo = await OpenAsync(new VersionExt(new VersionExt("ZALLELOR-BOLO", 1, 0, 0, "").GetBytes()), request => null);
+                try
+                {
+                    Assert.IsType<ucCtrl.UpdateIf.Bolo.BoloIfModule>(oBolo.Module);
+                }
+                finally
+                {
+                    await oBolo.ThreadSafeCloseAsync();
                 }
             }
             finally
@@ -545,10 +573,16 @@ namespace Tests
         }
 
         [Fact]
-        public void ASeeHexFileWithAWrongHashIsRefused()
+        public void ASeeHexFileWithAWrongHashAndAHexFileWithABadLineAreRefused()
         {
             var oError = Assert.Throws<IOException>(() => Parse(".seex", SeeHex(IntelHex(UpdaterImage()), true)));
             Assert.Equal("Invalid hash", oError.Message);
+
+            // A hex file whose data byte no longer fits its line's checksum is refused.
+            byte[] aHex = IntelHex(UpdaterImage());
+            int nData = Array.IndexOf(aHex, (byte)':', 1) + 9;
+            aHex[nData] = (byte)(aHex[nData] == (byte)'0' ? '1' : '0');
+            Assert.Throws<IOException>(() => Parse(".hex", aHex));
         }
         #endregion
     }

@@ -74,7 +74,7 @@ namespace ucCtrl.ucCtrl.V1
                     return true;
                 }
 
-                return streams.Item1.VerifyTargetLength(answer.Reader.ReadUInt32());
+                return (_receive ? streams.Item2 : streams.Item1).VerifyTargetLength(answer.Reader.ReadUInt32());
             }
 
             /// <summary>

@@ -90,7 +90,7 @@ internal class CmdIfProtocolV1 : CmdIfProtocol {
     }
     public static Task<VersionExt> GetVersionAsync(ucCtrlProtocol ouCCtrlProtocol) {
         // The version query uses module 0, function 0, no data and a type byte of 0x00.
-        return ouCCtrlProtocol.GetAnswerAsync<VersionExt>(CreateCmdRequest(new CmdIfCommand(0, 0, (byte[])null), CmdType.IfVer, DataType.IfVer), (BinaryReader reader) => new VersionExt(reader));
+        return ouCCtrlProtocol.GetAnswerAsync<VersionExt>(CreateCmdRequest(new CmdIfCommand(0, 0), CmdType.IfVer, DataType.IfVer), (BinaryReader reader) => new VersionExt(reader));
     }
 }
 }

@@ -72,6 +72,10 @@ namespace ucCtrl.UpdaterIf.Data.Images
                         if (line == null)
                             break;
                         var parsedLine = new HexImage.IntelRecord(line, 0, 0);
+                        if (!parsedLine.IsValid)
+                        {
+                            throw new IOException("IHex32 record checksum mismatch");
+                        }
                         switch (parsedLine.Type)
                         {
                             case RecordType.DataRecord:

@@ -20,10 +20,13 @@ namespace ucCtrl.ucCtrl.V1.Protocol
         service_call = 0x83
     }
 
-    /// <summary>Reboot modes.</summary>
+    /// <summary>
+    /// Reboot modes. The jump to the boot loader is the boot loader's module id, which
+    /// SetModeAsync refuses (it goes through RebootAsync); no other module id is a reboot mode.
+    /// </summary>
     public enum ucCtrlReboot : uint
     {
         Mode_Normal = 0,
-        Mode_JumpBoloWithAck = 1
+        Mode_JumpBoloWithAck = (uint)ucCtrlModule.BootloaderIf
     }
 }
