@@ -92,6 +92,50 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void AnAnsweredTileLeavesTheOtherPendingRequestInPlace()
+        {
+            var oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            var oProducer = new LanProducer(IPAddress.Loopback, (ushort)((IPEndPoint)oListener.LocalEndpoint).Port);
+            try
+            {
+                using (var oServer = Accept(oListener))
+                {
+                    // A tile that is waited for, then two that are not. When the first of those
+                    // comes, its callback cancels all requests, and the waited-for one is taken
+                    // out of the list before the answered one is: the last request must stay.
+                    var oWaited = System.Threading.Tasks.Task.Run(() => oProducer.GetMapTile(3, 0, 0));
+                    ReadMessage(oServer);
+                    oProducer.GetMapTileAsync(3, 0, 1, oTile =>
+                    {
+                        oProducer.CancelAllRequests();
+                        oWaited.Wait(5000);
+                    });
+                    byte[] aAnswered = ReadMessage(oServer);
+                    var oProduced = new System.Threading.ManualResetEventSlim();
+                    oProducer.GetMapTileAsync(3, 0, 2, oTile => oProduced.Set());
+                    byte[] aLast = ReadMessage(oServer);
+                    Answer(oServer, aAnswered);
+                    Assert.True(oWaited.Wait(5000));
+                    Answer(oServer, aLast);
+                    Assert.True(oProduced.Wait(5000), "the last request was dropped");
+                }
+            }
+            finally
+            {
+                oProducer.Dispose();
+                oListener.Stop();
+            }
+        }
+
+        /// <summary>The server's answer to a request: its command as an answer and its id, with no image.</summary>
+        static void Answer(TcpClient oClient, byte[] aRequest)
+        {
+            byte[] aFrame = new DleStxOpt().MakeFrame(new[] { LanCommands.Answer(aRequest[0]) }.Concat(aRequest.Skip(1).Take(16)).ToArray());
+            oClient.GetStream().Write(aFrame, 0, aFrame.Length);
+        }
+
         static TcpClient Accept(TcpListener oListener)
         {
             var oAccept = oListener.AcceptTcpClientAsync();

@@ -123,6 +123,13 @@ namespace Tests
             Assert.Equal(new byte[] { 0xAA, 0xBB, 0xFF }, oFile.GetPage(0x101).Take(3));
             Assert.Null(oFile.GetPage(0x102));
 
+            // An extended segment address of 0x1000 places data at 0x1000 * 16 + 0x20.
+            File.WriteAllLines(szFile, new[] { ":020000021000EC", ":040020001122334432", ":00000001FF" });
+            oFile = new IntelFile(szFile, 0x100);
+            Assert.True(oFile.Load(0xFF));
+            Assert.Equal(0x100u, oFile.FirstPage);
+            Assert.Equal(new byte[] { 0x11, 0x22, 0x33, 0x44 }, oFile.GetPage(0x100).Skip(0x20).Take(4));
+
             File.WriteAllLines(szFile, new[] { ":0400100011223344FF", ":00000001FF" });
             Assert.False(new IntelFile(szFile, 0x100).Load(0xFF));
         }

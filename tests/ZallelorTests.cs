@@ -108,6 +108,9 @@ namespace Tests
 
             Assert.Equal("34 12 78", aData.SubArray(0, 3).ToString(16));
             Assert.Equal(new byte[] { 0x12, 0xAB }, "12AB".ParseByteArray(16));
+            // The leftmost group counts even when it is shorter than a full one.
+            Assert.Equal(new byte[] { 10, 255, 7 }, "10 255 7".ParseByteArray(10));
+            Assert.Equal(new byte[] { 0x0A, 0xBC }, "ABC".ParseByteArray(16));
 
             Assert.Equal(0, aData.IndexOfSequence(new byte[] { 0x34, 0x12 }));
             Assert.Equal(4, aData.IndexOfSequence(new byte[] { 0x34, 0x12 }, 1));

@@ -242,7 +242,7 @@ namespace ZALLELOR.Map
                                             // löse ggf. produzentenspezifische Methode aus.
                                             oLanRequest.Produced?.Invoke(oLanRequest.Tile);
                                             // entferne den Request
-                                            RemoveRequestAt(i);
+                                            RemoveRequest(oLanRequest);
                                         }
                                     }
                                     break;

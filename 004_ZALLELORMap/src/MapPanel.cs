@@ -127,6 +127,9 @@ namespace ZALLELOR.Map
       this.MouseRightButtonDown += this.OnMouseRightButtonDown;
       this.MouseRightButtonUp += this.OnMouseRightButtonUp;
       this.MouseMove += this.OnMouseMove;
+      // Escape drops a zoom rectangle: the panel takes the keyboard focus when one is started.
+      Focusable = true;
+      this.KeyDown += this.OnKeyDown;
       this.SizeChanged += this.OnSizeChanged;
       this.Loaded += this.OnLoaded;
       Orientation.RedrawNeeded += this.OnRedrawNeeded;
@@ -354,6 +357,7 @@ namespace ZALLELOR.Map
     private void OnMouseRightButtonDown(object sender, MouseButtonEventArgs e)
     {
       ScalePosition = Mouse.GetPosition(OsmLayer);
+      Focus();
       this.ScaleBorder.Width = 0;
       this.ScaleBorder.Height = 0;
       Canvas.SetTop(this.ScaleBorder, this.ScalePosition.Value.Y);

@@ -395,6 +395,10 @@ namespace ZALLELOR.Extensions
                         break;
                     }
                 }
+
+                // The start of the text closes the group it holds as well; a lone 'x' (of a "0x"
+                // prefix) is no number.
+                if (!b && 0 < s.Length && "x" != s) { aBytes.Add(s.Reverse()); }
             }
 
             // build result

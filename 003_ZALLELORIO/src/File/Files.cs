@@ -142,9 +142,9 @@ namespace ZALLELOR.IO.File
 			Count = by;
 			byChecksum += by;
 			UInt16.TryParse(szData.Substring(nStartWAddr, 4), NumberStyles.HexNumber, null, out by16);
-			// Address is the 16-bit field added to the linear base from the caller. For example,
-			// base 0x00010000 and field 0x0100 give 0x00010100.
-			Address = nExtendedLinearAddress + by16;
+			// Address is the 16-bit field added to the segment and linear bases from the caller.
+			// For example, linear base 0x00010000 and field 0x0100 give 0x00010100.
+			Address = nExtendedSegmentAddress + nExtendedLinearAddress + by16;
 			// Both address bytes go into the checksum, low byte first, then high byte.
 			byChecksum += (byte)(by16 & 0xFF);
 			byChecksum += (byte)(by16 >> 8 & 0xFF);

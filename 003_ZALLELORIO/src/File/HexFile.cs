@@ -219,10 +219,10 @@ namespace ZALLELOR.IO.File
 								}
 								case IntelRecord.Types.ExtendedSegmentAddress:
 								{
-									// Two data bytes form the upper 16 bits: 0x12 0x34 gives
-									// 0x12340000.
+									// Two data bytes form the segment, whose address is 16 times
+									// its value: 0x12 0x34 gives 0x00012340.
 									nExtSegAddr			= (((uint)(oIntelRecord.Data[0])) << 8) + oIntelRecord.Data[1];
-									nExtSegAddr		<<= 16;
+									nExtSegAddr		*= 16;
 									break;
 								}
 								case IntelRecord.Types.StartSegmentAddress:

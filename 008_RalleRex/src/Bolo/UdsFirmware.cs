@@ -165,9 +165,8 @@ namespace RalleRex.Bolo
                         aRecords.Add(oRecord);
                         break;
                     case IntelRecord.Types.ExtendedSegmentAddress:
-                        // A type 02 segment value is shifted by 16 here, not the usual 4, and it
-                        // is passed into later records as given.
-                        nSegmentOffset = (uint)((oRecord.Data[0] << 8) + oRecord.Data[1]) << 16;
+                        // A type 02 segment's address is 16 times its value.
+                        nSegmentOffset = (uint)((oRecord.Data[0] << 8) + oRecord.Data[1]) * 16;
                         break;
                     case IntelRecord.Types.StartSegmentAddress:
                         StartSegmentAddress = (uint)((oRecord.Data[0] << 24) + (oRecord.Data[1] << 16) + (oRecord.Data[2] << 8) + oRecord.Data[3]);

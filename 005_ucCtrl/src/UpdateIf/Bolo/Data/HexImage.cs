@@ -42,9 +42,8 @@ namespace ucCtrl.UpdateIf.Bolo.Data
                         records.Add(record);
                         break;
                     case IntelRecord.Types.ExtendedSegmentAddress:
-                        // The shift binds after the addition, so this evaluates ((hi << 8) + lo)
-                        // << 16.
-                        extSegAddr = (uint)((((uint)record.Data[0]) << 8) + record.Data[1] << 16);
+                        // A segment's address is 16 times its value.
+                        extSegAddr = (uint)((((uint)record.Data[0]) << 8) + record.Data[1]) * 16;
                         break;
                     case IntelRecord.Types.StartSegmentAddress:
                         var CS = record.Data[0];
@@ -198,9 +197,7 @@ namespace ucCtrl.UpdateIf.Bolo.Data
                 //Gets the address
                 UInt16.TryParse(data.Substring(idxAddress, 4), NumberStyles.HexNumber, null, out usShortTemp);
 
-                // Only the extended linear address is added; the segment address is passed in but
-                // not used here.
-                this.Address = extendedLinearAddress + usShortTemp;
+                this.Address = extendedSegmentAddress + extendedLinearAddress + usShortTemp;
 
                 iChecksum += (byte)(usShortTemp & 0x00FF);
                 iChecksum += (byte)((usShortTemp & 0xFF00) >> 8);
