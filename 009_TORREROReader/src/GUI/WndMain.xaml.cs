@@ -72,8 +72,10 @@ namespace TORREROReader.GUI
             var oDevice = new UdsDevice(oCarrier);
             if (!oDevice.Open())
                 return;
+            Data.Device?.Close();
             Data.Device = oDevice;
             Data.IsDeviceValid = true;
+            oDevice.GetStringGroups();
             Data.FixInfos = new[] { IDs.SerialNo, IDs.DeviceType, IDs.FWVersion, IDs.CurrentDate, IDs.CurrentTime, IDs.Mileage, IDs.LicensePlate, IDs.VehicleIdentNumber };
             var oPages = new DirectPageList();
             foreach (DirectPage oPage in oDevice.GetDirectPages().SelectMany(g => g.Pages))
@@ -95,16 +97,33 @@ namespace TORREROReader.GUI
             }
         }
 
+        /// <summary>
+        /// Shows the records as the device now reports them: a read is merged into the cached
+        /// list, which keeps the record objects it already holds, so that list is emptied first.
+        /// </summary>
+        private void ReloadRecords()
+        {
+            Data.Device.Records.Clear();
+            Data.Device.ReadRecordInfos();
+            ShowRecords();
+        }
+
         private DeviceReport MakeReport()
         {
+            // The settings with their properties and values, read as PriWriter reads them.
+            SettingList oSettings = Data.Device.ReadSettingList();
+            Data.Device.ReadValues(oSettings);
             return new DeviceReport
             {
                 Device = Data.Device,
                 Sections = ReportSections.StringInfos | ReportSections.Records | ReportSections.Statistics | ReportSections.Settings,
                 Records = Data.Device.GetRecordInfos(),
                 Statistics = Data.Device.GetStatisticInfos(),
-                Setting = Data.Device.GetSettings(),
+                Setting = Setting.ListToTree(oSettings),
+                IsSettingRecursive = true,
                 SerialNumber = Data.Device.SerialNumber,
+                FWVersion = Data.Device.GetFirmwareVersionString(),
+                FWTime = Data.Device.GetFirmwareTime(),
             };
         }
 
@@ -202,13 +221,13 @@ namespace TORREROReader.GUI
         private void ExeAllRecordsNotified(object sender, ExecutedRoutedEventArgs e)
         {
             Data.Device.SetRecordsNotified();
-            ShowRecords();
+            ReloadRecords();
         }
 
         private void ExeAllRecordsDown(object sender, ExecutedRoutedEventArgs e)
         {
             Data.Device.SetRecordsDown();
-            ShowRecords();
+            ReloadRecords();
         }
 
         private void ExeBinFileSave(object sender, ExecutedRoutedEventArgs e)
@@ -226,8 +245,9 @@ namespace TORREROReader.GUI
             var oDialog = new OpenFileDialog { Multiselect = true };
             if (oDialog.ShowDialog(this) != true)
                 return;
-            foreach (string szFile in oDialog.FileNames)
-                Data.Device.AddFile(new BinFile(new FileStream(szFile, FileMode.Open, FileAccess.Read)));
+            string[] aRefused = oDialog.FileNames.Where(szFile => !Data.Device.AddFile(new BinFile(new FileStream(szFile, FileMode.Open, FileAccess.Read)))).ToArray();
+            if (aRefused.Length > 0)
+                MsgBoxCenter.Show(this, "Das Gerät hat diese Dateien nicht übernommen:" + Environment.NewLine + string.Join(Environment.NewLine, aRefused), Title);
         }
 
         private void ExeFilesDelete(object sender, ExecutedRoutedEventArgs e)
