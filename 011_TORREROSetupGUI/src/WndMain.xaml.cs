@@ -107,10 +107,21 @@ namespace TORREROSetup.GUI
 
         private static MemoryStream WriteSetupFile(UdsDevice oDevice, Setup oSetup)
         {
+            // The device's folders with their properties and values, read as PriWriter reads them.
+            oDevice.ReadSettingList();
+            oDevice.ReadValues(oDevice.Settings);
             var oStream = new MemoryStream();
             new ConfigWriter(oStream).Write(oDevice);
             new SetupWriter(oStream).Write(oSetup);
             return oStream;
+        }
+
+        /// <summary>Tells the user when a step failed; true when it succeeded.</summary>
+        private bool Succeeded(bool bResult, string szFailure)
+        {
+            if (!bResult)
+                MsgBoxCenter.Show(this, szFailure, Title);
+            return bResult;
         }
 
         #region can execute
@@ -136,8 +147,16 @@ namespace TORREROSetup.GUI
             if (oDialog.ShowDialog(this) != true)
                 return;
             Setup oSetup;
-            using (var oReader = new SetupReader(oDialog.FileName))
-                oSetup = oReader.ReadSetup();
+            try
+            {
+                using (var oReader = new SetupReader(oDialog.FileName))
+                    oSetup = oReader.ReadSetup();
+            }
+            catch (InvalidDataException oException)
+            {
+                MsgBoxCenter.Show(this, oException.Message, Title);
+                return;
+            }
             if (oSetup == null || new WndSetupDescription(oSetup.Description) { Owner = this }.ShowDialog() != true)
                 return;
             Data.Setup = oSetup;
@@ -167,12 +186,15 @@ namespace TORREROSetup.GUI
             var oOptions = new WndFinalOption(Data);
             if (oOptions.ShowWindow(this, Data.Setup.Options.IsStorable) != MessageBoxResult.Yes)
                 return;
-            if (oOptions.SaveOptions == SaveOptions.DeleteAndSave)
-                Data.Device.EraseData(Memory.ContentTypes.All);
+            if (oOptions.SaveOptions == SaveOptions.DeleteAndSave && !Succeeded(Data.Device.EraseData(Memory.ContentTypes.All), "Der Speicher des Geräts wurde nicht gelöscht."))
+                return;
             if (oOptions.SaveOptions != SaveOptions.NotSave)
             {
+                bool bStored;
                 using (MemoryStream oStream = WriteSetupFile(Data.Device, Data.Setup))
-                    Data.Device.AddFile(new BinFile(oStream));
+                    bStored = Data.Device.AddFile(new BinFile(oStream));
+                if (!Succeeded(bStored, "Das Setup wurde nicht im Gerät gespeichert."))
+                    return;
             }
             Data.IsSetupComplete = true;
             Data.IsShowWelcome = true;
@@ -183,16 +205,23 @@ namespace TORREROSetup.GUI
             var oDialog = new OpenFileDialog { Filter = "Konfiguration|*.cfg" };
             if (oDialog.ShowDialog(this) != true)
                 return;
-            using (var oReader = new ConfigReader(oDialog.FileName))
-                Data.Device.ImportSettings(oReader.ReadSettingList(), false);
+            try
+            {
+                using (var oReader = new ConfigReader(oDialog.FileName))
+                    Succeeded(Data.Device.ImportSettings(oReader.ReadSettingList(), false), "Die Konfiguration wurde nicht in das Gerät übernommen.");
+            }
+            catch (InvalidDataException oException)
+            {
+                MsgBoxCenter.Show(this, oException.Message, Title);
+            }
         }
 
         /// <summary>Writes the setup's configuration into the device and keeps it there.</summary>
         private void ExeRunSetup(object sender, ExecutedRoutedEventArgs e)
         {
-            if (Data.Setup.Settings != null)
-                Data.Device.ImportSettings(Data.Setup.Settings, false);
-            if (Data.Device.WriteConfigPersistent())
+            if (Data.Setup.Settings != null && !Succeeded(Data.Device.ImportSettings(Data.Setup.Settings, false), "Die Konfiguration des Setups wurde nicht in das Gerät übernommen."))
+                return;
+            if (Succeeded(Data.Device.WriteConfigPersistent(), "Die Konfiguration wurde im Gerät nicht dauerhaft gespeichert."))
                 Data.IsConfigWritten = true;
         }
 
@@ -201,8 +230,15 @@ namespace TORREROSetup.GUI
             var oDialog = new SaveFileDialog { Filter = "Setup|*.UdsSetup", FileName = Path.GetFileName(Data.SetupFilePath) };
             if (oDialog.ShowDialog(this) != true)
                 return;
-            using (MemoryStream oStream = WriteSetupFile(Data.Device, Data.Setup))
-                File.WriteAllBytes(oDialog.FileName, oStream.ToArray());
+            try
+            {
+                using (MemoryStream oStream = WriteSetupFile(Data.Device, Data.Setup))
+                    File.WriteAllBytes(oDialog.FileName, oStream.ToArray());
+            }
+            catch (Exception oException) when (oException is System.IO.IOException || oException is UnauthorizedAccessException)
+            {
+                MsgBoxCenter.Show(this, oException.Message, Title);
+            }
         }
 
         /// <summary>Flashes the setup's firmware (Intel-HEX) page by page through the boot loader.</summary>
