@@ -151,9 +151,9 @@ namespace ZALLELOR.Arrays
             // Die Bits ausrichten.
 
             // Nach rechts ausrichten
-            if(nShiftOpCount >0)
+            if(nLength <0)
             {
-                ulData >>= (8 - nShiftOpCount);
+                ulData >>= -nLength;
             }
 
             // Maskieren
@@ -194,9 +194,9 @@ namespace ZALLELOR.Arrays
             //  Terminator anfügen
             //
 
-            Count += 3;
-            nShiftOpCount = (int)(Count % 8);   
-            nByteCount = (int)((Count / 8) + ((nShiftOpCount == 0) ? 0 : 1));
+            int nBitCount = Count + 3;
+            nShiftOpCount = (int)(nBitCount % 8);   
+            nByteCount = (int)((nBitCount / 8) + ((nShiftOpCount == 0) ? 0 : 1));
 
             // The result is only shortened. For Count 13, the 3 header bits plus 13 data bits fill
             // exactly 2 bytes, so the third byte is dropped.
