@@ -43,7 +43,8 @@ namespace ZALLELOR.Arrays {
     public void Add (IEnumerable<T> aValues) {
       bool bOldIsOver = IsOverflow;
       List<T> aOldItems = new List<T> ();
-      foreach (T oValue in aValues) {
+      List<T> aNewItems = new List<T> (aValues);
+      foreach (T oValue in aNewItems) {
         T oOldObj = Count > 0 ? GetAt (0) : default (T);
         base.Add (oValue);
         if (IsOverflow) {
@@ -54,12 +55,12 @@ namespace ZALLELOR.Arrays {
         if (bOldIsOver != IsOverflow) {
           NotifyPropertyChanged ("IsOverflow");
         }
-        // A batch that dropped any items is reported as one Replace of all dropped items by all
-        // new values.
-        NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Replace, aValues, aOldItems));
+        // A batch that dropped any items is reported as a Reset, since items left the front and
+        // new values joined the end.
+        NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Reset));
       } else {
         NotifyPropertyChanged ("Count");
-        NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Add, aValues));
+        NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Add, aNewItems, Count - aNewItems.Count));
       }
     }
     public void SetAt (int nIndex, T oValue) {
@@ -68,14 +69,24 @@ namespace ZALLELOR.Arrays {
       NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Replace, oValue, oOldValue, nIndex));
     }
     public new void Clear () {
+      bool bOldIsOver = IsOverflow;
       base.Clear ();
+      if (bOldIsOver != IsOverflow) {
+        NotifyPropertyChanged ("IsOverflow");
+      }
+      NotifyPropertyChanged ("Count");
       NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Reset));
     }
     public new void RemoveFirst () {
       // On an empty buffer nothing happens and no event is raised.
       if (Count > 0) {
         T oOldObj = GetAt (0);
+        bool bOldIsOver = IsOverflow;
         base.RemoveFirst ();
+        if (bOldIsOver != IsOverflow) {
+          NotifyPropertyChanged ("IsOverflow");
+        }
+        NotifyPropertyChanged ("Count");
         NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Remove, oOldObj, 0));
       }
     }
@@ -84,7 +95,12 @@ namespace ZALLELOR.Arrays {
         // Take the index and item before removing, since Count drops afterwards.
         int nLastIndex = Count - 1;
         T oOldObj = GetAt (nLastIndex);
+        bool bOldIsOver = IsOverflow;
         base.RemoveLast ();
+        if (bOldIsOver != IsOverflow) {
+          NotifyPropertyChanged ("IsOverflow");
+        }
+        NotifyPropertyChanged ("Count");
         NotifyCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Remove, oOldObj, nLastIndex));
       }
     }
