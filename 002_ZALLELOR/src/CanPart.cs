@@ -27,6 +27,7 @@ namespace ZALLELOR {
     /// <summary>
     /// Ereignis für Änderungen der Veröffentlichen Eigenschaften
     /// </summary>
+    [field: NonSerialized()]
     public event PropertyChangedEventHandler PropertyChanged;
     
     /// <summary>

@@ -27,6 +27,7 @@ namespace ZALLELOR {
     /// <summary>
     /// Ereignis für Änderungen der Veröffentlichen Eigenschaften
     /// </summary>
+    [field: NonSerialized()]
     public event PropertyChangedEventHandler PropertyChanged;
     
     /// <summary>
@@ -100,6 +101,7 @@ namespace ZALLELOR {
     /// <summary>
     /// Carries changes of Validation and ValueParts, with the child object as sender.
     /// </summary>
+    [field: NonSerialized()]
     public event PropertyChangedEventHandler SubPropertyChanged;
 
     
