@@ -102,8 +102,8 @@ namespace ZALLELOR.Extensions {
 
 
         /// <summary>
-        /// Same shortcuts as above. A null or empty aThis returns all of aAdd, and nIndex and
-        /// nLength are ignored.
+        /// Same shortcuts as above. A null or empty aThis returns a new array holding nLength
+        /// items of aAdd from nIndex.
         /// </summary>
         [System.Diagnostics.DebuggerStepperBoundary]
         public static T[] AddArray<T>(this T[] aThis, T[] aAdd, int nIndex, int nLength) {
@@ -112,7 +112,7 @@ namespace ZALLELOR.Extensions {
             }
 
             if (aThis == null || aThis.Length == 0) {
-                return aAdd;
+                return aAdd.SubArray(nIndex, nLength);
             }
 
             // nLength must fit inside aAdd from nIndex, or Array.Copy throws.
@@ -503,12 +503,11 @@ namespace ZALLELOR.Extensions {
             int nSizeOf = System.Runtime.InteropServices.Marshal.SizeOf(Enum.GetUnderlyingType(typeof(T)));
 
             switch (nSizeOf) {
-            // Unboxing through object requires the boxed type to match the enum's underlying type.
-            // So an sbyte-, short- or int-based enum fails here with InvalidCastException, since a
-            // byte, ushort or uint is boxed.
-            case 1: return (T)(object)abyData.ToUI8(nIndex);
-            case 2: return (T)(object)abyData.ToUI16(nIndex); 
-            case 4: return (T)(object)abyData.ToUI32(nIndex);
+            // Enum.ToObject converts the unsigned value to the enum's own underlying type, so
+            // sbyte-, short- and int-based enums are handled as well.
+            case 1: return (T)Enum.ToObject(typeof(T), abyData.ToUI8(nIndex));
+            case 2: return (T)Enum.ToObject(typeof(T), abyData.ToUI16(nIndex)); 
+            case 4: return (T)Enum.ToObject(typeof(T), abyData.ToUI32(nIndex));
             default: throw new NotImplementedException(); 
             }
         }
@@ -518,9 +517,9 @@ namespace ZALLELOR.Extensions {
             int nSizeOf = System.Runtime.InteropServices.Marshal.SizeOf(Enum.GetUnderlyingType(typeof(T)));
 
             switch (nSizeOf) {
-            case 1: return (T)(object)abyData.ToUI8(ref nIndex);
-            case 2: return (T)(object)abyData.ToUI16(ref nIndex);
-            case 4: return (T)(object)abyData.ToUI32(ref nIndex);
+            case 1: return (T)Enum.ToObject(typeof(T), abyData.ToUI8(ref nIndex));
+            case 2: return (T)Enum.ToObject(typeof(T), abyData.ToUI16(ref nIndex));
+            case 4: return (T)Enum.ToObject(typeof(T), abyData.ToUI32(ref nIndex));
             default: throw new NotImplementedException(); 
             }
         }
@@ -669,9 +668,13 @@ namespace ZALLELOR.Extensions {
             int nByteLengthWithoutOffset = (nBitCount >> 3) + (((nBitCount & 7) > 0) ? 1 : 0);
 
             // Right-aligns the last wanted bit. When the range ends on a byte boundary, the shift
-            // is 8 and moves everything one byte further.
-            byte[] aResult = aData.SubArray(nByteOffset, nByteLengthWithOffset).ShiftRight(8 - ((nBitOffset + nBitCount) % 8));
-            return aResult.SubArray(aResult.Length - nByteLengthWithoutOffset);
+            // is 0.
+            byte[] aResult = aData.SubArray(nByteOffset, nByteLengthWithOffset).ShiftRight((8 - ((nBitOffset + nBitCount) % 8)) % 8);
+            aResult = aResult.SubArray(aResult.Length - nByteLengthWithoutOffset);
+            if ((nBitCount & 7) > 0) {
+                aResult[0] &= (byte)((1 << (nBitCount & 7)) - 1);
+            }
+            return aResult;
         }
 
 
