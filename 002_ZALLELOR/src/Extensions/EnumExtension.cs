@@ -39,7 +39,7 @@ namespace ZALLELOR.Extensions {
 		/// numeric value, not by declaration.
 		/// </summary>
 		public override object ProvideValue( IServiceProvider oServiceProvider ) {
-			var oEnumValue	= Enum.GetValues( EnumType );
+			var oEnumValue	= Enum.GetValues( Nullable.GetUnderlyingType( EnumType ) ?? EnumType );
 			var oEnumList	= new List<EnumInfo>( );
 			foreach (var eValue in oEnumValue) {
 				var oInfo	= new EnumInfo{
