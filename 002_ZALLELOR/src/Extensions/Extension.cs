@@ -131,21 +131,21 @@ namespace ZALLELOR.Extensions {
 		/// <param name="cValue">Der zu prüfende Wert.</param>
 		/// <returns>Die Anzahl der gesetzten Bits</returns>
 		public static Int32 TrueBitCount(this SByte cValue) {
-			return TrueBitCount(unchecked((UInt64) cValue));
+			return TrueBitCount(unchecked((Byte) cValue));
 		}
 
 		/// <summary>Ermittelt die Anzahl der gesetzten Bits der übergebenen Integer Zahl.</summary>
 		/// <param name="sValue">Der zu prüfende Wert.</param>
 		/// <returns>Die Anzahl der gesetzten Bits</returns>
 		public static Int32 TrueBitCount(this Int16 sValue) {
-			return TrueBitCount(unchecked((UInt64) sValue));
+			return TrueBitCount(unchecked((UInt16) sValue));
 		}
 
 		/// <summary>Ermittelt die Anzahl der gesetzten Bits der übergebenen Integer Zahl.</summary>
 		/// <param name="nValue">Der zu prüfende Wert.</param>
 		/// <returns>Die Anzahl der gesetzten Bits</returns>
 		public static Int32 TrueBitCount(this Int32 nValue) {
-			return TrueBitCount(unchecked((UInt64) nValue));
+			return TrueBitCount(unchecked((UInt32) nValue));
 		}
 
 		/// <summary>Ermittelt die Anzahl der gesetzten Bits der übergebenen Integer Zahl.</summary>
