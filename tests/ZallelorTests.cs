@@ -111,6 +111,7 @@ namespace Tests
             // The leftmost group counts even when it is shorter than a full one.
             Assert.Equal(new byte[] { 10, 255, 7 }, "10 255 7".ParseByteArray(10));
             Assert.Equal(new byte[] { 0x0A, 0xBC }, "ABC".ParseByteArray(16));
+            Assert.Equal(new byte[] { 0x01, 0xF3 }, "0x1F3".ParseByteArray(16));
 
             Assert.Equal(0, aData.IndexOfSequence(new byte[] { 0x34, 0x12 }));
             Assert.Equal(4, aData.IndexOfSequence(new byte[] { 0x34, 0x12 }, 1));

@@ -379,15 +379,15 @@ namespace ZALLELOR.Extensions
                             if (!(b = !c.IsDec())) { s += c.ToString(); }
                             break;
                         case 16:
-                            if (!(b = !c.IsHex())) { s += c.ToString(); }
-                            // IsHex also accepts 'x'. It is appended to the group, and the
+                            if (!(b = !c.IsHex() || ('x' == c))) { s += c.ToString(); }
+                            // IsHex also accepts 'x'. It closes the group, and the
                             // character before it is skipped as well.
                             if ('x' == c) { n--; }
                             b = b || (s.Length == 2);
                             break;
                     }
 
-                    if (b)
+                    if (b || (0 == n))
                     {
                         if (0 == s.Length) { break; }
 
@@ -395,10 +395,6 @@ namespace ZALLELOR.Extensions
                         break;
                     }
                 }
-
-                // The start of the text closes the group it holds as well; a lone 'x' (of a "0x"
-                // prefix) is no number.
-                if (!b && 0 < s.Length && "x" != s) { aBytes.Add(s.Reverse()); }
             }
 
             // build result
