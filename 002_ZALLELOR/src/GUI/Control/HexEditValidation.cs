@@ -26,7 +26,7 @@ namespace ZALLELOR.GUI.Control
             }
 
             // Bereich verlassen?
-            ulong lRangeMask = (ulong)Math.Pow(2, mTextBoxHex.BitCount) - 1;
+            ulong lRangeMask = mTextBoxHex.BitCount >= 64 ? ulong.MaxValue : (ulong)Math.Pow(2, mTextBoxHex.BitCount) - 1;
             // Any set bit above the width fails here, before the max check, so the user sees the
             // width limit first.
             if ((lValue & ~lRangeMask) != 0)
