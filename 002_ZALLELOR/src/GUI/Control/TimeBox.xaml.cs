@@ -208,12 +208,12 @@ namespace ZALLELOR.GUI.Control
             public virtual object ConvertBack(object oValue, Type oTargetType, object oParameter, System.Globalization.CultureInfo oCulture)
             {
                 return new DateTime(
-                    int.Parse(TimeBox.YearBox.GetLineText(0)),
-                    int.Parse(TimeBox.MonthBox.GetLineText(0)),
-                    int.Parse(TimeBox.DayBox.GetLineText(0)),
-                    int.Parse(TimeBox.HourBox.GetLineText(0)),
-                    int.Parse(TimeBox.MinuteBox.GetLineText(0)),
-                    int.Parse(TimeBox.SecondBox.GetLineText(0))
+                    int.Parse(TimeBox.YearBox.Text),
+                    int.Parse(TimeBox.MonthBox.Text),
+                    int.Parse(TimeBox.DayBox.Text),
+                    int.Parse(TimeBox.HourBox.Text),
+                    int.Parse(TimeBox.MinuteBox.Text),
+                    int.Parse(TimeBox.SecondBox.Text)
                 );
             }
         }
@@ -419,19 +419,19 @@ namespace ZALLELOR.GUI.Control
                 try
                 {
                     ValidationResult oHourValidationResult = new MinMaxValidation(0, 23).Validate(
-                        TimeBox.HourBox.GetLineText(0),
+                        TimeBox.HourBox.Text,
                         oCultureInfo
                     );
                     ValidationResult oMinuteValidationResult = new MinMaxValidation(0, 59).Validate(
-                        TimeBox.MinuteBox.GetLineText(0),
+                        TimeBox.MinuteBox.Text,
                         oCultureInfo
                     );
                     ValidationResult oSecondValidationResult = new MinMaxValidation(0, 59).Validate(
-                        TimeBox.SecondBox.GetLineText(0),
+                        TimeBox.SecondBox.Text,
                         oCultureInfo
                     );
                     ValidationResult oMonthValidationResult = new MinMaxValidation(1, 12).Validate(
-                        TimeBox.MonthBox.GetLineText(0),
+                        TimeBox.MonthBox.Text,
                         oCultureInfo
                     );
                     ValidationResult oYearValidationResult;
@@ -442,14 +442,14 @@ namespace ZALLELOR.GUI.Control
                     if(TimeBox.IsUseUIntTime == true)
                     {
                         oYearValidationResult = new MinMaxValidation(2000, 2099).Validate(
-                            TimeBox.YearBox.GetLineText(0),
+                            TimeBox.YearBox.Text,
                             oCultureInfo
                         );
                     }
                     else
                     {
                         oYearValidationResult = new MinMaxValidation(1, 9999).Validate(
-                            TimeBox.YearBox.GetLineText(0),
+                            TimeBox.YearBox.Text,
                             oCultureInfo
                         );
                     }
@@ -462,7 +462,7 @@ namespace ZALLELOR.GUI.Control
                         "Die Eingabe ist ungültig. Aus dem Werten kann kein gültiges Datum ermittelt werden."
                     );
                     ValidationResult oDayValidationResult = new MinMaxValidation(1, 31).Validate(
-                        TimeBox.DayBox.GetLineText(0),
+                        TimeBox.DayBox.Text,
                         oCultureInfo
                     );
 
@@ -476,15 +476,15 @@ namespace ZALLELOR.GUI.Control
                         // DateTime.DaysInMonth needs; outside 1–12 or 1–9999 it would throw.
                         // Example: 2023, 2, 29 passes the 1–31 check but fails against
                         // DaysInMonth(2023, 2) = 28, while 2024, 2, 29 passes.
-                        int nYear = int.Parse(TimeBox.YearBox.GetLineText(0));
-                        int nMonth = int.Parse(TimeBox.MonthBox.GetLineText(0));
+                        int nYear = int.Parse(TimeBox.YearBox.Text);
+                        int nMonth = int.Parse(TimeBox.MonthBox.Text);
 
                         MinMaxValidation oMinMaxValidation = new MinMaxValidation(
                             1,
                             DateTime.DaysInMonth(nYear, nMonth)
                         );
                         ValidationResult oDayValidationResult2 = oMinMaxValidation.Validate(
-                            TimeBox.DayBox.GetLineText(0),
+                            TimeBox.DayBox.Text,
                             oCultureInfo
                         );
 
@@ -764,7 +764,7 @@ namespace ZALLELOR.GUI.Control
             set { SetValue(BorderThicknessProperty, value); }
         }
 
-        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(SolidColorBrush), typeof(TimeBox), new UIPropertyMetadata(SystemColors.WindowBrush));
+        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(Brush), typeof(TimeBox), new UIPropertyMetadata(SystemColors.WindowBrush));
 
         public Brush Background
         {
@@ -772,7 +772,7 @@ namespace ZALLELOR.GUI.Control
             set { SetValue(BackgroundProperty, value); }
         }
 
-        public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Register("Foreground", typeof(SolidColorBrush), typeof(TimeBox), new UIPropertyMetadata(SystemColors.WindowTextBrush));
+        public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Register("Foreground", typeof(Brush), typeof(TimeBox), new UIPropertyMetadata(SystemColors.WindowTextBrush));
 
         public Brush Foreground
         {
@@ -780,7 +780,7 @@ namespace ZALLELOR.GUI.Control
             set { SetValue(ForegroundProperty, value); }
         }
 
-        public static readonly DependencyProperty BorderBrushProperty = DependencyProperty.Register("BorderBrush", typeof(SolidColorBrush), typeof(TimeBox), new UIPropertyMetadata(SystemColors.WindowFrameBrush));
+        public static readonly DependencyProperty BorderBrushProperty = DependencyProperty.Register("BorderBrush", typeof(Brush), typeof(TimeBox), new UIPropertyMetadata(SystemColors.WindowFrameBrush));
 
         public Brush BorderBrush
         {
