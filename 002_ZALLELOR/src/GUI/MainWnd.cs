@@ -93,10 +93,11 @@ namespace ZALLELOR.GUI
         #region Window-Methods
 
         /// <summary>
-        /// With PreserveSig false a failing HRESULT is thrown as an exception, which is why the
+        /// DwmExtendFrameIntoClientArea returns its HRESULT; with PreserveSig false a failing
+        /// HRESULT of DwmIsCompositionEnabled is thrown as an exception, which is why the
         /// callers wrap these calls in try blocks.
         /// </summary>
-        [DllImport("dwmapi.dll", PreserveSig = false)]
+        [DllImport("dwmapi.dll")]
         public static extern int DwmExtendFrameIntoClientArea(IntPtr hwnd, ref MARGINS pMarInset);
 
         [DllImport("dwmapi.dll", PreserveSig = false)]
