@@ -452,7 +452,7 @@ namespace ZALLELOR.GUI {
                     string sResult = null;
                     Type oType = oValue.GetType();
                     if(oType == typeof(sbyte))
-                        sResult = System.Convert.ToString((short)((sbyte)oValue), iBase).PadLeft(iMinLength, '0');
+                        sResult = (iBase == 10 ? System.Convert.ToString((short)((sbyte)oValue), iBase) : System.Convert.ToString(unchecked((byte)(sbyte)oValue), iBase)).PadLeft(iMinLength, '0');
                     if(oType == typeof(byte))
                         sResult = System.Convert.ToString((byte)oValue, iBase).PadLeft(iMinLength, '0');
                     if(oType == typeof(short))
