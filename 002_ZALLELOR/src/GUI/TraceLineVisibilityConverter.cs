@@ -19,7 +19,8 @@ namespace ZALLELOR.GUI
 			{
 				// Resolve
 				TraceLine oTrace = values[0] as TraceLine;
-				// The second value must be a TraceTypes mask, or the unboxing throws.
+				// Anything other than a TraceTypes mask leaves the line visible.
+				if (!(values[1] is TraceTypes)) return Visibility.Visible;
 				TraceTypes eTypes = (TraceTypes)values[1];
 				// Check
 				if (oTrace != null) return ((oTrace.Type & eTypes) != 0) ? Visibility.Visible : Visibility.Collapsed;
