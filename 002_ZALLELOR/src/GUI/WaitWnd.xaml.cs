@@ -165,14 +165,13 @@ namespace ZALLELOR.GUI
                         }
 
                         // DialogResult can only be set on the UI thread, and setting it closes the
-                        // modal dialog. Invoke waits at most one second for the operation to
-                        // start.
+                        // modal dialog. Invoke waits until the operation has run.
                         oWaitWnd.Dispatcher.Invoke(
                             new Action(
                                 delegate 
                                 {
                                     oWaitWnd.DialogResult = bResult;
-                                }), TimeSpan.FromSeconds(1)
+                                })
                                 );
                     })
                     );
