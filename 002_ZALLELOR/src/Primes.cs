@@ -15,7 +15,7 @@ namespace ZALLELOR {
         public static uint ValueToPrime(uint uValue) {
             // The table is indexed by the set-bit count of the value. For example, 0x0F has four
             // set bits and yields aPrimes[4], which is 731753177.
-            return aPrimes[uValue.TrueBitCount()];
+            return aPrimes[uValue.TrueBitCount() % aPrimes.Length];
         }
     }
 }
