@@ -180,10 +180,29 @@ namespace ZALLELOR.Protocol
 		#region Interface
 		public IEnumerator<TraceLine> GetEnumerator()
 		{
-			int nIndex = 0;
-			while (nIndex < Lines.Count)
+			var oSnapshot = new List<TraceLine>();
+			if (TransferMutex.WaitOne(MutexTimeOut))
 			{
-				yield return Lines[nIndex++];
+				try
+				{
+					int nIndex = 0;
+					while (nIndex < Lines.Count)
+					{
+						oSnapshot.Add(Lines[nIndex++]);
+					}
+				}
+				finally
+				{
+					TransferMutex.ReleaseMutex();
+				}
+			}
+			else
+			{
+				MutexTimeOutCount++;
+			}
+			foreach (var oLine in oSnapshot)
+			{
+				yield return oLine;
 			}
 		}
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -347,13 +366,28 @@ namespace ZALLELOR.Protocol
 		#region save
 		public void SaveToStream(Stream oStream, TraceTypes eTypes)
 		{
+			if (Dispatcher != null)
+			{
+				Dispatcher.Invoke(
+					new Action(
+						() =>
+						{
+							TransferLines();
+						}),
+					TimeSpan.FromSeconds(1),
+					null
+				);
+			}
 			if (TransferMutex.WaitOne(MutexTimeOut))
 			{
 				try
 				{
 					// TransferLines waits on the same mutex again. This succeeds because a Mutex
 					// can be re-entered by the thread that owns it.
-					TransferLines();
+					if (Dispatcher == null)
+					{
+						TransferLines();
+					}
 					Lines.SaveToStream(oStream, eTypes);
 				}
 				finally
