@@ -19,6 +19,7 @@ namespace ZALLELOR
 		/// <summary>
 		///  Occurring if set any property.
 		/// </summary>
+		[field: NonSerialized]
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		/// <summary>
@@ -111,9 +112,14 @@ namespace ZALLELOR
 		public Version(System.IO.Stream oStream)
 		{
 			byte[] aVersion = new byte[BinaryLength.Completely];
-			// Read may return fewer bytes than requested. Any bytes not read stay zero and decode
-			// as zero or empty.
-			oStream.Read( aVersion, 0, aVersion.Length);
+			// Read may return fewer bytes than requested, so it is repeated until the record is
+			// complete or the stream ends. Any bytes not read stay zero and decode as zero or empty.
+			int nOffset = 0;
+			int nRead;
+			while (nOffset < aVersion.Length && (nRead = oStream.Read( aVersion, nOffset, aVersion.Length - nOffset)) > 0)
+			{
+				nOffset += nRead;
+			}
 			FromArray(aVersion);
 		}
 
