@@ -28,6 +28,7 @@ namespace ZALLELOR {
     /// <summary>
     /// Ereignis für Änderungen der Veröffentlichen Eigenschaften
     /// </summary>
+    [field: NonSerialized()]
     public event PropertyChangedEventHandler PropertyChanged;
     
     /// <summary>
@@ -258,9 +259,11 @@ namespace ZALLELOR {
     public VersionSpan(System.IO.Stream oStream)
     {
       Byte[] aData = new Byte[BinaryLength.Completely];
-      // A short read leaves zeros in the 32-byte buffer; it still passes the length check in
-      // FromArray and is decoded as zero bytes.
-      oStream.Read(aData, 0, aData.Length);
+      // A stream that ends early leaves zeros in the 32-byte buffer; it still passes the length
+      // check in FromArray and is decoded as zero bytes.
+      Int32 nRead = 0, nCount;
+      while ((nRead < aData.Length) && ((nCount = oStream.Read(aData, nRead, aData.Length - nRead)) > 0))
+        nRead += nCount;
       FromArray(aData);
     }
 
@@ -281,8 +284,12 @@ namespace ZALLELOR {
     /// <param name="oVersionSpan">Objekt, dessen Werte übernommen werden sollen</param>
     public void TakeValue(VersionSpan oVersionSpan)
     {
-      // Changes the current Version objects in place; this class raises no MinVersion or
-      // MaxVersion notification here.
+      // Changes the current Version objects in place, after giving an empty span its own copies;
+      // this class raises no MinVersion or MaxVersion notification here.
+      if (Object.ReferenceEquals(mMinVersion, Version.Empty))
+        mMinVersion = new Version(mMinVersion);
+      if (Object.ReferenceEquals(mMaxVersion, Version.Empty) || Object.ReferenceEquals(mMaxVersion, mMinVersion))
+        mMaxVersion = new Version(mMaxVersion);
       MinVersion.TakeValue(oVersionSpan.MinVersion);
       MaxVersion.TakeValue(oVersionSpan.MaxVersion);
     }
