@@ -189,11 +189,13 @@ namespace ZALLELOR.IO.Carrier
          Byte bBit = (Byte)((nDataBits == 7) ? 7 : 8);
          Byte bStopBit = 0;
          Byte bParity = 0;
-         // OnePointFive is passed with the same value as One. StopBits.None keeps 0, as
+         // One is passed as 0 and OnePointFive as 1. StopBits.None keeps 0, as
          // Parity.None does below.
          switch (eStopBits)
          {
             case StopBits.One:
+               bStopBit = 0;
+               break;
             case StopBits.OnePointFive:
                bStopBit = 1;
                break;
