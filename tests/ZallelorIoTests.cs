@@ -94,12 +94,15 @@ namespace Tests
         [Fact]
         public void LzjbRoundTrips()
         {
-            // Decoding yields at most twice the packed length, so the data repeats only in part.
             byte[] aBlock = Enumerable.Range(0, 400).Select(i => (byte)(i * i % 251)).ToArray();
             byte[] aData = aBlock.Concat(aBlock.Take(100)).ToArray();
             byte[] aPacked = Lzjb.Encoding(aData);
             Assert.True(aPacked.Length < aData.Length);
             Assert.Equal(aData, Lzjb.Decoding(aPacked));
+
+            // A long run packs to far less than half, and a few bytes still get their control byte.
+            foreach (byte[] aOther in new[] { new byte[1000], new byte[] { 1, 2, 3 } })
+                Assert.Equal(aOther, Lzjb.Decoding(Lzjb.Encoding(aOther)));
         }
 
         [Fact]

@@ -24,8 +24,8 @@ namespace ZALLELOR.IO.DataManipulation
                     return new byte[0];
                 }
             }
-            // Output may grow, so the buffer is twice the source length.
-            byte[] aDst = new byte[aSrc.Length * 2];
+            // Output may grow, so the buffer is twice the source length plus room for one full group.
+            byte[] aDst = new byte[aSrc.Length * 2 + 17];
             ushort[] aHash = new ushort[1 << 11];
 
             //
@@ -139,7 +139,7 @@ namespace ZALLELOR.IO.DataManipulation
             {
                 return new byte[0];
             }
-            // Output is capped at twice the input length, and decoding stops there.
+            // Output starts at twice the input length and grows as needed.
             byte[] aDst = new byte[aSrc.Length * 2];
             //
             // The settings for this sample implementation are taken from usr/src/uts/common/os/compress.c (Solaris OS).
@@ -154,6 +154,8 @@ namespace ZALLELOR.IO.DataManipulation
 
             while (nSrc < aSrc.Length && nDst < aDst.Length)
             {
+                while (nDst + (1 << nbits) + mmin > aDst.Length)
+                    System.Array.Resize(ref aDst, aDst.Length * 2);
                 if ((mask <<= 1) == (1 << nblkshift))
                 {
                     mask = 1;
