@@ -725,9 +725,9 @@ namespace ZALLELOR.IO.Ethernet
                 }
                 catch (SocketException eX)
                 {
-                    // A timeout leaves nNumAccepted at 0, which fails the size check, and the loop
-                    // then rechecks the deadline.
-                    if (eX.SocketErrorCode != SocketError.TimedOut)
+                    // A timeout or an oversized datagram leaves nNumAccepted at 0, which fails the
+                    // size check, and the loop then rechecks the deadline.
+                    if (eX.SocketErrorCode != SocketError.TimedOut && eX.SocketErrorCode != SocketError.MessageSize)
                         throw;
                 }
                 int nHeaderSize = Marshal.SizeOf(typeof(ExtendedInfo));
@@ -811,18 +811,28 @@ namespace ZALLELOR.IO.Ethernet
             {
                 while (!ThreadCarePingDone)
                 {
-                    // Walks backwards, so removing the current entry does not skip the next one.
-                    for (int nCarePing = CarePings.Count - 1; nCarePing >= 0; nCarePing--)
+                    if (CareMutex.WaitOne(1000))
                     {
-                        CarePing oCarePing = CarePings[nCarePing];
-
-                        if (DateTime.Now > oCarePing.TimeOut)
+                        try
                         {
-                            // Changes the stored copy of the struct, so Exit handlers see an Exit
-                            // command for a peer that timed out.
-                            oCarePing.ExInfo.Commando = Commandos.Exit;
-                            DetachCarePing(oCarePing.EndPoint, oCarePing.ExInfo, oCarePing.Payload);
-                            RaiseExitEndPoint(oCarePing.EndPoint, oCarePing.ExInfo, oCarePing.Payload);
+                            // Walks backwards, so removing the current entry does not skip the next one.
+                            for (int nCarePing = CarePings.Count - 1; nCarePing >= 0; nCarePing--)
+                            {
+                                CarePing oCarePing = CarePings[nCarePing];
+
+                                if (DateTime.Now > oCarePing.TimeOut)
+                                {
+                                    // Changes the stored copy of the struct, so Exit handlers see an Exit
+                                    // command for a peer that timed out.
+                                    oCarePing.ExInfo.Commando = Commandos.Exit;
+                                    DetachCarePing(oCarePing.EndPoint, oCarePing.ExInfo, oCarePing.Payload);
+                                    RaiseExitEndPoint(oCarePing.EndPoint, oCarePing.ExInfo, oCarePing.Payload);
+                                }
+                            }
+                        }
+                        finally
+                        {
+                            CareMutex.ReleaseMutex();
                         }
                     }
                     Thread.Sleep(10);
