@@ -117,10 +117,12 @@ namespace ZALLELOR.IO.File
 			}
 			catch (Exception)
 			{
+				mnLastPage	= mnFirstPage	= 0;
+				return false;
 			}
 
-			// Exceptions are swallowed; the result only tells whether Data holds bytes, which may
-			// be left from an earlier load.
+			// Exceptions are swallowed and give false; otherwise the result tells whether Data
+			// holds bytes.
 			return (null != Data && 0 != Data.Length);
 		}
 
