@@ -485,7 +485,7 @@ namespace ZALLELOR.IO.File.SectionFile
             switch (eFileMode)
             {
                 case FileModes.ToRead:
-                    this.BaseStream = new FileStream(szPath, FileMode.Open);
+                    this.BaseStream = new FileStream(szPath, FileMode.Open, FileAccess.Read);
                     // The file begins with a fixed 16-byte version block; sections follow directly
                     // after it.
                     Byte[] aByte1 = new Byte[16];
@@ -566,7 +566,7 @@ namespace ZALLELOR.IO.File.SectionFile
                     {
                         // The sections are written before the stream is closed; swapping these two
                         // lines would lose the content.
-                        this.WriteSections();
+                        if (this.BaseStream.CanWrite) { this.WriteSections(); }
                         this.BaseStream.Dispose();
                     }
                 }
