@@ -85,7 +85,7 @@ namespace ZALLELOR.IO.Frame
 
 		/// <summary>
 		/// Only the first nCount bytes are scanned. On return nCount holds the bytes left
-		/// unconsumed; when removing, these are moved to the front of abyData so the caller can
+		/// unconsumed; when any bytes were dropped, these are moved to the front of abyData so the caller can
 		/// keep appending after them.
 		/// </summary>
 		public static byte[] ExtractFrame(byte[] abyData, ref int nCount, CrcTypes eCrcType, bool bRemoveFromData)
@@ -93,7 +93,7 @@ namespace ZALLELOR.IO.Frame
 			List<byte>	oData	= new List<byte>(abyData.SubArray(0, nCount));
 			List<byte>	oFrame	= ExtractFrame(oData, eCrcType, bRemoveFromData);
 
-			if (bRemoveFromData)
+			if (nCount != oData.Count)
 			{
 				// The leftover bytes are the tail of the scanned input, so they start at nCount
 				// minus their count.
@@ -217,7 +217,7 @@ namespace ZALLELOR.IO.Frame
 			List<byte>	oData	= new List<byte>(abyData.SubArray(0, nCount));
 			List<byte>	oFrame	= ExtractMsg(oData, eCrcType, bRemoveFromData, eEndianness);
 
-			if (bRemoveFromData)
+			if (nCount != oData.Count)
 			{
 				System.Buffer.BlockCopy(abyData, nCount - oData.Count, abyData, 0, oData.Count);
 			}
