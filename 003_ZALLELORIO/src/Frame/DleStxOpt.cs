@@ -163,7 +163,7 @@ namespace ZALLELOR.IO.Frame
 			List<byte>	oData	= new List<byte>(aData.SubArray(0, nCount));
 			List<byte>	oFrame	= ExtractFrame(oData, eCrcType, bRemoveFromData);
 
-			if (bRemoveFromData)
+			if (oData.Count != nCount)
 			{
 				System.Buffer.BlockCopy(aData, nCount - oData.Count, aData, 0, oData.Count);
 			}
