@@ -30,8 +30,8 @@ namespace ZALLELOR.Map
         /// </summary>
         public override object ProvideValue(IServiceProvider iServiceProvider)
         {
-            // Every XAML use yields a fresh GeoPoint with default coordinates, not this instance.
-            return new GeoPoint();
+            // Every XAML use yields this instance with the coordinates set in XAML.
+            return this;
         }
 
         #endregion
