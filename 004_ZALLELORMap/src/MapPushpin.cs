@@ -103,6 +103,7 @@ namespace ZALLELOR.Map
             Padding = new Thickness(2, 2, 2, 2);
             BorderBrush = Brushes.Black;
             BorderThickness = new Thickness(1);
+            SetCurrentValue(GeoPointProperty, new GeoPoint());
 
             Loaded += OnLoaded;
             SizeChanged += OnSizeChanged;
