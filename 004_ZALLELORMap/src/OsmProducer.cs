@@ -169,7 +169,8 @@ namespace ZALLELOR.Map
                             try
                             {
                                 tmp_oMapTile = this.ProducerMapTile(nZoom, nX, nY);
-                                this.Cache.AddMapTile(tmp_oMapTile);
+                                if (tmp_oMapTile != null)
+                                    this.Cache.AddMapTile(tmp_oMapTile);
                             }
                             finally
                             {
@@ -268,16 +269,26 @@ namespace ZALLELOR.Map
                     }
                     catch (System.Exception ex)
                     {
-                        // A failed download is only logged; the bitmap below is still created from
-                        // the temp file.
+                        // A failed download is logged and no tile is produced.
                         System.Console.WriteLine("{0} Exception caught.", ex);
+                        System.IO.File.Delete(tmp_sTempFile);
+                        return null;
                     }
                 }
 
 
 
 
-                var tmp_oBitmap = BitmapFrame.Create(new System.Uri(tmp_sTempFile));
+                BitmapFrame tmp_oBitmap;
+                try
+                {
+                    using (var tmp_oStream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(tmp_sTempFile)))
+                        tmp_oBitmap = BitmapFrame.Create(tmp_oStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                }
+                finally
+                {
+                    System.IO.File.Delete(tmp_sTempFile);
+                }
 
                 tmp_oTileData = new TileData(nZoom, nX, nY, tmp_oBitmap);
             }
@@ -320,9 +331,17 @@ namespace ZALLELOR.Map
                     {
                         // Async requests do not use the request mutex, so the same tile may be
                         // fetched twice.
-                        TileData tile = this.ProducerMapTile(request.Zoom, request.X, request.Y);
-                        if (this.IsCacheEnable && tile != null)
-                            this.Cache.AddMapTile(tile);                     
+                        TileData tile = null;
+                        try
+                        {
+                            tile = this.ProducerMapTile(request.Zoom, request.X, request.Y);
+                            if (this.IsCacheEnable && tile != null)
+                                this.Cache.AddMapTile(tile);
+                        }
+                        catch (System.Exception ex)
+                        {
+                            System.Console.WriteLine("{0} Exception caught.", ex);
+                        }
 
                         // The delegate also receives null when no tile was produced.
                         request.Delegate(tile);
