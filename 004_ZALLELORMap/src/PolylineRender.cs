@@ -21,7 +21,8 @@ namespace ZALLELOR.Map
         }
 
 
-        public GeoPointCollection Points { set; get; }
+        private GeoPointCollection _Points;
+        public GeoPointCollection Points { set { _Points = value; NeeedMaps.Clear(); } get { return _Points; } }
         public Color TrackColor { set; get; }
         public Color PointColor { set; get; }
         public bool IsShowTrack { set; get; }
@@ -93,11 +94,11 @@ namespace ZALLELOR.Map
                 {
                     oResult.X = oRunPoint.X;
                     // For a vertical segment the crossing lies on the next tile edge up or down.
-                    oResult.Y = dDELTAY < 0 ? oRunPoint.YIndex - 1 : oRunPoint.YIndex + 1;
+                    oResult.Y = dDELTAY < 0 ? oRenderTile.Y : oRenderTile.Y + 1;
                 }
                 else if (dDELTAY == 0)
                 {
-                    oResult.X = dDELTAX < 0 ? oRunPoint.XIndex - 1 : oRunPoint.XIndex + 1;
+                    oResult.X = dDELTAX < 0 ? oRenderTile.X : oRenderTile.X + 1;
                     oResult.Y = oRunPoint.Y;
                 }
                 else
@@ -120,8 +121,7 @@ namespace ZALLELOR.Map
         }
 
         /// <summary>
-        /// Builds the tile list for a zoom lazily and keeps it; a later change to Points is not
-        /// seen until NeeedMaps is reset.
+        /// Builds the tile list for a zoom lazily and keeps it; setting Points resets NeeedMaps.
         /// </summary>
         public override bool IsTileNeeded(int nZoom, int nX, int nY)
         {
