@@ -329,12 +329,17 @@ namespace ZALLELOR.Map
         //
         public bool Remove(RenderTile oTile)
         {
+            if (LastUsed == oTile)
+            {
+                LastUsed = null;
+            }
             return Items.Remove(oTile);
         }
 
         public void Clear()
         {
             Items.Clear();
+            LastUsed = null;
         }
 
     }
