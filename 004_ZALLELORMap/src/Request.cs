@@ -36,10 +36,10 @@ namespace ZALLELOR.Map {
 			return this.WaitOfRequest(nZoom, nX, nY, -1);
 		}
 		public WaitResult WaitOfRequest(int nZoom, int nX, int nY, int nTimeOut) {
-			// The list lock timing out is reported as Locked, the same value a new owner receives,
-			// so callers cannot tell the two apart.
+			// The list lock timing out is reported as TimeOut, so callers never mistake it for
+			// ownership of the tile.
 			if(this.Mutex.WaitOne(nTimeOut) == false) {
-				return WaitResult.Locked;
+				return WaitResult.TimeOut;
 			}
 
 			RequestMutex.Request oRequestToWait = null;
@@ -102,13 +102,18 @@ namespace ZALLELOR.Map {
 			}
 
 			try {
-				// Releases every tile mutex from this thread, which only succeeds for mutexes this
-				// thread owns; waiters then see Canceled.
-				foreach(RequestMutex.Request oRequest in this.Requests) {
+				// Marks every request canceled and releases the tile mutexes this thread owns; requests
+				// held by other workers stay listed until their owner's Release(). Waiters then see Canceled.
+				for(int i = this.Requests.Count - 1; i >= 0; i--) {
+					RequestMutex.Request oRequest = this.Requests[i];
 					oRequest.IsCanceled = true;
-					oRequest.Mutex.ReleaseMutex();
+					try {
+						oRequest.Mutex.ReleaseMutex();
+						this.Requests.RemoveAt(i);
+					} catch(System.ApplicationException) {
+						// Owned by another worker, which unlocks and removes it in Release().
+					}
 				}
-				this.Requests.Clear();
 			} finally {
 				this.Mutex.ReleaseMutex();
 			}
