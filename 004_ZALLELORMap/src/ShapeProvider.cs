@@ -143,8 +143,8 @@ namespace ZALLELOR.Map
                 oResult = Cache.GetMapTile(nZoom, nX, nY);
                 if (oResult == null)
                 {
-                    // RequestMutex is static, so all providers share it; only the caller that gets
-                    // Locked renders a tile, and the others wait and then read it from the cache.
+                    // Each provider has its own RequestMutex; only the caller that gets Locked
+                    // renders a tile, and the others wait and then read it from the cache.
                     switch (RequestMutex.WaitOfRequest(nZoom, nX, nY, nTimeOut))
                     {
                         // On timeout or cancel the result stays null and no tile is rendered.
@@ -252,7 +252,7 @@ namespace ZALLELOR.Map
         }
 
         /// <summary>
-        /// Drops queued requests and wakes any threads waiting on the shared mutex.
+        /// Drops queued requests and wakes any threads waiting on this provider's mutex.
         /// </summary>
         public void CancelAllRequests()
         {
@@ -265,6 +265,6 @@ namespace ZALLELOR.Map
         }
         #endregion
 
-        private static RequestMutex RequestMutex = new RequestMutex();
+        private RequestMutex RequestMutex = new RequestMutex();
     }
 }
