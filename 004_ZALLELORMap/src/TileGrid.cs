@@ -69,7 +69,7 @@ namespace ZALLELOR.Map
       if (Provider == null || Tile == null) return;
       TileInfo = string.Format("[{0},{1}]", Tile.X, Tile.Y);
       // A tile whose image is already set is not fetched again.
-      if (Tile.Image != null) return;
+      if (Tile.Image != null) { this.TileImage.Opacity = 1; return; }
 
       //kontroly pro nemozne dlazdice
       if (Tile.Y < 0 || Tile.X < 0) return;
@@ -98,9 +98,10 @@ namespace ZALLELOR.Map
         // the dispatcher.
         this.Dispatcher.BeginInvoke((System.Action)(() =>
         {
-          // Adopts the result into the tile that is current when the dispatcher runs, which may no
-          // longer be the tile that was requested.
-          this.Tile.Adopt(oTileData);
+          // Adopts the result only into a current tile that still has the requested coordinates.
+          TileData oCurrent = this.Tile;
+          if (oCurrent == null || oCurrent.X != oTileData.X || oCurrent.Y != oTileData.Y || oCurrent.Zoom != oTileData.Zoom) return;
+          oCurrent.Adopt(oTileData);
           DoubleAnimation oAnimation = new DoubleAnimation(1, new Duration(System.TimeSpan.FromMilliseconds(500)));
           this.TileImage.BeginAnimation(Image.OpacityProperty, oAnimation);
         }));
