@@ -35,7 +35,7 @@ namespace ZALLELOR.Map
             {
                 // A null provider only stops redraws; existing TileGrid children stay until the
                 // next redraw with a provider.
-                if (newProvider != null) tileLayer.OnRedrawLayer();
+                if (newProvider != null) tileLayer.InvalidateLayer(true);
             }
         }));
 
@@ -107,6 +107,8 @@ namespace ZALLELOR.Map
         {
             // Raises zoom whenever the window grows taller than the map at the current zoom, so
             // the map never ends short of the bottom edge.
+            if (this.Orientation == null)
+                return;
             var minZoom = this.Orientation.CalcMinZoomForGuiSize(ActualHeight);
 
             if (this.Orientation.Zoom < minZoom)
