@@ -10,9 +10,9 @@ namespace ZALLELOR.Map
 	{
 
         /// <summary>
-        /// Separate static lock table from the one in OsmProducer, shared by all providers.
+        /// Separate lock table from the one in OsmProducer, one per provider to match its own cache.
         /// </summary>
-        private static RequestMutex RequestMutex = new RequestMutex();
+        private RequestMutex RequestMutex = new RequestMutex();
         #region Instance Data
 
         #endregion
