@@ -121,8 +121,9 @@ namespace ZALLELOR.Map
         {
             get
             {
-                // Top and Left are read before Height and Width, so the corners may still be
-                // unordered at that point. With ordered corners, Top 2 and Height 4 give 4.
+                // The corners are reordered before Top, Left and the zoom level are read.
+                // With ordered corners, Top 2 and Height 4 give 4.
+                ArrangePoints();
                 return new TilePoint(TopLeft.ZoomLevel, Top + Height / 2, Left + Width / 2);
             }
         }
