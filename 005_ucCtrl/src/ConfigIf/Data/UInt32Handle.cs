@@ -27,8 +27,10 @@ namespace ucCtrl.ConfigIf.Data {
         }
         public static bool TryToUInt32Handle(this string @string, out UInt32Handle handle) {
             if (IsUInt32Handle(@string)) {
-                handle = new UInt32Handle(Convert.ToUInt32(@string,16));
-                return true;
+                try {
+                    handle = new UInt32Handle(Convert.ToUInt32(@string,16));
+                    return true;
+                } catch (OverflowException) { }
             }
             handle = null;
             return false;
