@@ -21,11 +21,11 @@ namespace ucCtrl.UpdateIf.Bolo.Data
             switch (ext)
             {
                 case ".bin":
-                    return File.Open(imagePath, FileMode.Open);
+                    return File.Open(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 case ".hex":
                     // The HEX file is closed once parsed, because HexImage holds its own copy in
                     // memory.
-                    using (var file = File.Open(imagePath, FileMode.Open))
+                    using (var file = File.Open(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         return new HexImage(file);
                 default:
                     throw new Exception("Uknown File Format " + ext);
