@@ -23,6 +23,8 @@ namespace ucCtrl.UpdateIf.UpdaterIf.Protocol
 			readBack.Position = 0;
 			byte[] origBuff = new byte[orig.Length];
 			byte[] DownBuff = readBack.GetBuffer();
+			if(readBack.Length < orig.Length)
+				return false;
 
 			int j = orig.Read(origBuff, 0, (int)orig.Length);
 			int i = 0;
