@@ -266,36 +266,35 @@ namespace ucCtrl.UpdateIf.UpdaterIf.Protocol
 
         public async Task<bool> UpdateBootloaderAsync(UpdaterIfImage image, IActionGroup grpAction)
         {
-            // grpAction is dereferenced without a null check here, so this overload needs a
-            // non-null group. The single-action overload below accepts null.
-            var write = grpAction.AddProgressAction("Write Bootloader to Buffer");
-            var verify = grpAction.AddProgressAction("Verify Bootloader from Buffer");
+            // Every step here tolerates a null group, as does the single-action overload below.
+            var write = grpAction?.AddProgressAction("Write Bootloader to Buffer");
+            var verify = grpAction?.AddProgressAction("Verify Bootloader from Buffer");
 
             // The action names do not match their variable names: "validate" tracks the
             // SRAM-to-flash copy and "backup" tracks the flash read-back.
-            var validate = grpAction.AddAction("Copy Bootloader From Buffer");
-            var backup = grpAction.AddAction("Verify Bootloader");
+            var validate = grpAction?.AddAction("Copy Bootloader From Buffer");
+            var backup = grpAction?.AddAction("Verify Bootloader");
 
             // The order is write to the SRAM buffer, read the buffer back, copy to flash, then
             // read flash back. The copy only runs once the buffer matches the image, so flash
             // never receives an unchecked buffer.
             var result = await WriteBootloaderImageAsync(image, write);
-            write.Complete(result);
+            write?.Complete(result);
             if (!result)
                 return false;
 
             result = await VerifyBootloaderImageBufferAsync(image, verify);
-            verify.Complete(result);
+            verify?.Complete(result);
             if (!result)
                 return false;
 
             result = await BootloaderImageCopySRAMFlashAsync();
-            validate.Complete(result);
+            validate?.Complete(result);
             if (!result)
                 return false;
 
             result = await VerifyBootloaderImageFlashAsync(image);
-            backup.Complete(result);
+            backup?.Complete(result);
 
             return result;
         }
