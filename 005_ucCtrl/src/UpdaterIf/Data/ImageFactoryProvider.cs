@@ -143,7 +143,7 @@ namespace ucCtrl.UpdaterIf.Data
 
         private static IImage FindImage(IImage[] images, FirmwareType type)
         {
-            return images.FirstOrDefault(img => img.Type == type);
+            return images.FirstOrDefault(img => img != null && img.Type == type);
         }
 
         private static IImage ParseRaw(byte[] data, IImageFactory factory)
