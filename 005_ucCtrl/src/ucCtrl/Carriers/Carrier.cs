@@ -53,7 +53,7 @@ namespace ucCtrl.ucCtrl.Carriers
         public static bool operator ==( Carrier lhs, Carrier rhs )
         {
             if (lhs is null || rhs is null)
-                return false;
+                return lhs is null && rhs is null;
 
             // Equals is reference equality, so this matches only the same instance.
             return lhs.GetType() == rhs.GetType() && lhs.Equals( rhs );
