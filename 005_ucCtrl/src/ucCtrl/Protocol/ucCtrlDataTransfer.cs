@@ -481,7 +481,7 @@ namespace ucCtrl.ucCtrl.Protocol
                     // error fails the request.
                     if (ev is TimeoutException)
                     {
-                        await this.HandleExceptionAsync(ev);
+                        _ = this.HandleExceptionAsync(ev);
                         return;
                     }
                     SetException(ev);
@@ -542,7 +542,7 @@ namespace ucCtrl.ucCtrl.Protocol
                 {
                     if (e is TimeoutException)
                     {
-                        await this.HandleExceptionAsync(e);
+                        _ = this.HandleExceptionAsync(e);
                         return;
                     }
                     SetException(e);
