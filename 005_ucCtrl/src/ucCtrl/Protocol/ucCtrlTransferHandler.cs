@@ -374,13 +374,13 @@ namespace ucCtrl.ucCtrl.Protocol
             }
             catch(Exception e)
             {
-                await this.CurTransferHandleException(e);
                 // A USBIO error on receive cancels the handler, which stops both the reader and
                 // the sender loops.
                 if (e is USBIOApi.USBIOException && !this._CancelHandler.IsCancellationRequested)
                 {
                     this._CancelHandler.Cancel();
                 }
+                await this.CurTransferHandleException(e);
             }
             return m;
         }
@@ -392,17 +392,32 @@ namespace ucCtrl.ucCtrl.Protocol
             if (msg != null)
             {
                 await _curTransSem.WaitAsync();
-                if (_curTransfer != null)
+                try
                 {
-                    // A false result means the transfer expects no more messages, so it is ended
-                    // and the next one can be sent.
-                    bool result = await _curTransfer.HandleMessageAsync(msg);
-                    if (!result)
+                    if (_curTransfer != null)
                     {
-                        _CurTransferEnd();
+                        // A false result means the transfer expects no more messages, so it is ended
+                        // and the next one can be sent.
+                        bool result;
+                        try
+                        {
+                            result = await _curTransfer.HandleMessageAsync(msg);
+                        }
+                        catch (Exception e)
+                        {
+                            await _TransferHandleException(_curTransfer, e);
+                            result = false;
+                        }
+                        if (!result)
+                        {
+                            _CurTransferEnd();
+                        }
                     }
                 }
-                _curTransSem.Release();
+                finally
+                {
+                    _curTransSem.Release();
+                }
             }
         }
 
