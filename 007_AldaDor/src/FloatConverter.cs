@@ -70,7 +70,7 @@ namespace AldaDor
             try
             {
                 // Non-numeric input is returned unchanged, so the binding keeps the edited text.
-                return System.Convert.ToDecimal(value);
+                return System.Convert.ToDecimal(value, culture);
             }
             catch { }
             return value;
