@@ -128,7 +128,7 @@ namespace AldaDor
                 {
                     // Negative values come out in two's complement for non-decimal bases, so the
                     // digit count follows the type's width.
-                    return System.Convert.ToString((SByte)value, mViewBase).PadLeft(mPedCount, '0').ToUpper();
+                    return (mViewBase == 10 ? System.Convert.ToString((SByte)value, mViewBase) : System.Convert.ToString(unchecked((byte)(SByte)value), mViewBase)).PadLeft(mPedCount, '0').ToUpper();
                 }
                 else if (value is short)
                 {
@@ -157,28 +157,26 @@ namespace AldaDor
                     if (mProperty.DataType == Property.DataTypes.BitField)
                     {
                         ulong d = (ulong)value;
-                        UInt32 dh = (UInt32)((d >> 32) & 0xFFFFFFFF);
                         var result = System.Convert.ToString((UInt32)(d & 0xFFFFFFFF), mViewBase);
-                        // Both bitmap halves are only joined when the high half is non-zero. The
-                        // low half is padded to half the width before the high half's digits are
-                        // appended.
+                        // When the high half is non-zero, the whole 64-bit value is converted at
+                        // once.
                         if (d > 0xFFFFFFFF)
                         {
-                            result = result.PadLeft(mPedCount >> 1, '0') + System.Convert.ToString(dh, mViewBase);
+                            result = UInt64ToString(d, mViewBase);
                         }
                         return result.PadLeft(mPedCount, '0').ToUpper();
                     }
                     else
                     {
-                        // This builds non-bitmap ulong text as the high half followed by the
-                        // zero-padded low half. A zero high half is left out, so values up to 32
+                        // This builds non-bitmap ulong text from the whole value padded to the
+                        // full width. A zero high half is left out, so values up to 32
                         // bits show only the low half padded to half the width. For example,
                         // UINT64 hex 0x1F shows as "0000001F".
                         ulong d = (UInt64)value;
                         UInt32 dh = (UInt32)((d >> 32) & 0xFFFFFFFF);
                         UInt32 dl = (UInt32)(d & 0xFFFFFFFF);
-                        return ((dh == 0 ? "" : System.Convert.ToString(dh, mViewBase).PadLeft(mPedCount >> 1, '0').ToUpper()) +
-                                System.Convert.ToString(dl, mViewBase).PadLeft(mPedCount >> 1, '0').ToUpper());
+                        return (dh == 0 ? System.Convert.ToString(dl, mViewBase).PadLeft(mPedCount >> 1, '0').ToUpper() :
+                                UInt64ToString(d, mViewBase).PadLeft(mPedCount, '0').ToUpper());
                     }
                 }
                 else if (value is string)
@@ -280,6 +278,15 @@ namespace AldaDor
             // Any failure returns the original input silently, with no message box, unlike
             // Convert.
             return value;
+        }
+
+        /// <summary>
+        /// Writes a 64-bit unsigned value in base 2, 8, 10 or 16.
+        /// </summary>
+        private static string UInt64ToString(ulong value, int radix)
+        {
+            // For bases 2, 8 and 16 a long's bits are written as unsigned digits.
+            return radix == 10 ? value.ToString(CultureInfo.InvariantCulture) : System.Convert.ToString(unchecked((long)value), radix);
         }
 
         /// <summary>
