@@ -22,9 +22,9 @@ namespace AldaDor
             switch (iViewType)
             {
                 case RalleRex.Data.Property.ViewTypes.Utf8:
-                    // Checks only the bytes of the new keystroke against the size. For example,
-                    // with Size 4, a 4-byte character is rejected and a 3-byte one accepted.
-                    if (e.Text.ToUtf8ByteArray().Length >= Data.MemoryExtension.ValueInfo.Size)
+                    // Checks the bytes of the existing password plus the new keystroke against the size. For example,
+                    // with Size 4 and an empty password, a 4-byte character is rejected and a 3-byte one accepted.
+                    if ((ValueControl.Password + e.Text).ToUtf8ByteArray().Length >= Data.MemoryExtension.ValueInfo.Size)
                     {
                         e.Handled = true;
                     }
