@@ -470,7 +470,8 @@ namespace AldaDor
         {
             // Without a subscriber there is nothing to report, and RefreshValue is skipped as
             // well.
-            if(WatchValue == null) { return; }
+            var oHandler = WatchValue;
+            if(oHandler == null) { return; }
 
             WatchEventArgs oArgs = null;
 
@@ -483,7 +484,7 @@ namespace AldaDor
             });
             // The handler runs here on the pool thread, between the two synchronous dispatcher
             // calls.
-            WatchValue(this, oArgs);
+            oHandler(this, oArgs);
 
             Dispatcher?.Invoke(() =>
             {
@@ -523,7 +524,7 @@ namespace AldaDor
             {
             }
 
-            mWatchSwitch = mIsWatchEnable;
+            mWatchSwitch = IsWatchEnable ?? IsWatchDefault;
             RefreshData();
         }
 
@@ -1099,7 +1100,7 @@ namespace AldaDor
                     oControl.mWatchTimeSpan = oControl.WatchDeviceTimeSpan;
                 }
 
-                if (oControl?.WatchTimer != null)
+                if (oControl?.WatchTimer != null && oControl.mIsWatchEnable)
                 {
                     oControl.WatchTimer.Change(oControl.mWatchTimeSpan, oControl.mWatchTimeSpan);
                     oControl.mWatchSwitch = oControl.mIsWatchEnable;
@@ -1122,7 +1123,7 @@ namespace AldaDor
                 {
                     oControl.mWatchTimeSpan = (TimeSpan)oArgs.NewValue;
                    
-                    if (oControl?.WatchTimer != null)
+                    if (oControl?.WatchTimer != null && oControl.mIsWatchEnable)
                     {
                         oControl.WatchTimer.Change(oControl.mWatchTimeSpan, oControl.mWatchTimeSpan);
                         oControl.mWatchSwitch = oControl.mIsWatchEnable;
