@@ -163,9 +163,11 @@ namespace AldaDor
                     break;
 
                 case RalleRex.Data.Property.ViewTypes.Utf8:
-                    // Checks only the bytes of the new keystroke against the size, as in
-                    // PasswordBoxItem.
-                    if (e.Text.ToUtf8ByteArray().Length >= Data.MemoryExtension.ValueInfo.Size)
+                    // Checks the bytes of the text as it would be after the keystroke against the
+                    // size.
+                    var iBox = sender as TextBox;
+                    var iNewText = iBox.Text.Remove(iBox.SelectionStart, iBox.SelectionLength).Insert(iBox.SelectionStart, e.Text);
+                    if (iNewText.ToUtf8ByteArray().Length >= Data.MemoryExtension.ValueInfo.Size)
                     {
                         e.Handled = true;
                     }
