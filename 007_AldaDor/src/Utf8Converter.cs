@@ -96,9 +96,9 @@ namespace AldaDor
                             {
                                 return bs[0];
                             }
-                            // Empty text returns the int 0, not a byte, so the returned type
-                            // differs from the non-empty case.
-                            return 0;
+                            // Empty text returns a zero byte, the same type as the non-empty
+                            // case.
+                            return (byte)0;
 
                         case Property.DataTypes.Utf8:
                             return sval;
