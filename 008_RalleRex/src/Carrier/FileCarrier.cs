@@ -89,7 +89,7 @@ namespace RalleRex.Carrier
             mFileName = szFileName;
             // The file is read only on the first Open. Later calls keep the loaded lists and just
             // report open.
-            using (FileStream lFileStream = new FileStream(mFileName, FileMode.Open))
+            using (FileStream lFileStream = new FileStream(mFileName, FileMode.Open, FileAccess.Read))
             {
               mFolderList = new ConfigReader(lFileStream).ReadSettingList();
               // The setup part is read from the same stream, starting where the config reader
@@ -438,6 +438,7 @@ namespace RalleRex.Carrier
                 if (lFolder != null)
                 {
                   Byte[] lbyAns = new Byte[] { (Byte)(aRequest[0] | ProtocolVer01.CommandAck) };
+                  if (lFolder.CRC == null) { WriteError(0xFFFFFFFF, String.Format(DataError.SettCrcNotPossible, lFolder.Title)); break; }
                   lbyAns = lbyAns.AddArray(BitConverter.GetBytes(lFolder.CRC.Value));
                   foreach (Property lProperty in lFolder.Properties)
                   {
@@ -454,6 +455,7 @@ namespace RalleRex.Carrier
               {
                 // The configuration CRC is taken from the first folder, or 0 when no folder is
                 // loaded.
+                if ((mFolderList.Count > 0) && (mFolderList[0].CRC == null)) { WriteError(0xFFFFFFFF, String.Format(DataError.SettCrcNotPossible, mFolderList[0].Title)); break; }
                 UInt32 lnCfgCRC = (UInt32)((mFolderList.Count > 0) ? mFolderList[0].CRC.Value : 0);
                 Byte[] lbyAns = new Byte[] { (Byte)(aRequest[0] | ProtocolVer01.CommandAck) }
                   .AddArray(BitConverter.GetBytes(lnCfgCRC));
@@ -472,6 +474,7 @@ namespace RalleRex.Carrier
             case ProtocolVer01.Commands.CFGGetListValues:
               {
                 Boolean lbInvalidList = false;
+                if ((mFolderList.Count > 0) && (mFolderList[0].CRC == null)) { WriteError(0xFFFFFFFF, String.Format(DataError.SettCrcNotPossible, mFolderList[0].Title)); break; }
                 UInt32 lnCfgCRC = (UInt32)((mFolderList.Count > 0) ? mFolderList[0].CRC.Value : 0);
                 Byte[] lbyAns = new Byte[] { (Byte)(aRequest[0] | ProtocolVer01.CommandAck) }
                   .AddArray(BitConverter.GetBytes(lnCfgCRC));
@@ -502,11 +505,11 @@ namespace RalleRex.Carrier
                 Boolean lbSetValues = true;
                 String lzError = "";
                 UInt32 lnCfgCRC = BitConverter.ToUInt32(aRequest, 1);
-                // The last 5 bytes are left out of parsing, and value pairs start at offset 5
-                // after the CRC. For example, a 20-byte request gives lnO = 15. A handle at bytes
-                // 5 to 8 followed by a 4-byte value at 9 to 12 brings lnI to 13. Then 13 + 4 < 15
+                // Parsing runs to the end of the request, and value pairs start at offset 5
+                // after the CRC. For example, a 13-byte request gives lnO = 13. A handle at bytes
+                // 5 to 8 followed by a 4-byte value at 9 to 12 brings lnI to 13. Then 13 + 4 < 13
                 // fails and the loop ends.
-                Int32 lnO = aRequest.Length - 5;
+                Int32 lnO = aRequest.Length;
                 Int32 lnI = 5;
                 while (lnI + 4 < lnO)
                 {
