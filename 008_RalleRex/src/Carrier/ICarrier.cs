@@ -34,7 +34,7 @@ namespace RalleRex.Carrier
 		/// <summary>
 		/// LAN-Verbindung
 		/// </summary>
-		LAN = 0x03,
+		LAN = 0x04,
 	}
 
 	/// <summary>
