@@ -213,7 +213,7 @@ namespace RalleRex.Carrier
             {
                 return;
             }
-            BinaryReader oReader = new BinaryReader(oStream);
+            BinaryReader oReader = new BinaryReader(oStream, new UTF8Encoding(), true);
             this.ThreadWriteFromStream = new Thread(() =>
             {
                 try
@@ -284,7 +284,7 @@ namespace RalleRex.Carrier
             {
                 return;
             }
-            BinaryWriter oWriter = new BinaryWriter(oStream);
+            BinaryWriter oWriter = new BinaryWriter(oStream, new UTF8Encoding(), true);
             this.ThreadReadToStream = new Thread(() =>
             {
                 try
@@ -383,7 +383,7 @@ namespace RalleRex.Carrier
                 IntPtr hDevInfoSet = SetupApi.SetupDiGetClassDevs(ref oGuid, IntPtr.Zero, IntPtr.Zero, DiGetClassFlags.DIGCF_PRESENT | DiGetClassFlags.DIGCF_DEVICEINTERFACE);
                 // A value of -1 is INVALID_HANDLE_VALUE, which means the device set could not be
                 // built and no USB carriers are returned.
-                if (hDevInfoSet.ToInt32() != -1)
+                if (hDevInfoSet.ToInt64() != -1)
                 {
                     SP_DEVINFO_DATA oInfData = new SP_DEVINFO_DATA();
                     oInfData.cbSize = (uint)Marshal.SizeOf(oInfData);
