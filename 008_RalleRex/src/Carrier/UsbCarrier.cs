@@ -205,7 +205,8 @@ namespace RalleRex.Carrier
         public void WriteFromStreamRun(Stream oStream, bool bRewindFile, bool bStreamAutoClose)
         {
             if (oStream == null) return;
-            var oReader = new BinaryReader(oStream);
+            var oReader = new BinaryReader(oStream, new System.Text.UTF8Encoding(), true);
+            var oPipe = PipeDataOut;
 
             CUsbEndpoint.PrepareWriteBufferDelegate farPrepareWriteBuffer = (abyData) =>
             {
@@ -231,7 +232,7 @@ namespace RalleRex.Carrier
                 if (abyData.Length == 0)
                 {
                     SystemSounds.Beep.Play();
-                    PipeDataOut.WriteCallBackCancel();
+                    oPipe.WriteCallBackCancel();
                 }
             };
 
@@ -239,21 +240,24 @@ namespace RalleRex.Carrier
             {
                 try
                 {
-                    PipeDataOut.PrepareWriteBuffer += farPrepareWriteBuffer;
-                    PipeDataOut.ProcessTransmitData += farProcessTransmitData;
+                    oPipe.PrepareWriteBuffer += farPrepareWriteBuffer;
+                    oPipe.ProcessTransmitData += farProcessTransmitData;
 
                     // Blocks this thread until the transfer ends or is cancelled. Exceptions are
                     // swallowed so the handlers are always detached and the reader closed
                     // afterwards.
-                    PipeDataOut.WriteCallBack(8192, 20, 5);
+                    oPipe.WriteCallBack(8192, 20, 5);
                 }
                 catch
                 {
                     // ignored
                 }
 
-                PipeDataOut.PrepareWriteBuffer -= farPrepareWriteBuffer;
-                PipeDataOut.ProcessTransmitData -= farProcessTransmitData;
+                if (oPipe != null)
+                {
+                    oPipe.PrepareWriteBuffer -= farPrepareWriteBuffer;
+                    oPipe.ProcessTransmitData -= farProcessTransmitData;
+                }
 
                 oReader.Close();
                 if (bStreamAutoClose) oStream.Close();
@@ -369,8 +373,18 @@ namespace RalleRex.Carrier
 
             private void OnProcessReceivedData(byte[] abyData)
             {
-                if (abyData.Length != 0 && Stream != null)
-                    Stream.Write(abyData, 0, abyData.Length);
+                var oStream = Stream;
+                if (abyData.Length != 0 && oStream != null)
+                {
+                    try
+                    {
+                        oStream.Write(abyData, 0, abyData.Length);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // ignored
+                    }
+                }
             }
 
             private void OnProcessChangeToIdle()
