@@ -354,6 +354,11 @@ namespace RalleRex.Data
                         File.Delete(szImageFile);
                     }
 
+                    if (!File.Exists(ZipFile))
+                        using (System.IO.Compression.ZipFile.Open(ZipFile, ZipArchiveMode.Create))
+                        {
+                        }
+
                     File.Copy(ZipFile, szImageFile);
                 }
                 finally
