@@ -311,7 +311,7 @@ namespace RalleRex.Data
 
 			// Any bit set above the BitCount lowest bits means the value cannot be stored, e.g. 3
 			// bits allow at most 7.
-			ulong uMaxValue = (ulong)Math.Pow(2, this.BitCount) - 1;
+			ulong uMaxValue = this.BitCount >= 64 ? ulong.MaxValue : (ulong)Math.Pow(2, this.BitCount) - 1;
 			if ((uValue & ~uMaxValue) != 0)
 			{
 				string sError = string.Format(Strings.DataError.PropValidateValueMemory, uMaxValue.ToString("X"));
@@ -442,7 +442,7 @@ namespace RalleRex.Data
 				case Property.DataTypes.BitField:
 					// Bit fields are capped by their bit width, e.g. 4 bits give a raw maximum of
 					// 15.
-					ulong uBitMaxValue = (ulong)Math.Pow(2, this.Property.MemoryExtension.BitValue.BitCount) - 1;
+					ulong uBitMaxValue = this.Property.MemoryExtension.BitValue.BitCount >= 64 ? ulong.MaxValue : (ulong)Math.Pow(2, this.Property.MemoryExtension.BitValue.BitCount) - 1;
 					ulong uBitMinValue = ulong.MinValue;
 
 					this.MinValue = Math.Max((ulong)uBitMinValue, this.Property.ValueExtension.MinMax.UMinValue);
@@ -475,9 +475,9 @@ namespace RalleRex.Data
 					return new ValidationResult(false, Strings.DataError.PropValidateEmpty);
 				}
 
-				// Convert.ToDecimal uses the current culture for strings, not oCultureInfo;
+				// Convert.ToDecimal parses strings with oCultureInfo;
 				// unparsable text ends in the catch with the exception message.
-				decimal dValue = Convert.ToDecimal(oValue);
+				decimal dValue = Convert.ToDecimal(oValue, oCultureInfo);
 				if (dValue > this.MaxValue)
 				{
 					// The limit is shown with as many decimals as Property.Format specifies.
