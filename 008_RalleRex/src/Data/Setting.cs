@@ -12,6 +12,7 @@ namespace RalleRex.Data
     /// lists.
     /// </summary>
     [DebuggerDisplay("Setting: {Title,nq} (Childs:{SubFolder.Count,nq}, Properties:{Properties.Count,nq})", Type = "{GetType().Name,nq}")]
+    [Serializable]
     public class Setting : IClone<Setting>
     {
     ////////////////////////////////////////////////////////////////////////////
