@@ -87,6 +87,7 @@ namespace RalleRex.Data
 		/// <summary>
 		/// Ein Property der Datei hat sich geändert
 		/// </summary>
+		[field: NonSerialized]
 		public event PropertyChangedEventHandler PropertyChanged;
 		#endregion
 

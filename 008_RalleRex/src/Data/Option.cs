@@ -15,6 +15,7 @@ namespace RalleRex.Data
     public sealed class Option : INotifyPropertyChanged
     {
         /// <summary>Event für Änderung von Daten.</summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>

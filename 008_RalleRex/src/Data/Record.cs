@@ -25,6 +25,7 @@ namespace RalleRex.Data
   [Serializable, DebuggerDisplay(@"{GroupName,nq} {EventTime}", Type = @"{GetType().Name,nq}")]
   public sealed class Record : INotifyPropertyChanged
   {
+    [field: NonSerialized]
     public event PropertyChangedEventHandler PropertyChanged;
 
     private void NotifyPropertyChanged(string szPropertyName)

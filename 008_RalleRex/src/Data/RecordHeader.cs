@@ -20,6 +20,7 @@ namespace RalleRex.Data
     public sealed class RecordHeader : INotifyPropertyChanged
     {
         /// <summary>Event für Änderung von Daten.</summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>H-Struktur/Sektor.</summary>

@@ -16,6 +16,7 @@ namespace RalleRex.Data
     [DebuggerBrowsable(DebuggerBrowsableState.Never)] int mDataSize = 0;
 
     /// <summary>Occurs when property is added, changes or deleted from the <see cref="ObservableCollection{T}"/></summary>
+    [field: NonSerialized]
     public event PropertyChangedEventHandler PropertyChanged;
 
     /// <summary>Raise <see cref="PropertyChanged"/> event</summary>

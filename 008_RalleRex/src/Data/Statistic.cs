@@ -152,6 +152,7 @@ namespace RalleRex.Data
         /// <summary>
         /// Property Changed
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
         #endregion
 
@@ -497,6 +498,7 @@ namespace RalleRex.Data
         /// <summary>
         /// Property Changed Event
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
         #endregion
 
@@ -623,6 +625,7 @@ namespace RalleRex.Data
         /// <summary>
         /// Property Changed
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
         #endregion
 

@@ -18,6 +18,7 @@ namespace RalleRex.Data
     public sealed class StatisticValue : INotifyPropertyChanged
     {
         /// <summary>Event für Änderung von Daten.</summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>

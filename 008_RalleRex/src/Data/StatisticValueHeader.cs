@@ -17,6 +17,7 @@ namespace RalleRex.Data
     public sealed class StatisticValueHeader : INotifyPropertyChanged
     {
         /// <summary>Event für Änderung von Daten.</summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>

@@ -14,6 +14,7 @@ namespace RalleRex.Data.Setup
 	{
 		#region Events
 
+		[field: NonSerialized]
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		public void NotifyPropertyChanged(string szPropertyName)
