@@ -92,9 +92,9 @@ namespace RalleRex.IO
 					{ Global.ExcelInfoTitleMemSizeThen, oHelper.Signal.ThenRecord.MemorySize },
 				};
 			oHelper.Sheet.Range["N33:O38", Reflection.Missing.Value].HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
-			// Column O holds both sampling times and memory sizes, yet every cell there gets the
+			// Column O holds both sampling times and memory sizes; only the sampling times get the
 			// time format.
-			oHelper.Sheet.Range["O33:O38", Reflection.Missing.Value].NumberFormat = "mm:ss.000";
+			oHelper.Sheet.Range["O33:O35", Reflection.Missing.Value].NumberFormat = "mm:ss.000";
 			oHelper.Sheet.Range["O33:O38", Reflection.Missing.Value].HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
 			
 			// signal headers
