@@ -18,7 +18,7 @@ namespace RalleRex.IO
         {
             // Both named ranges must exist, since the series formulas below refer to them by name;
             // without them no chart object is added at all.
-            if (!(oHelper.ExistsNamedRange(oHelper.Names.LineTime) && oHelper.ExistsNamedRange(oHelper.Names.LineData)))
+            if (!(oHelper.ExistsNamedRange(oHelper.Names.ItemsTime) && oHelper.ExistsNamedRange(oHelper.Names.ItemsData)))
                 return;
 
             dynamic oChartObjects = (Excel.ChartObjects)oHelper.Sheet.ChartObjects();
