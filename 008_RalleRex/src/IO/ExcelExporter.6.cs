@@ -147,10 +147,13 @@ namespace RalleRex.IO
 				i++;		// Zeile weiterspringen
 			}
 
+			if (oRows == 0)
+			{
+				return oSheet;
+			}
+
 			Range oFirstDataCell, oLastDataCell;
 			oFirstDataCell = oSheet.Cells[FIRST_DATA_ROW + 1, 2];
-			// With no data sets oRows is 0, and the array and Offset[-1, ...] do not describe the
-			// same range.
 			oLastDataCell = oFirstDataCell.Offset[oRows - 1, oColumns - 1];
 			Range oDataRange = oSheet.Range[oFirstDataCell, oLastDataCell];
 
