@@ -42,12 +42,16 @@ namespace RalleRex.IO
         }
 
         /// <summary>
-        /// Result of the option overload is dropped here, so failures are not reported through this
-        /// overload.
+        /// Failures collected by the option overload are raised here as an exception, so they are
+        /// reported through this overload.
         /// </summary>
         public void Write(UdsDevice oDevice, RalleRex.Data.LongTermLog oLongTermLog)
         {
-            this.Write(oDevice, oLongTermLog, DefaultOption);
+            Exception[] aErrors = this.Write(oDevice, oLongTermLog, DefaultOption);
+            if (aErrors.Length > 0)
+            {
+                throw new System.IO.IOException("Not all sectors of the long term log could be written.", aErrors[0]);
+            }
         }
 
         public void Write(UdsDevice oDevice, RalleRex.Data.LongTermLog oLongTermLog, SectorZips eZipType, SectorCrcs eCrcType, SectorCrypts eCryptType)

@@ -208,8 +208,11 @@ namespace TORREROReader.GUI
                 if (!Data.Device.ReadLongTermLogData(oLog))
                     continue;
                 string szFile = nIndex++ == 0 ? szPath : Path.ChangeExtension(szPath, null) + "_" + nIndex + ".ltl";
+                Exception[] aErrors;
                 using (var oStream = new FileStream(szFile, FileMode.Create))
-                    new LtlWriter(oStream).Write(Data.Device, oLog);
+                    aErrors = new LtlWriter(oStream).Write(Data.Device, oLog, LtlWriter.DefaultOption);
+                if (aErrors.Length > 0)
+                    MsgBoxCenter.Show(this, string.Join(Environment.NewLine, aErrors.Select(x => x.Message)), szFile);
             }
         }
 
