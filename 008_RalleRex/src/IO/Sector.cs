@@ -426,9 +426,9 @@ namespace RalleRex.IO
             var nItemIndex = 0;
             var oBuffer = new StringGroup();
             oBuffer.Name = Content.ToUtf8String(ref nItemIndex, true /*Ziel hat das Nullbyte*/);
-            // Pairs are read only while more than four bytes remain. A short final key/value pair,
-            // such as two one-character strings (four bytes with terminators), is left unread.
-            while (nItemIndex + 4 < Content.Length)
+            // Pairs are read until the content is used up, so a short final key/value pair, such
+            // as an empty key and value (four bytes of lengths), is read as well.
+            while (nItemIndex < Content.Length)
             {
                 var oItem = new StringInfo(oBuffer);
                 oItem.Key = Content.ToUtf8String(ref nItemIndex, true /*Ziel hat das Nullbyte*/);
