@@ -24,6 +24,8 @@ namespace Tests
             byte[] aAnswer = Exchange(oCarrier, oProtocol.RequestCFGGetProperty(2, 1));
             Assert.True(oProtocol.IsAnswer(oProtocol.RequestCFGGetProperty(2, 1), aAnswer));
             Assert.Equal("Kennzeichen", oProtocol.AnswerCFGGetProperty(aAnswer).Title);
+            // The trace interprets a value answer as the value's bytes.
+            Assert.EndsWith("\"67 12 00 00\".", oProtocol.TraceInterpretData(Exchange(oCarrier, oProtocol.RequestCFGGetValue(0x100))));
 
             byte[] aError = Exchange(oCarrier, oProtocol.RequestCFGGetProperty(0x99, 0));
             Assert.True(oProtocol.IsError(aError));

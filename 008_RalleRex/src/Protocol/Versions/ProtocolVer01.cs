@@ -2082,11 +2082,11 @@ namespace RalleRex.Protocol.Versions
                             szText += String.Format("fragt die Liste der möglichen Werte von einer Eigenschaft ab. Der Handle der Eigenschaft lautet 0x{0:X8}.", BitConverter.ToUInt32(aData, 1));
                             break;
                         }
-                        // An answer here is parsed with the property layout, so CheckAnswer
-                        // expects the CFGGetProperty answer code.
-                        Data.Property oProp = AnswerCFGGetProperty(aData);
+                        // An answer here is parsed with the value-list layout, so CheckAnswer
+                        // expects the CFGGetValueList answer code.
+                        Data.ValueList oList = AnswerCFGGetValueList(aData);
                         szText += "wurde erfolgreich beendet. Die folgenden Werte wurden ermittelt:";
-                        foreach (string szValue in oProp.Values)
+                        foreach (string szValue in oList)
                         {
                             szText += " \"" + szValue + "\",";
                         }
@@ -2101,10 +2101,10 @@ namespace RalleRex.Protocol.Versions
                             szText += String.Format("fragt den Wert von einer Eigenschaft ab. Der Handle der Eigenschaft lautet 0x{0:X8}.", BitConverter.ToUInt32(aData, 1));
                             break;
                         }
-                        // An answer here is parsed with the property layout, so CheckAnswer
-                        // expects the CFGGetProperty answer code.
-                        Data.Property oProp = AnswerCFGGetProperty(aData);
-                        szText += String.Format("wurde erfolgreich beendet. Der Wert von der Eigenschaft \"{0}\" lautet \"{1}\".", oProp.Title, oProp.Value);
+                        // An answer here carries the raw value bytes, so CheckAnswer
+                        // expects the CFGGetValue answer code.
+                        byte[] aValue = AnswerCFGGetValue(aData);
+                        szText += String.Format("wurde erfolgreich beendet. Der Wert von der Eigenschaft lautet \"{0}\".", aValue.ToString(16));
                     }
                     break;
             }
