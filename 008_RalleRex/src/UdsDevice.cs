@@ -873,7 +873,16 @@ namespace RalleRex {
                                         // property is not loaded are skipped.
                                         Property oProperty = GetProperty(hHandle, true);
                                         if (oProperty != null) {
+                                            Setting oParent = oProperty.Parent;
                                             Property oNewProp = ReadProperty(oProperty);
+                                            // The cached instance is put back into its place in
+                                            // the parent's list.
+                                            if (oParent != null) {
+                                                int nIndex = oParent.Properties.IndexOf(oNewProp);
+                                                if (nIndex >= 0) {
+                                                    oParent.Properties.Set(nIndex, oProperty);
+                                                }
+                                            }
                                             if (oNewProp == null) {
                                                 throw new ProtocolException(String.Format(
                                                                             Strings.DeviceError.PropertyRead, oProperty.Title));
@@ -1452,6 +1461,7 @@ namespace RalleRex {
             Boolean bResult = false;
             InterfaceFrame(() => {
                 Courier.SYSSetDongleID(nDongleID);
+                bResult = true;
             }, bNotifyErrors);
             return bResult;
         }
