@@ -58,6 +58,7 @@ namespace TORREROReader.GUI
             SysTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimerElapsed);
             SysTimer.Enabled = true;
             Device = oDevice;
+            Info = new PriExtendedInfo();
             this.DataContext = this;
         }
         #region Dispose
