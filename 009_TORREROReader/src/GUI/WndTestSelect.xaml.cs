@@ -44,7 +44,7 @@ namespace TORREROReader.GUI
             {
                 oDirectOpen.Caption = oDirect.Title;
             }
-            if (oDirectOpen.ShowDialog() == true) { }
+            if (oDirectOpen.ShowDialog() == true) { IsDevInfoChanged = true; }
         }
         #endregion
     }
