@@ -20,6 +20,8 @@ namespace UDSDMLIB.MESSAGING {
         static ParameterizedThreadStart ts = new ParameterizedThreadStart(NotifyTreadWorker);
         static Thread thread = new Thread(ts);
         static AutoResetEvent processQ = new AutoResetEvent(true);
+        static readonly object qLock = new object();
+        static readonly object mapLock = new object();
         static bool run;
         static System.Timers.Timer timer;
 
@@ -29,6 +31,7 @@ namespace UDSDMLIB.MESSAGING {
         }
 
         public static void Subscribe(uint eventval, Action<object> action, bool Locked = false) {
+            lock (mapLock)
             if (action != null) {
                 if (eventMap.ContainsKey(eventval)) {
                     eventMap[eventval].Add(action);
@@ -43,6 +46,7 @@ namespace UDSDMLIB.MESSAGING {
         }
 
         public static void UnSubscribe(uint eventval, Action<object> action) {
+            lock (mapLock)
             if (action != null) {
                 if (eventMap.ContainsKey(eventval)) {
                     eventMap[eventval].Remove(action);
@@ -55,17 +59,21 @@ namespace UDSDMLIB.MESSAGING {
         /// either case.
         /// </summary>
         public static void Notify(uint eventval, object param = null) {
+            lock (qLock) {
             eventQ.Enqueue(new Event(eventval, param));
             if (!thread.IsAlive) {
+                if (thread.ThreadState != System.Threading.ThreadState.Unstarted) thread = new Thread(ts);
                 // The worker ignores this argument and reads everything from the queue.
                 thread.Start(param);
-            } else if (thread.ThreadState != System.Threading.ThreadState.Running) {
-                // Wakes the worker if it is parked on WaitOne.
+            } else {
+                // Wakes the worker; if it is not parked yet, its next WaitOne returns at once.
                 processQ.Set();
+            }
             }
         }
 
         public static void RemoveEvent(uint eventval) {
+            lock (mapLock)
             if (eventMap.ContainsKey(eventval)) {
                 eventMap[eventval].Clear();
                 eventMap.Remove(eventval);
@@ -77,6 +85,7 @@ namespace UDSDMLIB.MESSAGING {
         /// subscription is dropped.
         /// </summary>
         public static void Reset(bool all = true) {
+            lock (mapLock)
             if (!all) {
                 //create not locked copy
                 foreach (KeyValuePair<uint, ActionList> pair in eventMap) {
@@ -102,9 +111,11 @@ namespace UDSDMLIB.MESSAGING {
             thread.Priority = ThreadPriority.AboveNormal;
             do {
                 while (eventQ.Count > 0) {
-                    Event eventFromQ = eventQ.Dequeue();
+                    Event eventFromQ;
+                    lock (qLock) eventFromQ = eventQ.Count > 0 ? eventQ.Dequeue() : null;
                     if (eventFromQ != null) {
                         // Handlers run from last subscribed to first.
+                        lock (mapLock)
                         if (eventMap.ContainsKey(eventFromQ.Eventval)) //call from last to first
                             foreach (Action<object> action in eventMap[eventFromQ.Eventval].AsEnumerable().Reverse()) {
                                 if (timer != null) timer.Start();
