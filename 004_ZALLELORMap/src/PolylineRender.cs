@@ -22,7 +22,7 @@ namespace ZALLELOR.Map
 
 
         private GeoPointCollection _Points;
-        public GeoPointCollection Points { set { _Points = value; NeeedMaps.Clear(); } get { return _Points; } }
+        public GeoPointCollection Points { set { _Points = value; NeededMaps.Clear(); } get { return _Points; } }
         public Color TrackColor { set; get; }
         public Color PointColor { set; get; }
         public bool IsShowTrack { set; get; }
@@ -32,7 +32,7 @@ namespace ZALLELOR.Map
         private bool IsDrawHelpTile = false; //Hilfsdaten für die Tilesuche anzeigen, in RELEASE auf false setzen
         private float DpiX = 96; // 96 is default
         private float DpiY = 96; // 96 is default
-        List<RenderCollection> NeeedMaps = new List<RenderCollection>();
+        List<RenderCollection> NeededMaps = new List<RenderCollection>();
 
 
         /// <summary>
@@ -121,20 +121,20 @@ namespace ZALLELOR.Map
         }
 
         /// <summary>
-        /// Builds the tile list for a zoom lazily and keeps it; setting Points resets NeeedMaps.
+        /// Builds the tile list for a zoom lazily and keeps it; setting Points resets NeededMaps.
         /// </summary>
         public override bool IsTileNeeded(int nZoom, int nX, int nY)
         {
-            if (NeeedMaps.Count <= nZoom)
+            if (NeededMaps.Count <= nZoom)
             {
-                NeeedMaps.AddRange(Enumerable.Repeat((RenderCollection)null, nZoom + 1 - NeeedMaps.Count));
+                NeededMaps.AddRange(Enumerable.Repeat((RenderCollection)null, nZoom + 1 - NeededMaps.Count));
             }
-            if (NeeedMaps[nZoom] == null)
+            if (NeededMaps[nZoom] == null)
             {
-                NeeedMaps[nZoom] = GetNeededTileList(nZoom, Points);
+                NeededMaps[nZoom] = GetNeededTileList(nZoom, Points);
             }
 
-            return NeeedMaps[nZoom].IsExistTile(nZoom, nX, nY);
+            return NeededMaps[nZoom].IsExistTile(nZoom, nX, nY);
         }
 
         public override TileData RenderMapTile(int nZoom, int nX, int nY)
@@ -148,7 +148,7 @@ namespace ZALLELOR.Map
 
         private TileData CreateTile(int nZoom, int nX, int nY)
         {
-            RenderCollection check = NeeedMaps[nZoom];
+            RenderCollection check = NeededMaps[nZoom];
             RenderTile oTile = check.GetRenderTile(nX, nY);
             if (oTile.Zoom != nZoom) throw new InvalidOperationException("Beim Erstellen der Fliese in der gewünschten Zoomstufe ist ein Fehler aufgetretten.");
 

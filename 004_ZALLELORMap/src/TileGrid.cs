@@ -75,8 +75,8 @@ namespace ZALLELOR.Map
       if (Tile.Y < 0 || Tile.X < 0) return;
       // At zoom z the grid is 2^z by 2^z tiles, e.g. zoom 3 allows X and Y from 0 to 7; tiles
       // outside that range are never requested.
-      int oze = (int)System.Math.Pow(2, Tile.Zoom);
-      if (Tile.Y >= oze || Tile.X >= oze) return;
+      int nTileCount = (int)System.Math.Pow(2, Tile.Zoom);
+      if (Tile.Y >= nTileCount || Tile.X >= nTileCount) return;
 
       // A tile that is already available is loaded synchronously and shown at once with no fade.
       if (Provider.IsAvailable(Tile))

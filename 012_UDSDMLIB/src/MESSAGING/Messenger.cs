@@ -17,7 +17,7 @@ namespace UDSDMLIB.MESSAGING {
         static private Dictionary<uint, ActionList> eventMap = new Dictionary<uint, ActionList>();
         static private Dictionary<uint, ActionList> eventMapBackup = new Dictionary<uint, ActionList>();
         static private Queue<Event> eventQ = new Queue<Event>();
-        static ParameterizedThreadStart ts = new ParameterizedThreadStart(NotifyTreadWorker);
+        static ParameterizedThreadStart ts = new ParameterizedThreadStart(NotifyThreadWorker);
         static Thread thread = new Thread(ts);
         static AutoResetEvent processQ = new AutoResetEvent(true);
         static readonly object qLock = new object();
@@ -106,7 +106,7 @@ namespace UDSDMLIB.MESSAGING {
 
 
 
-        static private void NotifyTreadWorker(object param) {
+        static private void NotifyThreadWorker(object param) {
             run = true;
             thread.Priority = ThreadPriority.AboveNormal;
             do {
