@@ -129,13 +129,13 @@ namespace RalleRex.Data
 					break;
 				case Property.DataTypes.Int32:
 					this.BitCount = 31;
-					this.SMinValue = Math.Max((int)int.MinValue, this.Property.ValueExtension.MinMax.SMinValue);
-					this.SMaxValue = Math.Min((int)int.MaxValue, this.Property.ValueExtension.MinMax.SMaxValue);
+					this.SMinValue = Math.Max(int.MinValue, this.Property.ValueExtension.MinMax.SMinValue);
+					this.SMaxValue = Math.Min(int.MaxValue, this.Property.ValueExtension.MinMax.SMaxValue);
 					break;
 				case Property.DataTypes.Int64:
 					this.BitCount = 63;
-					this.SMinValue = Math.Max((long)long.MinValue, this.Property.ValueExtension.MinMax.SMinValue);
-					this.SMaxValue = Math.Min((long)long.MaxValue, this.Property.ValueExtension.MinMax.SMaxValue);
+					this.SMinValue = Math.Max(long.MinValue, this.Property.ValueExtension.MinMax.SMinValue);
+					this.SMaxValue = Math.Min(long.MaxValue, this.Property.ValueExtension.MinMax.SMaxValue);
 					break;
 				case Property.DataTypes.UInt8:
 					this.BitCount = 8;
@@ -154,15 +154,15 @@ namespace RalleRex.Data
 					break;
 				case Property.DataTypes.UInt64:
 					this.BitCount = 64;
-					this.UMinValue = Math.Max((ulong)ulong.MinValue, this.Property.ValueExtension.MinMax.UMinValue);
-					this.UMaxValue = Math.Min((ulong)ulong.MaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
+					this.UMinValue = Math.Max(ulong.MinValue, this.Property.ValueExtension.MinMax.UMinValue);
+					this.UMaxValue = Math.Min(ulong.MaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
 					break;
 				case Property.DataTypes.BitField:
 					// A bit field takes its width from its memory layout; only this width limits
 					// it, since the range clip is a no-op for ulong.
 					this.BitCount = this.Property.MemoryExtension.BitValue.BitCount;
-					this.UMinValue = Math.Max((ulong)ulong.MinValue, this.Property.ValueExtension.MinMax.UMinValue);
-					this.UMaxValue = Math.Min((ulong)ulong.MaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
+					this.UMinValue = Math.Max(ulong.MinValue, this.Property.ValueExtension.MinMax.UMinValue);
+					this.UMaxValue = Math.Min(ulong.MaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
 					break;
 			}
 		}
@@ -436,8 +436,8 @@ namespace RalleRex.Data
 					this.MaxValue = Math.Min((ulong)uint.MaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
 					break;
 				case Property.DataTypes.UInt64:
-					this.MinValue = Math.Max((ulong)ulong.MinValue, this.Property.ValueExtension.MinMax.UMinValue);
-					this.MaxValue = Math.Min((ulong)ulong.MaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
+					this.MinValue = Math.Max(ulong.MinValue, this.Property.ValueExtension.MinMax.UMinValue);
+					this.MaxValue = Math.Min(ulong.MaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
 					break;
 				case Property.DataTypes.BitField:
 					// Bit fields are capped by their bit width, e.g. 4 bits give a raw maximum of
@@ -445,8 +445,8 @@ namespace RalleRex.Data
 					ulong uBitMaxValue = this.Property.MemoryExtension.BitValue.BitCount >= 64 ? ulong.MaxValue : (ulong)Math.Pow(2, this.Property.MemoryExtension.BitValue.BitCount) - 1;
 					ulong uBitMinValue = ulong.MinValue;
 
-					this.MinValue = Math.Max((ulong)uBitMinValue, this.Property.ValueExtension.MinMax.UMinValue);
-					this.MaxValue = Math.Min((ulong)uBitMaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
+					this.MinValue = Math.Max(uBitMinValue, this.Property.ValueExtension.MinMax.UMinValue);
+					this.MaxValue = Math.Min(uBitMaxValue, this.Property.ValueExtension.MinMax.UMaxValue);
 					break;
 			}
 
