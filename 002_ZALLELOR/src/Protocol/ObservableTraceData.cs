@@ -83,15 +83,7 @@ namespace ZALLELOR.Protocol
 						{
 							if (Dispatcher != null)
 							{
-								Dispatcher.Invoke(
-									new Action(
-										() =>
-										{
-											TransferLines();
-										}),
-									TimeSpan.FromSeconds(1),
-									null
-								);
+								TransferLinesOnDispatcher();
 							}
 							else
 							{
@@ -119,6 +111,22 @@ namespace ZALLELOR.Protocol
 			catch (Exception)
 			{
 			}
+		}
+
+		/// <summary>
+		/// Transfers the cached lines on the Dispatcher's thread, waiting at most a second.
+		/// </summary>
+		private void TransferLinesOnDispatcher()
+		{
+			Dispatcher.Invoke(
+				new Action(
+					() =>
+					{
+						TransferLines();
+					}),
+				TimeSpan.FromSeconds(1),
+				null
+			);
 		}
 
 		private void TransferLines()
@@ -368,15 +376,7 @@ namespace ZALLELOR.Protocol
 		{
 			if (Dispatcher != null)
 			{
-				Dispatcher.Invoke(
-					new Action(
-						() =>
-						{
-							TransferLines();
-						}),
-					TimeSpan.FromSeconds(1),
-					null
-				);
+				TransferLinesOnDispatcher();
 			}
 			if (TransferMutex.WaitOne(MutexTimeOut))
 			{
