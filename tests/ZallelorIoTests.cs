@@ -133,8 +133,18 @@ namespace Tests
             Assert.Equal(0x100u, oFile.FirstPage);
             Assert.Equal(new byte[] { 0x11, 0x22, 0x33, 0x44 }, oFile.GetPage(0x100).Skip(0x20).Take(4));
 
+            // A failed reload of a loaded file gives false, from a bad checksum or a missing file.
             File.WriteAllLines(szFile, new[] { ":0400100011223344FF", ":00000001FF" });
-            Assert.False(new IntelFile(szFile, 0x100).Load(0xFF));
+            Assert.False(oFile.Load(0xFF));
+            File.Delete(szFile);
+            Assert.False(oFile.Load(0xFF));
+
+            // A space after the colon and after each field.
+            var oRecord = new IntelRecord(": 04 0010 00 01020304E2", 0, 0);
+            Assert.True(oRecord.IsValid);
+            Assert.Equal(0x10u, oRecord.Address);
+            Assert.Equal(IntelRecord.Types.DataRecord, oRecord.Type);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, oRecord.Data);
         }
     
         [Fact]
@@ -172,6 +182,9 @@ namespace Tests
             Assert.Equal(ShakeResults.Success, oCourier.TryHandShake(new byte[] { 0x01 }, out aReply));
             Assert.Equal(new byte[] { 0x81, 0x2A }, aReply);
             Assert.Equal(ShakeResults.ReceiveTimeOut, oCourier.TryHandShake(new byte[] { 0x02 }, out aReply));
+            // Data that its verifier rejects is a receive error.
+            oCourier.EnableDataCable(oCarrier, (aRequest, aAnswer, aData) => false);
+            Assert.Equal(ShakeResults.ReceiveError, oCourier.TryHandShakeData(new byte[] { 0x01 }, out aReply));
             oCourier.Dispose();
             oCarrier.Close();
             oListener.Stop();

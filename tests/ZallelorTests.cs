@@ -123,6 +123,12 @@ namespace Tests
 
             var oTime = new DateTime(2020, 1, 1, 12, 0, 0);
             Assert.Equal(oTime, oTime.RefTime().AsTime());
+
+            var oBits = new ZALLELOR.Arrays.BitCollection();
+            oBits.Add(0, 8);
+            oBits[3] = true;
+            Assert.True(oBits[3]);
+            Assert.Equal(0x10, oBits.Data[0]);
         }
 
         [Fact]
@@ -130,6 +136,8 @@ namespace Tests
         {
             foreach (ValueTypes eType in Enum.GetValues(typeof(ValueTypes)))
                 Assert.Equal(eType, eType.ToSerValue().AsSerValue<ValueTypes>());
+            foreach (DataSources eSource in Enum.GetValues(typeof(DataSources)))
+                Assert.Equal(eSource, eSource.ToSerValue().AsSerValue<DataSources>());
         }
     }
 }

@@ -159,8 +159,7 @@ namespace ZALLELOR.IO {
 
         public ShakeResults TryHandShakeData(byte[] aRequest, out byte[] aReceiveData) {
             // Any exception becomes Error. aReceiveData stays empty unless the handshake succeeds
-            // and verification passes; a failed verification still returns Success with empty
-            // data.
+            // and verification passes; a failed verification returns ReceiveError.
             var iResult=ShakeResults.Undefined;
             aReceiveData=new byte[0];
 
@@ -175,7 +174,10 @@ namespace ZALLELOR.IO {
                     iResult=CmdCable.HandShake(aRequest, out aAnswer);
                     if(DataCable!=null) DataCable.IncomingRawData-=fDataCable;
 
-                    if(iResult==ShakeResults.Success && RaiseVerifyReceiveData(aRequest, aAnswer, aResult)) aReceiveData=aResult;
+                    if(iResult==ShakeResults.Success) {
+                        if(RaiseVerifyReceiveData(aRequest, aAnswer, aResult)) aReceiveData=aResult;
+                        else iResult=ShakeResults.ReceiveError;
+                    }
                 } catch { iResult=ShakeResults.Error; }
             }
 

@@ -27,7 +27,7 @@ namespace LanmeNix {
 
         [EnumDisplayName("LTL-Datei")]
         [EnumDescription("Langzeitprotokoll aus einer Datei.")]
-        [EnumSerialisationValue(1)]
+        [EnumSerialisationValue(3)]
         LTLFromFile = 3,
     }
 }

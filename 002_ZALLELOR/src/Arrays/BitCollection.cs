@@ -49,7 +49,7 @@ namespace ZALLELOR.Arrays
 
             set
             {
-                Data[nIndex / 8].SetBit(7-(nIndex % 8), value);
+                Data[nIndex / 8] = Data[nIndex / 8].SetBit(7-(nIndex % 8), value);
             }
         }
 

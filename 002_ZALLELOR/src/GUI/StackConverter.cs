@@ -202,7 +202,7 @@ namespace ZALLELOR.GUI {
     }
 
     [ValueConversion(typeof(bool), typeof(bool))]
-    public class BoolOrConverter : ConverterBase<BoolAndConverter> {
+    public class BoolOrConverter : ConverterBase<BoolOrConverter> {
         public override object Convert(object [] values, Type  targetType, object  parameter, System.Globalization.CultureInfo  culture) {
             if(values == null)
                 throw new ArgumentException();
@@ -220,7 +220,7 @@ namespace ZALLELOR.GUI {
     }
 
     [ValueConversion(typeof(bool), typeof(bool))]
-    public class BoolXOrConverter : ConverterBase<BoolAndConverter> {
+    public class BoolXOrConverter : ConverterBase<BoolXOrConverter> {
         public override object Convert(object [] values, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             if(values == null || values.Length != 2)
                 throw new ArgumentException();

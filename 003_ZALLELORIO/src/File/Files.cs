@@ -120,15 +120,14 @@ namespace ZALLELOR.IO.File
 			int nStartWAddr = 1 + 2;
 			int nStartType = 1 + 2 + 4;
 			int nStartData = 1 + 2 + 4 + 2;
-			// A space after the colon shifts every field one column right, and the address field
-			// also takes one extra column. The offsets below are the only place that knows this
-			// layout.
+			// A space after the colon and after each of count, address and type separates the
+			// fields: ": 04 0010 00 01020304E2".
 			if (' ' == szData[1])
 			{
 				nStartByte = 2;
-				nStartWAddr = 2 + 4;
-				nStartType = 2 + 4 + 3;
-				nStartData = 2 + 4 + 3 + 2;
+				nStartWAddr = 2 + 3;
+				nStartType = 2 + 3 + 5;
+				nStartData = 2 + 3 + 5 + 3;
 			}
 			byte by;
 			ushort by16;

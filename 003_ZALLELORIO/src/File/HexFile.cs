@@ -192,10 +192,8 @@ namespace ZALLELOR.IO.File
 							IntelRecord		oIntelRecord	= new IntelRecord(oReader.ReadLine(), nExtSegAddr, nExtAddr);
 							if (!oIntelRecord.IsValid)
 							{
-								// An invalid line stops parsing and clears the last address so no
-								// image is built.
-								nLastAddr	= 0;
-								break;
+								// An invalid line fails the load.
+								return false;
 							}
 
 							// EOF
@@ -273,9 +271,12 @@ namespace ZALLELOR.IO.File
 			}
 			catch (Exception)
 			{
+				LastPage	= FirstPage = 0;
+				return false;
 			}
 
-			// Exceptions are swallowed; the result only tells whether Data holds bytes.
+			// Exceptions are swallowed and give false; otherwise the result tells whether Data
+			// holds bytes.
 			return (null != Data && 0 != Data.Count());
 		}
 	}
