@@ -182,8 +182,8 @@ namespace Tests
             Assert.Equal(ShakeResults.Success, oCourier.TryHandShake(new byte[] { 0x01 }, out aReply));
             Assert.Equal(new byte[] { 0x81, 0x2A }, aReply);
             Assert.Equal(ShakeResults.ReceiveTimeOut, oCourier.TryHandShake(new byte[] { 0x02 }, out aReply));
-            // Data that its verifier rejects is a receive error.
-            oCourier.EnableDataCable(oCarrier, (aRequest, aAnswer, aData) => false);
+            // Data that its verifier rejects is a receive error; the data carrier stays closed.
+            oCourier.EnableDataCable(new LanCarrier((IPEndPoint)oListener.LocalEndpoint), (aRequest, aAnswer, aData) => false);
             Assert.Equal(ShakeResults.ReceiveError, oCourier.TryHandShakeData(new byte[] { 0x01 }, out aReply));
             oCourier.Dispose();
             oCarrier.Close();
