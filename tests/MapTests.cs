@@ -25,6 +25,8 @@ namespace Tests
             // ggmm,mmmmm: 48° 07.404' is 480740400.
             Assert.Equal("0x1CA78430", oLatitude.ToString(GeoSquare.Formats.Hex, GeoSquare.Directions.Latitude));
             Assert.Equal(48.1234, new GeoSquare(480740400).Value, 9);
+            // Exactly 1° 01'.
+            Assert.Equal("1° 01' 00.00\" N", new GeoSquare(10100000).ToString(GeoSquare.Formats.DegreeMinutesSeconds, GeoSquare.Directions.Latitude));
 
             var oPoint = new GeoPoint(oLatitude, oLongitude);
             var oRead = new GeoPoint(oPoint.GetBytes());
@@ -44,6 +46,19 @@ namespace Tests
             Assert.Equal(7, oRect.Left, 6);
             Assert.Equal(48, oRect.Bottom, 6);
             Assert.Equal(10, oRect.Right, 6);
+        }
+
+        [Fact]
+        public void LayerOrientationConvertsAtTheWorldsEdgesAndATileRectCentres()
+        {
+            var oOrientation = new LayerOrientation { TileLevelMax = 18, Zoom = 2 };
+            Assert.False(double.IsInfinity(oOrientation.CalcMinZoomForGuiSize(50)));
+            Assert.Equal(-85.05, oOrientation.GetLatitude(oOrientation.TileCount), 2);
+            Assert.Equal(135, oOrientation.GetLongitude(-0.5), 6);
+
+            var oCenter = new TileRect(new TilePoint(2, 1, 5), new TilePoint(2, 3, 7)).Center;
+            Assert.Equal(2, oCenter.X, 6);
+            Assert.Equal(6, oCenter.Y, 6);
         }
 
         [Fact]

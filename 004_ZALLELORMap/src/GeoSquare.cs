@@ -80,7 +80,7 @@ namespace ZALLELOR.Map
         {
             double dAbs = Math.Abs(Value);
             int nDegrees = (int)dAbs;
-            double dMinutes = (dAbs - nDegrees) * 60;
+            double dMinutes = (Math.Abs(Raw) % DegreeFactor) / (double)MinuteFactor;
             string szHemisphere = eDirection == Directions.Latitude ? (Raw < 0 ? "S" : "N") : (Raw < 0 ? "W" : "E");
             var oCulture = CultureInfo.InvariantCulture;
             switch (eFormat)

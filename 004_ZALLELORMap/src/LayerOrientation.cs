@@ -340,7 +340,7 @@ namespace ZALLELOR.Map
     public double CalcMinZoomForGuiSize(double dGuiSize)
     {
       Int32 nZoom = (int)Math.Log(dGuiSize / this.TileBaseSize, 2);
-      Int32 dPow = (int)Math.Pow(2, nZoom);
+      Double dPow = Math.Pow(2, nZoom);
       Double dIntPow = dGuiSize / dPow;
       Double dScale = dIntPow / this.TileBaseSize;
       return nZoom + dScale - 1;
@@ -512,14 +512,14 @@ namespace ZALLELOR.Map
 
     public double GetLongitude(double dTileX)
     {
-      // The modulo keeps the result in [-180, 180). X 0 is -180 and X TileCount / 2 is 0.
-      return (((dTileX % this.TileCount) / this.TileCount * 360) % 360) - 180;
+      // X is first brought into [0, TileCount), so the result lies in [-180, 180). X 0 is -180
+      // and X TileCount / 2 is 0.
+      return ((((dTileX % this.TileCount + this.TileCount) % this.TileCount) / this.TileCount * 360) % 360) - 180;
     }
 
     public double GetLatitude(double dTileY)
     {
-      Double dModulo = dTileY % this.TileCount;
-      Double dLatitudeRest = 1 - 2 * dModulo / this.TileCount;
+      Double dLatitudeRest = 1 - 2 * dTileY / this.TileCount;
       // Inverse of GetTileY. Y 0 gives the Web Mercator limit of about 85.05° north.
       return Math.Atan(Math.Sinh(Math.PI * dLatitudeRest)) * 180 / Math.PI;
     }

@@ -201,8 +201,7 @@ namespace ZALLELOR.Map
 
             if (IsRenderEnable)
             {
-                // X and Y are passed to the renderer in Y, X order.
-                tmp_oTileData = Render.RenderMapTile(nZoom, nY, nX);
+                tmp_oTileData = Render.RenderMapTile(nZoom, nX, nY);
             }
 
             // Falls back to download when rendering is off or returns null.

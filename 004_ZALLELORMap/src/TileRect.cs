@@ -124,7 +124,7 @@ namespace ZALLELOR.Map
                 // The corners are reordered before Top, Left and the zoom level are read.
                 // With ordered corners, Top 2 and Height 4 give 4.
                 ArrangePoints();
-                return new TilePoint(TopLeft.ZoomLevel, Top + Height / 2, Left + Width / 2);
+                return new TilePoint(TopLeft.ZoomLevel, Left + Width / 2, Top + Height / 2);
             }
         }
 
