@@ -58,6 +58,38 @@ namespace Tests
         }
 
         [Fact]
+        public void AnImportedConfigAndAnEditChangeAClockValue()
+        {
+            Func<uint, Setting> fConfig = nDate =>
+            {
+                Setting oConfig = MakeConfig();
+                var oDate = new Property { Handle = 0x102, Title = "Einbaudatum", DataType = Property.DataTypes.UInt32, EditType = Property.EditTypes.TextBox, ViewType = Property.ViewTypes.Clock };
+                oDate.SetValueFromByteArray(BitConverter.GetBytes(nDate));
+                oConfig.SubFolder.Single().Properties.Add(oDate);
+                return oConfig;
+            };
+            var oDevice = new UdsDevice(WriteConfig(fConfig(700000000u)));
+            using (var oReader = new ConfigReader(WriteConfig(fConfig(762527655u))))
+                Assert.True(oDevice.ImportSettings(oReader.ReadSettingList(), true));
+            Property oProperty = oDevice.ReadProperties(oDevice.ReadSettings().SubFolder.Single())[2];
+            Assert.Equal(762527655u, oDevice.ReadValue(oProperty));
+
+            // The editor hands back the seconds as a uint.
+            oProperty.Value = 762595200u;
+            Assert.False(oProperty.IsInvalid);
+            Assert.True(oProperty.IsChanged);
+        }
+
+        [Fact]
+        public void AFileThatTheDeviceDoesNotGiveKeepsItsData()
+        {
+            var oDevice = new UdsDevice(WriteConfig(MakeConfig()));
+            var oFile = new BinFile(new MemoryStream(new byte[13]));
+            Assert.False(oDevice.ReadFileData(oFile));
+            Assert.Equal(13, oFile.RawData.Length);
+        }
+
+        [Fact]
         public void AConfigFileOfAnotherVersionIsRefused()
         {
             string szFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".cfg");

@@ -560,7 +560,7 @@ namespace RalleRex.Data
 	#region Class "TimeValidation"
 
 	/// <summary>
-	/// Accepts any non-null value except a uint.
+	/// Accepts a uint, the seconds since the base time that a time view holds.
 	/// </summary>
 	internal class TimeValidation : PropertyValidation
 	{
@@ -584,7 +584,7 @@ namespace RalleRex.Data
 					return new ValidationResult(false, Strings.DataError.PropValidateNull);
 				}
 
-				if (oValue is uint)
+				if (!(oValue is uint))
 				{
 					return new ValidationResult(false, Strings.DataError.PropValidateDataType);
 				}

@@ -2339,9 +2339,13 @@ namespace RalleRex.Protocol {
                 throw new ArgumentNullException("oBinFile");
             }
             try {
-                // Returns true whenever no exception occurs, even if the read returned no data.
-                oBinFile.RawData = BINGetFileData(oBinFile.Handle);
-                bResult = true;
+                // An empty result means the read failed, because the byte-array overload returns
+                // an empty array on every failure; RawData then keeps its bytes.
+                byte[] aData = BINGetFileData(oBinFile.Handle);
+                if(aData.Length > 0) {
+                    oBinFile.RawData = aData;
+                    bResult = true;
+                }
             } catch(Exception oException) {
                 ProcessException(oException);
             }
