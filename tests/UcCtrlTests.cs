@@ -288,7 +288,7 @@ namespace Tests
                 {
                     var oCmdIf = oDevice.GetModule<ucCtrl.CmdIf.ICmdIfModule>();
                     Assert.Equal(ucCtrlDevice.eStdModule.CmdIf, oCmdIf.ModuleType);
-                    byte[] aAnswer = await oCmdIf.CmdIfProtocol.CallAsync(new ucCtrl.CmdIf.Protocol.CmdIfCommand(5, 7, new byte[] { 1, 2, 3 }), reader => reader.ReadBytes(3));
+                    byte[] aAnswer = await oCmdIf.CmdIfProtocol.CallAsync(new ucCtrl.CmdIf.Protocol.CmdIfCommand(5, 7, new byte[] { 9, 9, 9, 1, 2, 3 }, 3, 3), reader => reader.ReadBytes(3));
                     Assert.Equal(new byte[] { 3, 2, 1 }, aAnswer);
                     await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(() => oCmdIf.CmdIfProtocol.CallAsync(6, 1));
                 }
@@ -297,17 +297,25 @@ namespace Tests
                     await oDevice.ThreadSafeCloseAsync();
                 }
 
-                // A V1 device is asked for its CmdIf version (command 12, no data) and gets the module.
+                // A V1 device is asked for its CmdIf version (command 12, type 0) and gets the module.
+                // Its CmdIf answers carry type, length, module and function: function 3 answers
+                // with the request's length byte, any other is "Cmd Not Supported" (0x82, 0x12).
                 var oV1Device = await OpenAsync(new VersionExt(ucCtrlProtocolV1.DeviceInternalSerial, 1, 0, 0, "Ctrl"), request =>
                 {
-                    if (request[0] == 12)
+                    if (request[0] == 12 && request[1] == 0)
                         return Concat(new byte[] { 12 }, new VersionExt("uC-CTRL ", 0, 0, 0, "").GetBytes());
+                    if (request[0] == 12)
+                        return request[4] == 3 ? new byte[] { 12, 0x11, 5, request[3], 0x43, request[2] } : new byte[] { 12, 0x11, 5, request[3], 0x82, 0x12 };
                     return request[0] == (byte)ucCtrlFunc.service_call ? Concat(new byte[] { 0x03, 5, 0 }, Encoding.ASCII.GetBytes("FALSE")) : null;
                 });
                 try
                 {
                     Assert.True(oV1Device.IsOpen);
-                    Assert.Equal(ucCtrlDevice.eStdModule.CmdIf, oV1Device.GetModule<ucCtrl.CmdIf.ICmdIfModule>().ModuleType);
+                    var oCmdIfV1 = oV1Device.GetModule<ucCtrl.CmdIf.ICmdIfModule>();
+                    Assert.Equal(ucCtrlDevice.eStdModule.CmdIf, oCmdIfV1.ModuleType);
+                    Assert.Equal(6, await oCmdIfV1.CmdIfProtocol.CallAsync(new ucCtrl.CmdIf.Protocol.CmdIfCommand(0x21, 3, new byte[10], 8, 2), reader => reader.ReadByte()));
+                    var oError = await Assert.ThrowsAsync<ucCtrl.CmdIf.Protocol.CmdIfMessageError.Exception>(() => oCmdIfV1.CmdIfProtocol.CallAsync(0x21, 2));
+                    Assert.Contains("Cmd Not Supported", oError.Message);
                 }
                 finally
                 {
@@ -570,6 +578,47 @@ namespace Tests
             // The hex file's data starts at its first address, 0x08004000.
             Assert.Equal(aImage, ucCtrl.UpdaterIf.Data.Images.HexFileParser.HexToBin(IntelHex(aImage)).Data);
             Assert.Equal(0x08004000u, ucCtrl.UpdaterIf.Data.Images.HexFileParser.HexToBin(IntelHex(aImage)).BaseAddress);
+        }
+
+        [Fact]
+        public void HexFilesWithAGapOrRecordsOutOfOrderGiveTheWholeImage()
+        {
+            // A 12-byte gap is filled with 0xFF.
+            byte[] aGap = Encoding.ASCII.GetBytes(string.Join("\r\n", HexLine(0, 0, new byte[] { 1, 2, 3 }), HexLine(15, 0, new byte[] { 4, 5, 6 }), HexLine(0, 1, new byte[0])));
+            var oImage = (MemoryStream)ucCtrl.UpdateIf.Bolo.Data.FirmwareFactory.GetHexFirmware(new MemoryStream(aGap));
+            Assert.Equal(new byte[] { 1, 2, 3 }.Concat(Enumerable.Repeat((byte)0xFF, 12)).Concat(new byte[] { 4, 5, 6 }), oImage.ToArray());
+
+            // Records of 16 bytes each at 0x100, 0x120, 0x110, 0x140 and 0x130.
+            var aOrder = new[] { 1, 3, 2, 5, 4 };
+            byte[] aHex = Encoding.ASCII.GetBytes(string.Join("\r\n", aOrder.Select(n => HexLine((ushort)(0xF0 + n * 16), 0, Enumerable.Repeat((byte)n, 16).ToArray())).Concat(new[] { HexLine(0, 1, new byte[0]) })));
+            Assert.Equal(aOrder.OrderBy(n => n).SelectMany(n => Enumerable.Repeat((byte)n, 16)), ucCtrl.UpdaterIf.Data.Images.HexFileParser.HexToBin(aHex).Data);
+        }
+
+        /// <summary>A progress step that adds up what is reported to it.</summary>
+        class CountingAction : IProgressAction
+        {
+            public uint Done;
+            public void Report(uint done) => Done += done;
+            public void SetTotal(uint total) { }
+            public IAction AddAction(string name) => this;
+            public IProgressAction AddProgressAction(string name) => this;
+            public IProgressAction AddProgressAction(string name, uint total) => this;
+            public IProgressAction AddProgressAction(string name, string unit, uint total) => this;
+            public void Complete() { }
+            public void Complete(bool success) { }
+            public void SetError() { }
+            public void SetError(string message) { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void TheProgressOfAReadBackCheckAddsUpToItsLength()
+        {
+            var oAction = new CountingAction();
+            var oReadBack = new MemoryStream();
+            oReadBack.Write(new byte[432], 0, 432);
+            Assert.True(ucCtrl.UpdateIf.UpdaterIf.Protocol.FirmwareUpdateHelper.CheckReadBack(new MemoryStream(new byte[432]), oReadBack, oAction));
+            Assert.Equal(432u, oAction.Done);
         }
 
         [Fact]

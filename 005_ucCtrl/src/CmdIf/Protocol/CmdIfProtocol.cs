@@ -39,14 +39,14 @@ internal abstract class CmdIfProtocol : ProtocolBase, ICmdIfProtocol, IModulePro
     public Task<SysAnswer> CallAsync(Byte module, Byte function) {
         return CallAsync(new CmdIfCommand(module, function));
     }
-    public Task<SysAnswer> CallAsync(CmdIfCommand cmd) {
-        return mucCtrlProtocol.GetAnswerAsync(CreateRequest(cmd));
+    public async Task<SysAnswer> CallAsync(CmdIfCommand cmd) {
+        return HandleAnswer(await mucCtrlProtocol.GetAnswerAsync(CreateRequest(cmd)));
     }
-    public Task<T> CallAsync<T>(CmdIfCommand cmd, Func<BinaryReader, T> func) {
-        return mucCtrlProtocol.GetAnswerAsync<T>(CreateRequest(cmd), func);
+    public async Task<T> CallAsync<T>(CmdIfCommand cmd, Func<BinaryReader, T> func) {
+        return func(await CallAsync(cmd));
     }
-    public Task<T> CallOrDefaultAsync<T>(CmdIfCommand cmd, Func<BinaryReader, T> func) {
-        return mucCtrlProtocol.GetAnswerOrDefaultAsync<T>(CreateRequest(cmd), func);
+    public async Task<T> CallOrDefaultAsync<T>(CmdIfCommand cmd, Func<BinaryReader, T> func) {
+        return await mucCtrlProtocol.GetResponseAsync(CreateRequest(cmd)) is SysAnswer answer ? func(HandleAnswer(answer)) : default(T);
     }
    /// <summary>
    /// Returns the transfer object directly rather than a Task. retryCount defaults to 1.

@@ -39,13 +39,14 @@ internal class CmdIfProtocolV1 : CmdIfProtocol {
 
     private static ucCtrlRequest CreateCmdRequest(CmdIfCommand cmd, CmdType type, DataType data) {
         ucCtrlRequest request = new ucCtrlRequest(new ucCtrlCmdV1(CmdIfCmd)); 
-        int DataLen = (cmd.Len - cmd.Offset);
-        request.Write((byte)CmdIfCmd);
+        // The header mirrors the answer's: type, length, module and function.
+        int DataLen = cmd.Len;
         request.Write(CmdDataType(type, data));
         // Counts the 4 header bytes plus the payload, so the payload must stay at 251 bytes or
         // less to fit in one byte.
         request.Write((byte)(4 + DataLen));
         request.Write(cmd.ModuleID);
+        request.Write(cmd.FunctionID);
         // The payload is appended only when Data is non-null and non-empty.
         if (0 < (cmd.Data?.Length ?? 0)) {     //payload
             request.Write(cmd.Data, cmd.Offset, cmd.Len);

@@ -17,8 +17,8 @@ internal class CmdIfProtocolV2 : CmdIfProtocol {
     public override uint ModuleID { get { return Module; } }
     public override ucCtrlRequest CreateRequest(CmdIfCommand cmd) {
         ucCtrlRequest request = new ucCtrlRequest(new ucCtrlCmdV2(CmdIfCmd, cmd.ModuleID, cmd.FunctionID));
-        // The payload is written only when Len is greater than Offset.
-        if (0 < cmd.Len - cmd.Offset)   //payload
+        // The payload is written only when Len is greater than 0.
+        if (0 < cmd.Len)   //payload
             request.Write(cmd.Data, cmd.Offset, cmd.Len);
         return request;
     }

@@ -81,7 +81,7 @@ namespace ucCtrl.UpdateIf.Bolo.Data
 
                 while (fill > 0)
                 {
-                    if (buff.Length >= fill)
+                    if (fill >= buff.Length)
                     {
                         writer.Write(buff);
                         fill -= (uint)buff.Length;

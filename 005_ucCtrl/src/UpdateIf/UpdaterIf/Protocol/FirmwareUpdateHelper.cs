@@ -37,7 +37,7 @@ namespace ucCtrl.UpdateIf.UpdaterIf.Protocol
 						equal = false;
 						break;
 					}
-					if(i % 64 == 0 && action != null)
+					if((i + 1) % 64 == 0 && action != null)
 						action.Report(64);
 				}
 				if(action != null)

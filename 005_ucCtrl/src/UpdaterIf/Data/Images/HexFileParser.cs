@@ -98,9 +98,12 @@ namespace ucCtrl.UpdaterIf.Data.Images
 
                                 if (data.Position != startPos)
                                 {
-                                    if ((ulong)startPos > (UInt32)data.Position)
+                                    // A gap past the data written so far is filled; records may
+                                    // come in any order.
+                                    if ((ulong)startPos > (UInt32)data.Length)
                                     {
-                                        var count = (startPos - (UInt32)data.Position);
+                                        data.Position = data.Length;
+                                        var count = (startPos - (UInt32)data.Length);
                                         var buf = Enumerable.Repeat(fillByte, (Int32)count).ToArray();
                                         data.Write(buf, 0, (Int32)count);
                                     }
@@ -127,7 +130,6 @@ namespace ucCtrl.UpdaterIf.Data.Images
                         }
                     }
                 }
-                data.SetLength(data.Position);
                 return new BinImage(baseAddress.Value, data.ToArray());
             }
         }
