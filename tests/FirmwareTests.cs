@@ -26,6 +26,9 @@ namespace Tests
             Assert.Equal(0x100u, oFirmware[1].Adress);
             Assert.Equal(new byte[] { 0xAA, 0xBB }, oFirmware[1].PageData.Skip(4).Take(2));
             Assert.Equal(2, oFirmware.Count());
+
+            // Data that ends on a page boundary fills its pages and no further one.
+            Assert.Equal(1, new UdsFirmware(Hex(":1000F0000102030405060708090A0B0C0D0E0F1078", ":00000001FF"), 0, 0x100).PageCount);
         }
 
         [Fact]

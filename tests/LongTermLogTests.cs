@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RalleRex;
+using RalleRex.Carrier;
 using RalleRex.Data;
 using RalleRex.IO;
 using ZALLELOR.Extensions;
+using ZALLELOR.IO.DataManipulation;
+using ZALLELOR.IO.Frame;
 using Xunit;
 
 namespace Tests
@@ -66,6 +69,51 @@ namespace Tests
             Assert.Equal(new[] { 1, 2 }, oRead.Records.Select(r => r.DataSets.Count));
             Assert.Equal(new DateTime(2000, 1, 1).AddSeconds(2000), oRead.Records[1].RunTimeStamp);
             Assert.Equal(BitConverter.GetBytes((ushort)55), oRead.Records[1].DataSets[1].Data);
+        }
+
+        /// <summary>A file device that holds two long-term logs: it answers their infos itself.</summary>
+        class TwoLogsCarrier : ICarrier
+        {
+            readonly FileCarrier mFile;
+            readonly Queue<byte[]> mAnswers = new Queue<byte[]>();
+
+            public TwoLogsCarrier(string szFile) { mFile = new FileCarrier(szFile); }
+
+            public bool WriteCommand(byte[] aCommand)
+            {
+                byte[] aRequest = DleStxOpt.ExtractMsg(aCommand, CrcTypes.CCITT);
+                if (aRequest.Length != 3 || aRequest[0] != 0x49) // MEMGetLTLogInfo
+                    return mFile.WriteCommand(aCommand);
+                // Logs 0 and 1 answer their info; index 2 is past the end (error EndOfElements).
+                byte[] aAnswer = BitConverter.ToUInt16(aRequest, 1) < 2 ? new byte[] { 0xC9 }
+                    : new byte[] { 0x8F }.AddArray(BitConverter.GetBytes(1u)).AddArray(BitConverter.GetBytes(uint.MaxValue)).AddArray("end".ToUtf8ByteArray(true));
+                lock (mAnswers)
+                    mAnswers.Enqueue(DleStxOpt.MakeFrame(aAnswer, RleTypes.None, CryptTypes.None, CrcTypes.CCITT));
+                return true;
+            }
+
+            public byte[] ReadCommand()
+            {
+                lock (mAnswers)
+                    return mAnswers.Count > 0 ? mAnswers.Dequeue() : mFile.ReadCommand();
+            }
+
+            public bool Equally(ICarrier iCarrier) => ReferenceEquals(iCarrier, this);
+            public bool IsOpen => mFile.IsOpen;
+            public bool Open() => mFile.Open();
+            public void Close() => mFile.Close();
+            public void WriteFromStreamRun(Stream oStream, bool bRewindFile, bool bStreamAutoClose) => mFile.WriteFromStreamRun(oStream, bRewindFile, bStreamAutoClose);
+            public void WriteFromStreamEnd() => mFile.WriteFromStreamEnd();
+            public void ReadToStreamRun(Stream oStream, bool bCancelByIdle, bool bStreamAutoClose) => mFile.ReadToStreamRun(oStream, bCancelByIdle, bStreamAutoClose);
+            public void ReadToStreamEnd() => mFile.ReadToStreamEnd();
+        }
+
+        [Fact]
+        public void ADeviceListsEachOfItsLongTermLogs()
+        {
+            var oDevice = new UdsDevice(new TwoLogsCarrier(DeviceTests.WriteConfig(DeviceTests.MakeConfig())));
+            Assert.True(oDevice.Open());
+            Assert.Equal(new ushort[] { 0, 1 }, oDevice.ReadLongTermLogInfos().Select(l => l.RequestIndex));
         }
 
         [Fact]

@@ -144,6 +144,30 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ATileRequestToAnUnreachableServerEndsAtOnce()
+        {
+            // A port that nothing listens on any more.
+            var oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            ushort wPort = (ushort)((IPEndPoint)oListener.LocalEndpoint).Port;
+            oListener.Stop();
+            var oProducer = new LanProducer(IPAddress.Loopback, wPort);
+            try
+            {
+                var oWatch = System.Diagnostics.Stopwatch.StartNew();
+                Assert.Null(oProducer.GetMapTile(3, 0, 0));
+                Assert.True(oWatch.ElapsedMilliseconds < 5000, "the request waited for its timeout");
+                var oProduced = new System.Threading.ManualResetEventSlim();
+                oProducer.GetMapTileAsync(3, 0, 1, oTile => oProduced.Set());
+                Assert.True(oProduced.Wait(5000), "the callback never came");
+            }
+            finally
+            {
+                oProducer.Dispose();
+            }
+        }
+
         /// <summary>The server's answer to a request: its command as an answer and its id, with no image.</summary>
         static void Answer(TcpClient oClient, byte[] aRequest)
         {

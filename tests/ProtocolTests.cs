@@ -31,5 +31,18 @@ namespace Tests
             Assert.True(oProtocol.IsError(aError));
             Assert.EndsWith("The folder handle is invalid.", oProtocol.GetDeviceError(aError).Message);
         }
+
+        [Fact]
+        public void ALanCarrierWithOnlyACommandLinkOpens()
+        {
+            var oListener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            oListener.Start();
+            var oCarrier = new LanCarrier((System.Net.IPEndPoint)oListener.LocalEndpoint);
+            Assert.True(oCarrier.Open());
+            Assert.True(oCarrier.IsOpen);
+            oCarrier.Close();
+            Assert.False(oCarrier.IsOpen);
+            oListener.Stop();
+        }
     }
 }

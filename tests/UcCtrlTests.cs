@@ -215,10 +215,16 @@ namespace Tests
         {
             var oModule = new VersionExt("CmdIf", 1, 2, 3, "");
             var oTime = new DateTime(2026, 12, 13, 10, 0, 0);
+            var oUnanswered = new ManualResetEventSlim();
             var oDevice = await OpenAsync(V2, V2Device(oModule, (request, cmd) =>
             {
                 if (BitConverter.ToUInt32(request, 0) == 0x00000004) // time
                     return Concat(cmd, BitConverter.GetBytes((uint)(oTime - new DateTime(2000, 1, 1)).TotalSeconds));
+                if (BitConverter.ToUInt32(request, 0) == 0x00000077) // never answered
+                {
+                    oUnanswered.Set();
+                    return null;
+                }
                 return new byte[] { 0xF0, 0x02, 0, 0, 3, 0, (byte)'b', (byte)'a', (byte)'d' }; // index out of range
             }, true));
             try
@@ -230,6 +236,18 @@ namespace Tests
                 Assert.Equal(oModule, await oProtocol.GetModuleVersionAsync());
                 var oError = await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(() => oDevice.Protocol.TraceStartAsync());
                 Assert.Contains("bad", oError.Message);
+
+                // A data transfer that its token cancels ends at once, not after the default time-out
+                // of 2 s, and the next request goes out.
+                using (var oCancel = new CancellationTokenSource())
+                {
+                    var oResponse = oProtocol.DataTransfer(new ucCtrl.ucCtrl.V2.Protocol.ucCtrlCmdV2(0x00000077u), oCancel.Token, new MemoryStream(), true).GetResponseAsync();
+                    Assert.True(await Task.Run(() => oUnanswered.Wait(5000)));
+                    oCancel.Cancel();
+                    var oNext = oProtocol.GetTimeAsync();
+                    Assert.Same(oNext, await Task.WhenAny(oNext, Task.Delay(1000)));
+                    await Assert.ThrowsAsync<ucCtrl.ucCtrl.Protocol.ProtocolTimeoutException>(() => oResponse);
+                }
             }
             finally
             {
@@ -460,6 +478,11 @@ namespace Tests
                     Assert.Equal(BitConverter.GetBytes((ushort)55), aAnswer);
 
                     await Assert.ThrowsAsync<IndexOutOfRangeError.Exception>(() => oConfigIf.PropertyGetAsync(new ucCtrl.ConfigIf.Data.UInt32Handle(0x02010009)));
+
+                    // An ASCII text keeps its length limit, the low 16 bits of memExt, as UTF-8 text does.
+                    var oText = new ucCtrl.ConfigIf.Data.PropertyDescr(new ucCtrl.ConfigIf.Data.UInt32Handle(0x02010002), 0, ucCtrl.ConfigIf.Data.eDataType.Ascii,
+                        ucCtrl.ConfigIf.Data.eEditType.TextBox, ucCtrl.ConfigIf.Data.eViewType.Unknown, 0, 1, 1, 0, 20, 0, null, null);
+                    Assert.Equal(20, oText.Attributes.Get<ucCtrl.ConfigIf.Data.MaxLenAttribute>().MaxLen);
                 }
                 finally
                 {

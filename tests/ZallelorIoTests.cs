@@ -51,6 +51,11 @@ namespace Tests
             Assert.Equal(Message, oAuto.ExtractMsg(oAuto.MakeFrame(Message)));
 
             Assert.Empty(oFrame.ExtractMsg(aFrame.Take(aFrame.Length - 3).ToArray()));
+
+            // A changed payload byte no longer matches the frame's CRC.
+            byte[] aChanged = DleStxOpt.MakeFrame(Message, RleTypes.None, CryptTypes.None, CrcTypes.CCITT);
+            aChanged[3] ^= 0x02;
+            Assert.Empty(DleStxOpt.ExtractMsg(aChanged, CrcTypes.CCITT));
         }
 
         [Fact]
@@ -133,6 +138,13 @@ namespace Tests
             Assert.Equal(0x100u, oFile.FirstPage);
             Assert.Equal(new byte[] { 0x11, 0x22, 0x33, 0x44 }, oFile.GetPage(0x100).Skip(0x20).Take(4));
 
+            // Data that ends on a page boundary: its last page is the one below that boundary.
+            File.WriteAllLines(szFile, new[] { ":1001F0000102030405060708090A0B0C0D0E0F1077", ":00000001FF" });
+            oFile = new IntelFile(szFile, 0x100);
+            Assert.True(oFile.Load(0xFF));
+            Assert.Equal(1u, oFile.LastPage);
+            Assert.Equal(0x100, oFile.Data.Length);
+
             // A failed reload of a loaded file gives false, from a bad checksum or a missing file.
             File.WriteAllLines(szFile, new[] { ":0400100011223344FF", ":00000001FF" });
             Assert.False(oFile.Load(0xFF));
@@ -147,6 +159,15 @@ namespace Tests
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, oRecord.Data);
         }
     
+        [Fact]
+        public void ATrackingReaderClosesItsStream()
+        {
+            var oStream = new MemoryStream(Encoding.ASCII.GetBytes("ab"));
+            using (var oReader = new TrackingStreamReader(oStream))
+                Assert.Equal("ab", oReader.ReadToEnd());
+            Assert.False(oStream.CanRead);
+        }
+
         [Fact]
         public void CourierGetsTheAnswerOfALanDeviceAndTimesOutWithoutOne()
         {

@@ -38,8 +38,9 @@ namespace ZALLELOR.IO {
             IncomingDebug=null;
             IncomingControl=null;
 
-            Mutex.Close();
+            // The sniffer stops before the mutex that it may hold is closed.
             Sniffer.Dispose();
+            Mutex.Close();
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -73,7 +73,7 @@ namespace ZALLELOR.Map
 
         /// <summary>
         /// The reader thread and the callers both use this list. HandleMutex guards adding and
-        /// removing, but the reader's search loop runs without it.
+        /// removing, and the reader searches a copy taken under it.
         /// </summary>
         Collection<LanRequest> LanRequests = new Collection<LanRequest>();
 
@@ -144,8 +144,10 @@ namespace ZALLELOR.Map
                 if (request != null )
                 {
                     // When sending fails, the request is answered with an empty array so a waiter
-                    // is released, and null is returned.
+                    // is released and a callback gets no tile, and null is returned.
                     request.SetAndSignalAnswer(new byte[0]);
+                    RemoveRequest(request);
+                    request.Produced?.Invoke(request.Tile);
                     request = null;
                 }
             }
@@ -231,10 +233,22 @@ namespace ZALLELOR.Map
                             switch( byCommand)
                             {
                                 case LanCommands.GetMapTile:
-                                    // suche Request
-                                    for (int i = LanRequests.Count - 1; i >= 0; i--)
+                                    // suche Request, in einer unter HandleMutex genommenen Kopie der Liste
+                                    LanRequest[] aRequests = new LanRequest[0];
+                                    if (HandleMutex.WaitOne())
                                     {
-                                        LanRequest oLanRequest = LanRequests[i];
+                                        try
+                                        {
+                                            aRequests = new List<LanRequest>(LanRequests).ToArray();
+                                        }
+                                        finally
+                                        {
+                                            HandleMutex.ReleaseMutex();
+                                        }
+                                    }
+                                    for (int i = aRequests.Length - 1; i >= 0; i--)
+                                    {
+                                        LanRequest oLanRequest = aRequests[i];
                                         if (oLanRequest.RequestId == oRequestId)
                                         {
                                             // signalisiere den Wartenden
@@ -408,7 +422,7 @@ namespace ZALLELOR.Map
                         {
                             // Nachricht wegschreiben
                             IOStream.Write(aFrame,0, aFrame.Length);
-                            break;
+                            return;
                         }
                     }
                     catch
@@ -427,6 +441,9 @@ namespace ZALLELOR.Map
                 Thread.Sleep(10);
             }
             while (nRetryCount-- > 0);
+
+            // Keiner der Versuche hat die Nachricht geschrieben.
+            throw new IOException("Der LAN-Server ist nicht erreichbar.");
         }
 
         // 

@@ -232,5 +232,12 @@ namespace ZALLELOR.IO.File
 		{
 			return mBasereader.Peek();
 		}
+
+		protected override void Dispose(bool bDisposing)
+		{
+			if (bDisposing)
+				mBasereader.Dispose();
+			base.Dispose(bDisposing);
+		}
 	}
 }

@@ -248,11 +248,12 @@ namespace ZALLELOR.IO.File
 						if (nLastAddr > nFirstAddr)
 						{
 							// Example: addresses 0x1010 to 0x1210 with 256-byte pages give
-							// FirstPage 0x10 and LastPage 0x12.
+							// FirstPage 0x10 and LastPage 0x12; an end of 0x1200 gives LastPage
+							// 0x11, as the end is exclusive.
 							FirstPage	= nFirstAddr / PageSize;
 							LastPage	= nLastAddr / PageSize;
 							if (nLastAddr % PageSize == 0)
-								++LastPage;
+								--LastPage;
 							// Address of the first page; record offsets are taken relative to it.
 							uint		nBaseAddr	= FirstPage * PageSize;
 							uint		nImgSize	= (LastPage - FirstPage + 1) * PageSize;

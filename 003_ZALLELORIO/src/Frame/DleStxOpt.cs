@@ -263,7 +263,8 @@ namespace ZALLELOR.IO.Frame
 		}
 
 		/// <summary>
-		/// The CRC bytes are dropped without being checked against the frame.
+		/// A frame whose CRC does not match its bytes up to DLE ETX gives an empty result, as in
+		/// DleStx.
 		/// </summary>
 		public static byte[] ExtractMsg(byte[] aData, ref int nCount, CrcTypes eCrcType, bool bRemoveFromData)
 		{
@@ -273,6 +274,8 @@ namespace ZALLELOR.IO.Frame
 			// Five bytes are DLE STX, info and DLE ETX, so a frame with no payload gives an empty
 			// result.
 			if (null == aFrame || aFrame.Length <= 5 + nCrcLenth)
+				return new byte[0];
+			if (Crc.CalcCrc(aFrame.Take(aFrame.Length - nCrcLenth), eCrcType) != Crc.Convert(aFrame.SubArray(aFrame.Length - nCrcLenth, nCrcLenth), eCrcType))
 				return new byte[0];
 
 			RleTypes		eRleType	= (RleTypes)(aFrame[2] >> 4);

@@ -192,11 +192,10 @@ namespace RalleRex.Bolo
             {
                 FirstPage = nMinAdr / PageSize;
                 LastPage = nMaxAdr / PageSize;
-                // When the exclusive end falls exactly on a page boundary, this adds one more
-                // page. With page size 256, an end of 0x200 gives LastPage 3, and the trailing
-                // page is all InitialByte.
+                // When the exclusive end falls exactly on a page boundary, that page holds no data.
+                // With page size 256, an end of 0x200 gives LastPage 1.
                 if ((nMaxAdr % PageSize) == 0)
-                    LastPage++;
+                    LastPage--;
                 uint nAdr0 = FirstPage * PageSize;
                 uint nLength = (LastPage - FirstPage + 1) * PageSize;
                 Data = new byte[nLength];

@@ -119,8 +119,9 @@ namespace RalleRex.Carrier
       {
         try
         {
-          // Strips the DLE/STX framing and checks the CRC16 before the message is processed.
-          Byte[] lbyMsg = DleStxOpt.ExtractMsg(abyCommand, CrcTypes.Crc16);
+          // Strips the DLE/STX framing and checks the CCITT CRC that the Courier frames with, before
+          // the message is processed.
+          Byte[] lbyMsg = DleStxOpt.ExtractMsg(abyCommand, CrcTypes.CCITT);
           ProcessRequest(lbyMsg);
           lbWriteCmd = true;
         }
@@ -146,7 +147,7 @@ namespace RalleRex.Carrier
           // empty the caller gets a zero-length array.
           if (mAnswerList.Count != 0)
           {
-            lbyMsg = DleStxOpt.MakeFrame(mAnswerList[0], RleTypes.None, CryptTypes.None, CrcTypes.Crc16);
+            lbyMsg = DleStxOpt.MakeFrame(mAnswerList[0], RleTypes.None, CryptTypes.None, CrcTypes.CCITT);
             mAnswerList.RemoveAt(0);
           }
         }

@@ -97,10 +97,9 @@ namespace RalleRex.Carrier
         public bool IsOpen
         {
             private set => this.mIsOpen = value;
-            // This is true only when both the command and the data stream exist. A carrier built
-            // without a data endpoint therefore reports closed, and Open returns false, even after
-            // the command link connects.
-            get => this.mIsOpen && this.IOStreamCmd != null && this.IOStreamDat != null;
+            // This is true when the command stream exists, and the data stream too when the carrier
+            // has a data endpoint.
+            get => this.mIsOpen && this.IOStreamCmd != null && (this.EndPointDat == null || this.IOStreamDat != null);
         }
 
         #endregion

@@ -2221,14 +2221,17 @@ namespace RalleRex.Protocol {
             LongTermLogList aLogs = new LongTermLogList();
             try {
                 ushort wRequestIndex = 0;
-                byte[] aRxCmd = null;
-                byte[] aTxCmd = mProtocol.RequestRECGetLongTermLogInfo(wRequestIndex);
-                if(HandShake(aTxCmd, ref aRxCmd) != HandShakeResults.Success) {
-                    return aLogs;
+                while(true) {
+                    byte[] aRxCmd = null;
+                    byte[] aTxCmd = mProtocol.RequestRECGetLongTermLogInfo(wRequestIndex);
+                    if(HandShake(aTxCmd, ref aRxCmd) != HandShakeResults.Success) {
+                        return aLogs;
+                    }
+                    LongTermLog oLog = mProtocol.AnswerRECGetLongTermLogInfo(aRxCmd);
+                    oLog.RequestIndex = wRequestIndex;
+                    aLogs.Add(oLog);
+                    wRequestIndex++;
                 }
-                LongTermLog oLog = mProtocol.AnswerRECGetLongTermLogInfo(aRxCmd);
-                oLog.RequestIndex = wRequestIndex;
-                aLogs.Add(oLog);
             } catch(EndOfElementsException) {
                 return aLogs;
             } catch(Exception oException) {

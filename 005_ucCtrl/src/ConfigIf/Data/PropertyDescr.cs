@@ -82,6 +82,7 @@ namespace ucCtrl.ConfigIf.Data {
                 attr.Add(new ValueDefAttribute(mul, div, precision));
             }
             if ((eDataType.Utf8 == dataType)
+                || (eDataType.Ascii == dataType)
                 || (eDataType.Char == dataType)
                 || (eDataType.Array == dataType)) {
                 // Text and array lengths are limited by the low 16 bits of memExt.

@@ -168,7 +168,7 @@ namespace ucCtrl.ucCtrl.V2.Protocol
 
         public ucCtrlDataTransferV2(IucCtrlSecureTransferHandler handler, ucCtrlRequest request, Stream stream, ICarrierBulkChannel dataCh, bool Read) : base(handler, request, stream, dataCh, Read) { }
 
-        public ucCtrlDataTransferV2(IucCtrlSecureTransferHandler handler, ucCtrlRequest request, CancellationToken token, Stream stream, ICarrierBulkChannel dataCh, bool Read) : base(handler, request, stream, dataCh, Read) { }
+        public ucCtrlDataTransferV2(IucCtrlSecureTransferHandler handler, ucCtrlRequest request, CancellationToken token, Stream stream, ICarrierBulkChannel dataCh, bool Read) : base(handler, request, token, stream, dataCh, Read) { }
 
         public ucCtrlDataTransferV2(IucCtrlSecureTransferHandler handler, ucCtrlRequest request, CancellationToken token, Stream streamIn, Stream streamOut, ICarrierBulkChannel dataCh) : base(handler, request, token, streamIn, streamOut, dataCh) { }
         public ucCtrlDataTransferV2(IucCtrlSecureTransferHandler handler, ucCtrlRequest request, Stream streamIn, Stream streamOut, ICarrierBulkChannel dataCh) : base(handler, request, streamIn, streamOut, dataCh) { }
