@@ -234,19 +234,19 @@ namespace ZALLELOR.Map
                             {
                                 case LanCommands.GetMapTile:
                                     // suche Request, in einer unter HandleMutex genommenen Kopie der Liste
-                                    LanRequest[] aRequests = new LanRequest[0];
+                                    List<LanRequest> aRequests = new List<LanRequest>();
                                     if (HandleMutex.WaitOne())
                                     {
                                         try
                                         {
-                                            aRequests = new List<LanRequest>(LanRequests).ToArray();
+                                            aRequests = new List<LanRequest>(LanRequests);
                                         }
                                         finally
                                         {
                                             HandleMutex.ReleaseMutex();
                                         }
                                     }
-                                    for (int i = aRequests.Length - 1; i >= 0; i--)
+                                    for (int i = aRequests.Count - 1; i >= 0; i--)
                                     {
                                         LanRequest oLanRequest = aRequests[i];
                                         if (oLanRequest.RequestId == oRequestId)
